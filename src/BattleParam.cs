@@ -1,0 +1,15 @@
+using UnityEngine;
+
+// 変数としてバトルパラメータ管理用のクラスです。
+// 任意のオブジェクトにアタッチして使用します
+public class BattleParam : MonoBehaviour {
+
+    public int attack;      // 攻撃力パラメータ
+    public int hp;          // HPパラメータ
+
+    /// <summary>
+    /// The float pair is kept beside the int hp, apparently for fractional display such as a gauge.
+    /// </summary>
+    public float max_hp_float;
+    public float hp_float;
+}

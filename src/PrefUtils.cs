@@ -1,0 +1,32 @@
+using System;
+using System.Text;
+
+public class PrefUtils {
+
+	private static PrefUtils instance = new PrefUtils();
+
+	private PrefUtils() {
+	}
+
+	public static PrefUtils Instance {
+		get {
+			return instance;
+		}
+	}
+
+	public string toBase64(string text) {
+		if (!string.Empty.Equals(text)) {
+			string encoded = Convert.ToBase64String(Encoding.Unicode.GetBytes(text));
+			return encoded;
+		}
+		return string.Empty;
+	}
+
+	public string toPlainText(string text) {
+		if (!string.Empty.Equals(text)) {
+			string decoded = Encoding.Unicode.GetString(Convert.FromBase64String(text));
+			return decoded;
+		}
+		return string.Empty;
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class QuestNode : MonoBehaviour {
+	public string quest_id;
+	public int quest_num;
+}

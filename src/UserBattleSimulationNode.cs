@@ -1,0 +1,26 @@
+using UnityEngine;
+using System.Collections;
+
+public class UserBattleSimulationNode : MonoBehaviour
+{
+
+	void Start ()
+	{
+	}
+
+	void Update ()
+	{
+	}
+
+	public void EnableObject()
+	{
+		gameObject.SetActive ( true );
+		StartCoroutine ( "autoDisable" );
+	}
+
+	public IEnumerator autoDisable()
+	{
+		yield return new WaitForSeconds(1.0f);
+		gameObject.SetActive ( false );
+	}
+}
