@@ -64,10 +64,10 @@ public class DeckCardSet : MonoBehaviour {
 		string cardOrder = Base64.FromBase64(PlayerPrefs.GetString("CARD_ORDER"));
 		if(cardOrder != string.Empty){
 			GameObject sort = GameObject.Find("SortPullDown");
-			UILabel label = sort.GetComponent<UILabel>();
+			UILabel sortLabel = sort.GetComponent<UILabel>();
 			UIPopupList popup = sort.GetComponent<UIPopupList>();
 			popup.value = cardOrder;
-			label.text = popup.value.Trim()+Base64.spaceandpulldown(popup.value.Trim());
+			sortLabel.text = popup.value.Trim()+Base64.spaceandpulldown(popup.value.Trim());
 		}
 		
 		// A disabled tab marks the active filter; GetTCardList reads these states, so they must be

@@ -23,6 +23,12 @@ public class GachaMenu : MonoBehaviour
     /// destroys the previous one before a new draw can replace it.
     /// </summary>
     public static CardNode keepCardNode;
+
+    // ガチャ種別
+    public const int GACHA_TYPE_FIRST_NORMAL = 0;
+    public const int GACHA_TYPE_NORMAL = 1;
+    public const int GACHA_TYPE_FRIEND = 2;
+    public const int GACHA_TYPE_RARE = 3;
     public GameObject seasonGacha; // シーズンガチャ(ボタン)
 
     // ダイアログタイプ
