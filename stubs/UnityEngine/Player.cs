@@ -457,7 +457,7 @@ namespace UnityEngine
 					return true;
 				case "touch":
 					Input.down = true;
-					Input.touched = rest.Length > 0 ? Target(rest) : null;
+					Input.touched = rest.Length > 0 ? Lookup(rest) ?? FindObject(rest) : null;
 					Frame();
 					return true;
 				case "dialog": DialogManager.Answer(rest); return true;
