@@ -264,7 +264,7 @@ namespace UnityEngine
 		static void LoadNow(string name, bool additive)
 		{
 			string script = sceneScripts.TryGetValue(name, out string s) ? s : name;
-			Type type = typeof(Player).Assembly.GetType(script);
+			Type type = script.Length == 0 ? null : typeof(Player).Assembly.GetType(script);
 			if (type == null || !typeof(MonoBehaviour).IsAssignableFrom(type))
 			{
 				Print("error: scene " + name + " has no script");
@@ -480,7 +480,7 @@ namespace UnityEngine
 
 		static GameObject Target(string path)
 		{
-			GameObject go = Lookup(path);
+			GameObject go = Lookup(path) ?? FindObject(path);
 			if (go == null) throw new ArgumentException("no active object " + path);
 			return go;
 		}
