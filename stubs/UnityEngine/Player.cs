@@ -69,6 +69,8 @@ namespace UnityEngine
 			output = writer;
 			quit = false;
 			scene = null;
+			frame = 0;
+			clock = 0;
 		}
 
 		public static void Begin(string firstScene)
@@ -462,13 +464,16 @@ namespace UnityEngine
 					return true;
 				case "dialog": DialogManager.Answer(rest); return true;
 			}
+			// The object's name may hold spaces: the first prefix that names an object on the screen.
 			string[] parts = rest.Split(' ', 2);
+			for (int at = rest.IndexOf(' '); verb != "click" && at > 0; at = rest.IndexOf(' ', at + 1))
+				if (Lookup(rest.Substring(0, at)) != null) { parts = new[] { rest.Substring(0, at), rest.Substring(at + 1) }; break; }
 			string value = parts.Length > 1 ? parts[1] : "";
 			switch (verb)
 			{
 				case "click":
-					UIButton button = Target(parts[0]).GetComponent<UIButton>();
-					if (button.onClick.Count == 0) Print("nothing happens: " + parts[0] + " has no click");
+					UIButton button = Target(rest).GetComponent<UIButton>();
+					if (button.onClick.Count == 0) Print("nothing happens: " + rest + " has no click");
 					EventDelegate.Execute(button.onClick);
 					return true;
 				case "input": Target(parts[0]).GetComponent<UIInput>().value = value; return true;

@@ -15,7 +15,7 @@ namespace Game.Tests
 			{
 				List<string> percents = new List<string>();
 				Player.Load("Loading", false);
-				while (Player.scene != "FirstTimeTop" && Time.frameCount < 2000)
+				for (int frames = 0; Player.scene != "FirstTimeTop" && frames < 2000; frames++)
 				{
 					Player.Frame();
 					string p = play.Label("percent");
@@ -27,7 +27,7 @@ namespace Game.Tests
 				Assert.Equal(ends, percents.Where(ends.Contains));
 				Assert.True(percents.Count > 12 && int.Parse(percents[0].TrimEnd('%')) < 10);
 				Assert.Equal("100%", percents.Last());
-				foreach (string key in new[] { "MCardThumb1", "MZakoImage3", "MBossImage2", "MBackgroundImage1", "MSoundImage5", "MTreasuerThumb2zokusei2num6" })
+				foreach (string key in new[] { "MCardThumb1", "MZakoImage3", "MBossImage2", "MBackgroundImage1", "MSoundImage5", "MTreasuerThumb2zokusei3num2" })
 					Assert.True(File.Exists(PlayerPrefs.GetString(key)), key);
 
 				// A second start downloads nothing again.
