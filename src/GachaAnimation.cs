@@ -115,6 +115,7 @@ public class GachaAnimation : MonoBehaviour {
 				TweenPosition tl = fusumaLeft.GetComponent<TweenPosition> ();
 				tl.PlayForward();
 				TweenPosition tr = fusumaRight.GetComponent<TweenPosition> ();
+				tr.onFinished.Add(new EventDelegate(this, "ShowCutEffect"));
 				tr.PlayForward();
 				
 				// Ensures the tweens start only once even though Update keeps running.

@@ -84,6 +84,7 @@ public class RareGachaAnimation : MonoBehaviour {
 				//襖を開く
 				naviChara.SetActive(false);
 				fusumaLeft.GetComponent<TweenPosition>().PlayForward();
+				fusumaRight.GetComponent<TweenPosition>().onFinished.Add(new EventDelegate(this, "ShowCutEffect"));
 				fusumaRight.GetComponent<TweenPosition>().PlayForward();
 				played = true;
 			}

@@ -1,5 +1,5 @@
 // Stand-in for NGUI, the game's UI kit: the widgets hold what the scripts give them (text, values,
-// sprites); buttons and toggles run their EventDelegates; tweens land on their end value at once.
+// sprites); buttons and toggles run their EventDelegates; tweens land on their end value at once, then run onFinished.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -105,8 +105,9 @@ public class UITweener : Behaviour
 	public Style style;
 	public float delay;
 	public float duration = 1;
+	public List<EventDelegate> onFinished = new List<EventDelegate>();
 	public void Play() { PlayForward(); }
-	public void PlayForward() { Apply(); }
+	public void PlayForward() { Apply(); EventDelegate.Execute(onFinished); }
 	protected virtual void Apply() { }
 }
 
