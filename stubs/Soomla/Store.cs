@@ -1,5 +1,8 @@
-// Stand-in for the Soomla store (billing): the catalogue types that Tosei describes. No purchase is
-// ever made here; every purchase is unpaid.
+// Stand-in for the Soomla store (billing): the catalogue types that Tosei describes, the store it is
+// given to, and the store's events. No purchase is ever made here: every purchase is refused unpaid.
+using System;
+using System.Collections.Generic;
+
 namespace Soomla.Store
 {
 	public interface IStoreAssets
@@ -22,8 +25,8 @@ namespace Soomla.Store
 
 	public class VirtualItem
 	{
-		public string name, description, itemId;
-		public VirtualItem(string name, string description, string itemId) { this.name = name; this.description = description; this.itemId = itemId; }
+		public string Name, Description, ItemId;
+		public VirtualItem(string name, string description, string itemId) { Name = name; Description = description; ItemId = itemId; }
 	}
 
 	public class VirtualCurrency : VirtualItem
@@ -31,17 +34,22 @@ namespace Soomla.Store
 		public VirtualCurrency(string name, string description, string itemId) : base(name, description, itemId) { }
 	}
 
-	public class VirtualCurrencyPack : VirtualItem
+	public class PurchasableVirtualItem : VirtualItem
 	{
-		public int currencyAmount;
-		public string currencyItemId;
-		public PurchaseType purchaseType;
+		public PurchaseType PurchaseType;
+		public PurchasableVirtualItem(string name, string description, string itemId, PurchaseType purchaseType)
+			: base(name, description, itemId) { PurchaseType = purchaseType; }
+	}
+
+	public class VirtualCurrencyPack : PurchasableVirtualItem
+	{
+		public int CurrencyAmount;
+		public string CurrencyItemId;
 		public VirtualCurrencyPack(string name, string description, string itemId, int currencyAmount, string currencyItemId, PurchaseType purchaseType)
-			: base(name, description, itemId)
+			: base(name, description, itemId, purchaseType)
 		{
-			this.currencyAmount = currencyAmount;
-			this.currencyItemId = currencyItemId;
-			this.purchaseType = purchaseType;
+			CurrencyAmount = currencyAmount;
+			CurrencyItemId = currencyItemId;
 		}
 	}
 
@@ -51,4 +59,29 @@ namespace Soomla.Store
 	}
 
 	public class VirtualCategory { }
+
+	// The store holds the catalogue it is given.
+	public static class SoomlaStore
+	{
+		internal static IStoreAssets assets;
+		public static bool Initialize(IStoreAssets storeAssets) { assets = storeAssets; return true; }
+	}
+
+	// A purchase of a pack of the catalogue is never paid: the store reports it cancelled.
+	public static class StoreInventory
+	{
+		public static void BuyItem(string itemId)
+		{
+			VirtualCurrencyPack pack = Array.Find(SoomlaStore.assets.GetCurrencyPacks(), p => p.ItemId == itemId);
+			if (pack == null) throw new ArgumentException("no item with id " + itemId);
+			StoreEvents.OnMarketPurchaseCancelled(pack);
+		}
+	}
+
+	// The store's events; a paid purchase is reported through OnMarketPurchase (only a test calls it).
+	public static class StoreEvents
+	{
+		public static Action<PurchasableVirtualItem, string, Dictionary<string, string>> OnMarketPurchase = delegate { };
+		public static Action<PurchasableVirtualItem> OnMarketPurchaseCancelled = delegate { };
+	}
 }
