@@ -468,7 +468,7 @@ namespace UnityEngine
 			{
 				case "click":
 					UIButton button = Target(parts[0]).GetComponent<UIButton>();
-					if (button.onClick.Count == 0) Print("nothing happens: " + parts[0] + " has no click");
+					if (button.onClick == null || button.onClick.Count == 0) Print("nothing happens: " + parts[0] + " has no click");
 					EventDelegate.Execute(button.onClick);
 					return true;
 				case "input": Target(parts[0]).GetComponent<UIInput>().value = value; return true;
@@ -535,7 +535,7 @@ namespace UnityEngine
 						case UISprite s: line += " sprite=" + s.spriteName; break;
 						case UI2DSprite s2: if (s2.sprite2D != null) line += " sprite=" + s2.sprite2D.name; break;
 						case SpriteRenderer r: if (r.sprite != null) line += " sprite=" + r.sprite.name; break;
-						case UIButton b: if (b.onClick.Count > 0) line += " [click]"; break;
+						case UIButton b: if (b.onClick != null && b.onClick.Count > 0) line += " [click]"; break;
 						case UISlider sl: line += " slider=" + sl.value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture); break;
 					}
 				}
