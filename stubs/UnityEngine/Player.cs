@@ -489,12 +489,14 @@ namespace UnityEngine
 		{
 			string[] words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			string name = words[0];
+			// A method taking exactly the given arguments is preferred (a kept screen may have one of the same name).
+			foreach (bool exact in new[] { true, false })
 			foreach (MonoBehaviour mb in behaviours.ToList())
 			{
 				if (!Running(mb)) continue;
 				MethodInfo m = mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 					.FirstOrDefault(x => x.Name == name && x.DeclaringType.Assembly == typeof(Player).Assembly
-						&& x.DeclaringType.Namespace == null && x.GetParameters().Length >= words.Length - 1);
+						&& x.DeclaringType.Namespace == null && (exact ? x.GetParameters().Length == words.Length - 1 : x.GetParameters().Length >= words.Length - 1));
 				if (m == null) continue;
 				ParameterInfo[] ps = m.GetParameters();
 				object[] args = new object[ps.Length];
