@@ -107,6 +107,7 @@ public class CardDetail : MonoBehaviour {
                 buttonSetFavorite.SetActive(true);
                 buttonUpgrade.SetActive(true);
                 buttonEvolution.SetActive(true);
+                buttonDispose.SetActive(true);
                 assert.SetActive(true);
 
                 if (node.isLeader){
