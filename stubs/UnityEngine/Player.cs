@@ -250,7 +250,7 @@ namespace UnityEngine
 				return copy;
 			}
 			if (value is IEnumerable) return value;
-			object clone = Activator.CreateInstance(value.GetType(), true);
+			object clone = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(value.GetType());
 			map[value] = clone;
 			CopyFields(value, clone, value.GetType(), map);
 			return clone;
@@ -473,7 +473,7 @@ namespace UnityEngine
 			{
 				case "click":
 					UIButton button = Target(rest).GetComponent<UIButton>();
-					if (button.onClick.Count == 0) Print("nothing happens: " + rest + " has no click");
+					if (button.onClick == null || button.onClick.Count == 0) Print("nothing happens: " + rest + " has no click");
 					EventDelegate.Execute(button.onClick);
 					return true;
 				case "input": Target(parts[0]).GetComponent<UIInput>().value = value; return true;
@@ -494,12 +494,14 @@ namespace UnityEngine
 		{
 			string[] words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			string name = words[0];
+			// A method taking exactly the given arguments is preferred (a kept screen may have one of the same name).
+			foreach (bool exact in new[] { true, false })
 			foreach (MonoBehaviour mb in behaviours.ToList())
 			{
 				if (!Running(mb)) continue;
 				MethodInfo m = mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 					.FirstOrDefault(x => x.Name == name && x.DeclaringType.Assembly == typeof(Player).Assembly
-						&& x.DeclaringType.Namespace == null && x.GetParameters().Length >= words.Length - 1);
+						&& x.DeclaringType.Namespace == null && (exact ? x.GetParameters().Length == words.Length - 1 : x.GetParameters().Length >= words.Length - 1));
 				if (m == null) continue;
 				ParameterInfo[] ps = m.GetParameters();
 				object[] args = new object[ps.Length];
@@ -540,7 +542,7 @@ namespace UnityEngine
 						case UISprite s: line += " sprite=" + s.spriteName; break;
 						case UI2DSprite s2: if (s2.sprite2D != null) line += " sprite=" + s2.sprite2D.name; break;
 						case SpriteRenderer r: if (r.sprite != null) line += " sprite=" + r.sprite.name; break;
-						case UIButton b: if (b.onClick.Count > 0) line += " [click]"; break;
+						case UIButton b: if (b.onClick != null && b.onClick.Count > 0) line += " [click]"; break;
 						case UISlider sl: line += " slider=" + sl.value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture); break;
 					}
 				}
