@@ -480,7 +480,7 @@ namespace UnityEngine
 
 		static GameObject Target(string path)
 		{
-			GameObject go = Lookup(path);
+			GameObject go = Lookup(path) ?? FindObject(path);
 			if (go == null) throw new ArgumentException("no active object " + path);
 			return go;
 		}
