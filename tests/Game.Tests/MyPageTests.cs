@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,7 +23,12 @@ namespace Game.Tests
 			return play;
 		}
 
-		static AudioSource Music { get { return Player.Lookup("Sound").GetComponent<AudioSource>(); } }
+		// The music Sound keeps in the named slot (mainAudio, bossAudio, ...), null when none.
+		static AudioSource Music(string slot)
+		{
+			object parcel = typeof(Sound).GetField(slot, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Sound.Instance);
+			return parcel == null ? null : (AudioSource)typeof(SoundParcel).GetField("currentAudio", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(parcel);
+		}
 
 		[Fact]
 		public void MyPageShowsBonusNewsAndHelpRequestsThenFooterAndMusic()
@@ -45,17 +51,23 @@ namespace Game.Tests
 				Assert.StartsWith("花守りさんから", play.Label("EventBossMessage/MessageScrollView/Text"));
 				Assert.Equal("301,302,", PlayerPrefs.GetString("event_quest"));
 				play.Do("wait 1");
-				AudioSource music = Music;
-				Assert.True(music.isPlaying && music.loop);
+				AudioSource main = Music("mainAudio");
+				Assert.True(main.isPlaying && main.loop);
 				play.Do("touch other");
 				Assert.Equal("Other", Player.scene);
-				Assert.Same(music, Music);
-				play.Do("scene Option", "toggle ToggleOff on", "call soundOff");
-				Assert.False(music.isPlaying);
+				Assert.Same(main, Music("mainAudio"));
+				play.Do("scene BossBattle", "wait 2");
+				Assert.False(main);
+				Assert.True(Music("bossAudio").isPlaying);
+				play.Do("scene Option", "wait 2");
+				Assert.Null(Music("bossAudio"));
+				Assert.True(Music("mainAudio").isPlaying);
+				play.Do("toggle ToggleOff on", "call soundOff");
+				Assert.False(Music("mainAudio").isPlaying);
 				Assert.Equal(1, PlayerPrefs.GetInt("SoundOff"));
 				play.Do("touch top", "wait 1");
 				Assert.Equal("MyPage", Player.scene);
-				Assert.False(Music.isPlaying);
+				Assert.False(Music("mainAudio").isPlaying);
 			}
 		}
 
