@@ -114,6 +114,7 @@ public class FirstNormalGachaAnimation : MonoBehaviour {
 			if(! played) {
 				naviChara.SetActive (false);
 				fusumaLeft.GetComponent< TweenPosition >().PlayForward();
+				fusumaRight.GetComponent< TweenPosition >().onFinished.Add(new EventDelegate(this, "ShowCutEffect"));
 				fusumaRight.GetComponent< TweenPosition >().PlayForward();
 
 				played = true;

@@ -27,7 +27,7 @@ namespace Game.Tests
 				Assert.Contains("server: POST /api/MSeasonGachas/try_first_gacha data[id]=101&data[zokusei]=1", play.Output);
 				Assert.Equal("FirstNormalGachaAnimation", Player.scene);
 				// The tap opens the doors; the end of their tween starts the cut effect.
-				play.Do("touch", "call ShowCutEffect", "wait 3");
+				play.Do("touch", "wait 3");
 				Assert.Equal("雪の剣士ユキ", play.Label("CharaName"));
 				Assert.Equal("雪の剣士ユキ　推参!!", play.Label("gotCardMsg"));
 				Assert.Equal("白銀の剣を操る剣士。", play.Label("gotCardComment"));
