@@ -726,7 +726,7 @@ public class Stage : MonoBehaviour
         {
             ConnectDialog.Instance.ShowDialog();
             HttpApi.Instance.setEventQuest(afterSetEvent, this.quest_num);
-            yield return true;
+            yield break;
         }
 
         int rnd = itemNumber();
