@@ -188,7 +188,11 @@ namespace Game.Tests
 				Assert.Equal("月の大蛇", p.Label("bossName"));
 				Assert.Equal("花の精ツバキ", p.Label("item1-1"));
 				Assert.Equal("コイン200枚", p.Label("item4-1"));
-				p.Do("call bossBattleClick", "dialog yes");
+				PlayerPrefs.SetString("NOW_HP", "3");
+				p.Do("call bossBattleClick", "dialog yes", "dialog yes");
+				Assert.Equal("EventBossAppear", Player.scene);
+				Assert.Contains("dialog: 体力を回復しました。", p.Output);
+				p.Do("dialog ok", "call bossBattleClick", "dialog yes");
 				Assert.Equal("EventBossBattle", Player.scene);
 				Assert.Equal("25", PlayerPrefs.GetString("NOW_HP"));
 				Assert.Equal(0.48f, Slider("BossProgressBar"), 3);
@@ -198,7 +202,7 @@ namespace Game.Tests
 				Assert.Contains("server: POST /api/TEventQuests/get_clear_bonus id=101&zokusei=1&m_event_quest_id=1&t_event_quest_id=501", p.Output);
 				Assert.Equal("花の精ツバキ　推参!!", p.Label("getCardMsg"));
 				Assert.Equal("6000", PlayerPrefs.GetString("muser_coin"));
-				Assert.Equal("13", PlayerPrefs.GetString("muser_tousei_count"));
+				Assert.Equal("12", PlayerPrefs.GetString("muser_tousei_count"));
 
 				p.Do("call nextClick");
 				Assert.Equal("EventBossEnd", Player.scene);
