@@ -108,10 +108,10 @@ namespace Game.Tests
 		[Fact]
 		public void InvitesAndAnEndedEventAreAnnounced()
 		{
-			using (Play play = Registered((name, json) => name == "TEventQuests/get" ? json.Replace("\"hp\": \"2000\"", "\"hp\": \"0\"") : json))
+			using (Play play = Registered((name, json) => name == "TEventQuests/get" ? json.Replace("\"hp\": \"2400\"", "\"hp\": \"0\"") : json))
 			{
 				PlayerPrefs.SetString("muser_gacha_service", "1");
-				PlayerPrefs.SetString("EVENT_ACTIVE", "301");
+				PlayerPrefs.SetString("EVENT_ACTIVE", "501");
 				play.Begin("MyPage").Do("call ClickClose Message", "call ClickClose Message", "call ClickClose Message");
 				Assert.Equal("ユーザーを\n2人招待しました。\n\nレアガチャ無料サービスを\n2回追加します。", play.Label("Message/MessageScrollView/Text"));
 				Assert.Equal(2, PlayerPrefs.GetInt("m_information_shotai_id_count"));
