@@ -410,6 +410,7 @@ public class DeckEdit : MonoBehaviour {
 			} else {
 				deckData = diffenceList[num - 1];
 			}
+			deckData.addButton.SetActive(false);
 			// An empty or null name falls back to the kind plus the slot number, for example
 			// attack slot 3 shows "攻撃デッキ3".
 			if (!string.IsNullOrEmpty(name)) {
@@ -660,6 +661,7 @@ public class DeckEdit : MonoBehaviour {
 				deckData = diffenceList[copyNum - 1];
 			}
 			
+			deckData.addButton.SetActive(false);
 			deckData.delButton.SetActive(true);
 			deckData.textObj.SetActive(true);
 			

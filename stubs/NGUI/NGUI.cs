@@ -62,6 +62,8 @@ public class EventDelegate
 	public string methodName;
 	public Parameter[] parameters;
 
+	public EventDelegate() { }
+
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
 		this.target = target;

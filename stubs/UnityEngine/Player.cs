@@ -535,7 +535,7 @@ namespace UnityEngine
 						case UISprite s: line += " sprite=" + s.spriteName; break;
 						case UI2DSprite s2: if (s2.sprite2D != null) line += " sprite=" + s2.sprite2D.name; break;
 						case SpriteRenderer r: if (r.sprite != null) line += " sprite=" + r.sprite.name; break;
-						case UIButton b: if (b.onClick.Count > 0) line += " [click]"; break;
+						case UIButton b: if (b.onClick != null && b.onClick.Count > 0) line += " [click]"; break;
 						case UISlider sl: line += " slider=" + sl.value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture); break;
 					}
 				}
