@@ -384,6 +384,7 @@ namespace UnityEngine
 		static bool Busy()
 		{
 			return loads.Count > 0 || doomed.Count > 0 || WWW.pending.Count > 0
+				|| behaviours.Any(mb => mb.awoken && !mb.started && Running(mb))
 				|| coroutines.Any(c => !c.done && (c.waitingOn is WaitForSeconds || c.waitingOn is WWW));
 		}
 

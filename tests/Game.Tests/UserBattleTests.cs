@@ -1,0 +1,85 @@
+using System.Collections;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class UserBattleTests
+	{
+		// From the battle top to the standby screen: series 1, its sixth piece, the first opponent.
+		static Play ToStandby(Play p, string coin = "5000")
+		{
+			var login = (IDictionary)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(p.serverRoot, "MUsers/login_update.json")));
+			foreach (DictionaryEntry e in (IDictionary)((IDictionary)login["data"])["MUser"]) PlayerPrefs.SetString("muser_" + e.Key, (string)e.Value);
+			PlayerPrefs.SetString("NOW_HP", "30");
+			// The card images the loading screen and the draws have saved.
+			string image = Path.Combine(p.dataDir, "card.png");
+			File.WriteAllBytes(image, new byte[0]);
+			for (int id = 1; id <= 6; id++)
+			{
+				PlayerPrefs.SetString("MCardThumb" + id, image);
+				PlayerPrefs.SetString("MCardNormal" + id, image);
+			}
+			PlayerPrefs.SetString("muser_coin", coin);
+			return p.Begin("Battle").Do("click SelectTreasureNode", "call ClickTreasureDetail Treasure1", "call ClickTargetting", "click BattleUserNode");
+		}
+
+		[Fact]
+		public void AimsAtATreasureBeatsAnOpponentAndWinsIt()
+		{
+			using (Play p = ToStandby(new Play()))
+			{
+				Assert.Contains("server: POST /api/TUserDecks/get_random_user data[m_user_id]=101&data[treasure_id]=6", p.Output);
+				Assert.Equal("名前：月影の剣豪", p.Label("BattleUserEnemySideNode/nickname"));
+				Assert.Equal("攻撃力:400", p.Label("BattleUserPlayerSideNode/attack"));
+				Assert.Equal("雪の宝の六", p.Label("TreasureName"));
+
+				p.Do("call ClickBattleStart", "wait 20");
+				Assert.Contains("server: POST /api/TUserTreasures/treasure_steal data[take][user_id]=101&data[give][user_id]=201&data[treasure_id]=6", p.Output);
+				Assert.Equal("4900", PlayerPrefs.GetString("muser_coin"));
+
+				p.Do("call ClickPush");
+				Assert.Equal("UserBattleSelectResult", DeckEditTests.LastScene(p));
+				Assert.Equal("雪の宝の六", p.Label("GotTreasureName"));
+				Assert.Equal("2/6", p.Label("SelectTreasureNode/Count"));
+				Assert.DoesNotContain("error:", p.Output);
+			}
+		}
+
+		[Fact]
+		public void AWeakerDeckOrATrapLosesAndTheTrapIsUsed()
+		{
+			using (Play p = ToStandby(new Play()))
+			{
+				p.Do("select DeckPullDown 2:攻撃デッキ2", "call SelectDeck", "call ClickBattleStart", "wait 20");
+				Assert.Contains("treasure_use_trap2 data[id]=101&data[user_id]=201&data[treasure_id]=6", p.Output);
+				Assert.DoesNotContain("treasure_steal", p.Output);
+				p.Do("call ClickPush");
+				Assert.Equal("UserBattleSelectTreasure", DeckEditTests.LastScene(p));
+			}
+			using (Play p = ToStandby(new Play((name, json) => name == "TUserTreasures/get_treasure_data" ? json.Replace("\"trap_num\": \"0\"", "\"trap_num\": \"1\"") : json)))
+			{
+				p.Do("call ClickBattleStart", "wait 20");
+				Assert.Contains("treasure_use_trap2", p.Output);
+				Assert.DoesNotContain("treasure_steal", p.Output);
+			}
+		}
+
+		[Fact]
+		public void TooFewCoinsOrNoTreasureStopTheBattle()
+		{
+			using (Play p = ToStandby(new Play(), "99"))
+			{
+				p.Do("call ClickBattleStart");
+				Assert.Contains("dialog: コインが足りません", p.Output);
+				Assert.Equal("UserBattleStandby", DeckEditTests.LastScene(p));
+			}
+			using (Play p = new Play((name, json) => name == "TUserTreasures/get_count" ? json.Replace("2", "0") : json))
+			{
+				p.Begin("Battle");
+				Assert.Equal("MyPage", DeckEditTests.LastScene(p));
+			}
+		}
+	}
+}
