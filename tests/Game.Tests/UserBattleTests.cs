@@ -25,6 +25,14 @@ namespace Game.Tests
 			return p.Begin("Battle").Do("click SelectTreasureNode", "call ClickTreasureDetail Treasure1", "call ClickTargetting", "click BattleUserNode");
 		}
 
+		static string NoDecks(string json)
+		{
+			var answer = (IDictionary)MiniJSON.Json.Deserialize(json);
+			((IList)answer["data"]).RemoveAt(0);
+			((IList)answer["data"]).RemoveAt(0);
+			return MiniJSON.Json.Serialize(answer);
+		}
+
 		[Fact]
 		public void AimsAtATreasureBeatsAnOpponentAndWinsIt()
 		{
@@ -67,13 +75,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TooFewCoinsOrNoTreasureStopTheBattle()
+		public void TooFewCoinsNoDeckOrNoTreasureAreRefused()
 		{
 			using (Play p = ToStandby(new Play(), "99"))
 			{
 				p.Do("call ClickBattleStart");
 				Assert.Contains("dialog: コインが足りません", p.Output);
 				Assert.Equal("UserBattleStandby", DeckEditTests.LastScene(p));
+			}
+			using (Play p = ToStandby(new Play((name, json) => name == "TUserDecks/get_list_with_leader" ? NoDecks(json) : json)))
+			{
+				Assert.Equal("攻撃力:150", p.Label("BattleUserPlayerSideNode/attack"));
+				p.Do("call ClickDeckChange");
+				Assert.Contains("dialog: 変更するデッキがありません。", p.Output);
 			}
 			using (Play p = new Play((name, json) => name == "TUserTreasures/get_count" ? json.Replace("2", "0") : json))
 			{
