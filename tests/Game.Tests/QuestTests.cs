@@ -60,7 +60,7 @@ namespace Game.Tests
 				p.Do("call backButtonClick", "click BossNode/tryButton", "dialog yes");
 				Assert.Equal("BossAppear", Player.scene);
 				Assert.Equal("氷の竜", p.Label("bossName"));
-				Assert.Equal("攻撃力:620", p.Label("BattleUserPlayerSideNode/attack"));
+				Assert.Equal("攻撃力:400", p.Label("BattleUserPlayerSideNode/attack"));
 
 				p.Do("call friendCallClick");
 				Assert.Equal("23", PlayerPrefs.GetString("NOW_HP"));
