@@ -373,8 +373,6 @@ public class CardEvolution : MonoBehaviour {
         if (t.value) {
             if (int.Parse(CardBox.keepCardNode.shinka) <= 3) {
                 if (checkedItemCounts > 2) {
-                    // Setting the value to false fires onChange again, and the unchecked branch
-                    // then runs with the count unchanged.
                     t.value = false;
                 }
                 else {

@@ -135,6 +135,7 @@ public class CardEvolutionAnimation : MonoBehaviour {
 		var tac = upgradeCard.GetComponent<TweenAlpha>();
 		tpc.enabled = true;
 		tac.enabled = true;
+		Circling();
 		// 空のゴミを削除
 		Destroy (CardUpgrade.keepCardUpgrade);
 	}

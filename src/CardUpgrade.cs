@@ -240,9 +240,7 @@ public class CardUpgrade : MonoBehaviour {
         UIToggle toggle = obj.transform.FindChild ("Toggle").GetComponent<UIToggle> ();
         // 素材の枚数オーバーチェック
         if (toggle.value) {
-            // Already 5 selected, so this sixth check is reverted. Setting the value to false
-            // fires this handler again; that call takes the else branch, and the count is 5 there,
-            // so it drops to 4.
+            // Already 5 selected, so this sixth check is reverted; the count stays at 5.
             if (checkedItemCounts > 4) {
                 // アラート表示
                 DialogManager.Instance.SetLabel ("Yes", "No", "閉じる");

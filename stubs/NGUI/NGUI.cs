@@ -39,8 +39,10 @@ public class UIToggle : MonoBehaviour
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	bool state;
+	static UIToggle current;
 
-	// A change of value runs onChange, as a tap on the box does.
+	// A change of value runs onChange, as a tap on the box does; as in NGUI, not a change made
+	// while an onChange runs.
 	public bool value
 	{
 		get { return state; }
@@ -48,7 +50,9 @@ public class UIToggle : MonoBehaviour
 		{
 			if (state == value) return;
 			state = value;
-			EventDelegate.Execute(onChange);
+			if (current != null) return;
+			current = this;
+			try { EventDelegate.Execute(onChange); } finally { current = null; }
 		}
 	}
 }
@@ -61,6 +65,8 @@ public class EventDelegate
 	public MonoBehaviour target;
 	public string methodName;
 	public Parameter[] parameters;
+
+	public EventDelegate() { }
 
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{

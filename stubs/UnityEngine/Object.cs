@@ -49,7 +49,8 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.kept = true;
+			// Only a root object is kept, as in Unity; a child goes with its scene.
+			if (go != null && go.transform.parentTransform == null) go.kept = true;
 		}
 	}
 
