@@ -248,7 +248,7 @@ namespace UnityEngine
 				return copy;
 			}
 			if (value is IEnumerable) return value;
-			object clone = Activator.CreateInstance(value.GetType(), true);
+			object clone = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(value.GetType());
 			map[value] = clone;
 			CopyFields(value, clone, value.GetType(), map);
 			return clone;
