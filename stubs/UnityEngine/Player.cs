@@ -38,6 +38,7 @@ namespace UnityEngine
 		static readonly List<Object> doomed = new List<Object>();
 		static readonly List<KeyValuePair<string, bool>> loads = new List<KeyValuePair<string, bool>>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static HashSet<MonoBehaviour> earlier = new HashSet<MonoBehaviour>();
 
 		public static bool Quitting { get { return quit; } }
 
@@ -276,6 +277,7 @@ namespace UnityEngine
 					if (!go.destroyed && !go.transform.root.gameObject.kept) DestroyNow(go);
 				madeNames.Clear();
 				foreach (GameObject go in Live) madeNames.Add(go.name);
+				earlier = new HashSet<MonoBehaviour>(behaviours);
 				scene = name;
 			}
 			Print("== scene " + name);
@@ -489,7 +491,8 @@ namespace UnityEngine
 		{
 			string[] words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			string name = words[0];
-			foreach (MonoBehaviour mb in behaviours.ToList())
+			// The scene's own behaviours first; one kept from an earlier scene has no button here.
+			foreach (MonoBehaviour mb in behaviours.OrderBy(b => earlier.Contains(b)).ToList())
 			{
 				if (!Running(mb)) continue;
 				MethodInfo m = mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
