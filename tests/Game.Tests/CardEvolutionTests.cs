@@ -13,7 +13,8 @@ namespace Game.Tests
 		{
 			using (Play play = Start())
 			{
-				play.Do("scene CardEvolutionBox", "click Node");
+				// a look at the upgrade screen first leaves it kept, with its own GroupingCheck
+				play.Do("scene CardUpgradeBox", "click Node", "call SelectUpgradeCard", "scene CardEvolutionBox", "click Node");
 				Assert.Equal("LV： 5", play.Label("EvolutionNode/level"));
 				Assert.Equal(new[] { "1006" }, Materials());
 
