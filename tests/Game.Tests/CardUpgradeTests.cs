@@ -11,11 +11,7 @@ namespace Game.Tests
 		// Player 101 after opening the card box, which fetched the owned cards' images.
 		internal static Play Start(Func<string, string, string> edit = null)
 		{
-			Play play = new Play(edit);
-			PlayerPrefs.SetString("muser_id", "101");
-			PlayerPrefs.SetString("muser_max_card_count", "50");
-			PlayerPrefs.SetString("muser_tousei_count", "10");
-			return play.Begin("CardBox");
+			return new Play(edit).LoggedIn().Begin("CardBox");
 		}
 
 		// The owned card list with copies of card 1006 (same character) under the given ids.

@@ -10,12 +10,7 @@ namespace Game.Tests
 		// The saved profile of player 101, as logging in leaves it.
 		static Play Player101(Func<string, string, string> edit = null)
 		{
-			Play play = new Play(edit);
-			foreach (var kv in new[] { ("id", "101"), ("zokusei", "1"), ("level", "5"), ("coin", "5000"), ("a_cost", "20"), ("d_cost", "15"),
-				("hp", "30"), ("kaifuku", "1"), ("max_card_count", "50"), ("tousei_count", "10") })
-				PlayerPrefs.SetString("muser_" + kv.Item1, kv.Item2);
-			PlayerPrefs.SetString("NOW_HP", "30");
-			return play;
+			return new Play(edit).LoggedIn();
 		}
 
 		static bool Shown(string path) { return UnityEngine.Player.Lookup(path) != null; }

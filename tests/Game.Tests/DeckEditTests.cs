@@ -7,10 +7,7 @@ namespace Game.Tests
 	{
 		static Play Player101(Play p, string aCost = "20")
 		{
-			PlayerPrefs.SetString("muser_id", "101");
-			PlayerPrefs.SetString("muser_a_cost", aCost);
-			PlayerPrefs.SetString("muser_d_cost", "15");
-			return p;
+			return p.LoggedIn(("a_cost", aCost));
 		}
 
 		// The last screen loaded (the footer is loaded beside each one).

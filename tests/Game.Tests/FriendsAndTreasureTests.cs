@@ -9,12 +9,7 @@ namespace Game.Tests
 		// The saved profile of player 101, as logging in leaves it.
 		internal static Play Profile(Play play, string maxFriends = "20", string tousei = "10")
 		{
-			foreach (string[] kv in new[] { new[] { "id", "101" }, new[] { "nickname", "テスト勇者" }, new[] { "zokusei", "1" },
-				new[] { "level", "5" }, new[] { "coin", "5000" }, new[] { "hp", "30" }, new[] { "kaifuku", "1" },
-				new[] { "max_card_count", "50" }, new[] { "max_friend_count", maxFriends }, new[] { "tousei_count", tousei } })
-				PlayerPrefs.SetString("muser_" + kv[0], kv[1]);
-			PlayerPrefs.SetString("NOW_HP", "30");
-			return play;
+			return play.LoggedIn(("max_friend_count", maxFriends), ("tousei_count", tousei));
 		}
 
 		[Fact]

@@ -9,10 +9,7 @@ namespace Game.Tests
 	{
 		static Play Player101(Play play, string coin = "5000", string tousei = "10", string ticket = "0", string age = "2")
 		{
-			foreach (var (key, value) in new[] { ("id", "101"), ("level", "5"), ("coin", coin), ("a_cost", "20"), ("d_cost", "15"),
-				("hp", "30"), ("kaifuku", "1"), ("max_card_count", "50"), ("max_friend_count", "20"), ("tousei_count", tousei),
-				("gacha_service", ticket), ("age", age) })
-				PlayerPrefs.SetString("muser_" + key, value);
+			play.LoggedIn(("coin", coin), ("tousei_count", tousei), ("gacha_service", ticket), ("age", age));
 			PlayerPrefs.SetString("NOW_HP", "5");
 			return play;
 		}

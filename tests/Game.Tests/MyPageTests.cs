@@ -10,16 +10,8 @@ namespace Game.Tests
 		// The profile as registration and login leave it.
 		static Play Registered(Func<string, string, string> edit = null)
 		{
-			Play play = new Play(edit);
-			PlayerPrefs.SetString("muser_id", "101");
-			PlayerPrefs.SetString("muser_level", "5");
-			PlayerPrefs.SetString("muser_coin", "5000");
-			PlayerPrefs.SetString("muser_tousei_count", "10");
-			PlayerPrefs.SetString("muser_hp", "30");
+			Play play = new Play(edit).LoggedIn();
 			PlayerPrefs.SetString("NOW_HP", "20");
-			PlayerPrefs.SetString("muser_kaifuku", "1");
-			PlayerPrefs.SetString("muser_max_card_count", "50");
-			PlayerPrefs.SetString("muser_gacha_service", "0");
 			return play;
 		}
 

@@ -5,12 +5,10 @@ namespace Game.Tests
 {
 	public class OtherTests
 	{
-		// The saved profile of player 101, as login leaves it.
-		static void LoggedIn()
+		// The saved profile of player 101, as login leaves it, with the password saved at registration.
+		static void LoggedIn(Play p)
 		{
-			foreach (var kv in new[] { ("id", "101"), ("nickname", "テスト勇者"), ("hikitugi", "pw101"), ("level", "5"),
-				("coin", "5000"), ("a_cost", "20"), ("d_cost", "15"), ("hp", "30"), ("kaifuku", "1"), ("tousei_count", "10") })
-				PlayerPrefs.SetString("muser_" + kv.Item1, kv.Item2);
+			p.LoggedIn(("hikitugi", "pw101"));
 			PlayerPrefs.SetString("NOW_HP", "25");
 		}
 
@@ -24,7 +22,7 @@ namespace Game.Tests
 		{
 			using (Play p = new Play())
 			{
-				LoggedIn();
+				LoggedIn(p);
 				p.Begin("Other").Do("call informationClick");
 				Assert.Contains("server: POST /api/MInformations/get id=101", p.Output);
 				Assert.Equal("レアガチャ更新", p.Label("InformationNode/title#2"));
@@ -49,7 +47,7 @@ namespace Game.Tests
 		{
 			using (Play p = new Play())
 			{
-				LoggedIn();
+				LoggedIn(p);
 				p.Begin("Option");
 				Assert.True(MusicPlaying());
 				p.Do("toggle ToggleOff on", "call soundOff");
@@ -68,7 +66,7 @@ namespace Game.Tests
 		{
 			using (Play p = new Play())
 			{
-				LoggedIn();
+				LoggedIn(p);
 				p.Begin("Other").Do("call hikitugiClick", "call ClickInformation");
 				Assert.Equal("DataTransferInformation", Player.scene);
 				p.Do("call ClickBackToMenu", "call ClickIDChecker");

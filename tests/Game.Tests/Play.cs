@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -35,6 +36,17 @@ namespace Game.Tests
 		public string Output { get { return output.ToString(); } }
 
 		public Play Begin(string scene) { Player.Begin(scene); return this; }
+
+		// Player 101 as login leaves him: the server's profile saved by the game's own MUser, stamina
+		// full; then the given muser_ fields in place of the server's.
+		public Play LoggedIn(params (string key, string value)[] fields)
+		{
+			var answer = (Dictionary<string, object>)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(serverRoot, "MUsers/login_update.json")));
+			MUser.SaveMUser(MUser.SetParams(MUser.createNew(), (Dictionary<string, object>)((Dictionary<string, object>)answer["data"])["MUser"]));
+			foreach (var (key, value) in fields) PlayerPrefs.SetString("muser_" + key, value);
+			PlayerPrefs.SetString("NOW_HP", PlayerPrefs.GetString("muser_hp"));
+			return this;
+		}
 
 		public Play Do(params string[] commands)
 		{

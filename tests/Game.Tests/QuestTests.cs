@@ -12,15 +12,8 @@ namespace Game.Tests
 		// Player 101 as login and the download screen leave him: profile, full stamina, level bounds, images.
 		static Play Player101(Func<string, string, string> edit = null)
 		{
-			Play p = new Play(edit);
+			Play p = new Play(edit).LoggedIn();
 			UnityEngine.Random.source = new System.Random(7);
-			string[][] profile = {
-				new[] { "id", "101" }, new[] { "nickname", "テスト勇者" }, new[] { "zokusei", "1" }, new[] { "level", "5" },
-				new[] { "exp", "120" }, new[] { "coin", "5000" }, new[] { "a_cost", "20" }, new[] { "d_cost", "15" },
-				new[] { "hp", "30" }, new[] { "max_card_count", "50" }, new[] { "tousei_count", "10" }, new[] { "kaifuku", "1" },
-			};
-			foreach (string[] kv in profile) PlayerPrefs.SetString("muser_" + kv[0], kv[1]);
-			PlayerPrefs.SetString("NOW_HP", "30");
 			PlayerPrefs.SetInt("NEXT_LEVEL_EXP", 200);
 			PlayerPrefs.SetInt("PREVIOUS_LEVEL_EXP", 100);
 			string blank = Path.Combine(p.dataDir, "blank.png");

@@ -8,13 +8,7 @@ namespace Game.Tests
 	{
 		static Play WithPoints(int points, Func<string, string, string> edit = null)
 		{
-			Play play = new Play(edit);
-			PlayerPrefs.SetString("muser_id", "101");
-			PlayerPrefs.SetString("muser_hp", "30");
-			PlayerPrefs.SetString("NOW_HP", "30");
-			PlayerPrefs.SetString("muser_kaifuku", "1");
-			PlayerPrefs.SetString("muser_a_cost", "20");
-			PlayerPrefs.SetString("muser_d_cost", "15");
+			Play play = new Play(edit).LoggedIn();
 			PlayerPrefs.SetInt("NEXT_LEVEL_UP_POINT", points);
 			return play;
 		}

@@ -10,9 +10,7 @@ namespace Game.Tests
 		// From the battle top to the standby screen: series 1, its first piece, the first opponent.
 		static Play ToStandby(Play p, string coin = "5000")
 		{
-			var login = (IDictionary)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(p.serverRoot, "MUsers/login_update.json")));
-			foreach (DictionaryEntry e in (IDictionary)((IDictionary)login["data"])["MUser"]) PlayerPrefs.SetString("muser_" + e.Key, (string)e.Value);
-			PlayerPrefs.SetString("NOW_HP", "30");
+			p.LoggedIn();
 			// The card images the loading screen and the draws have saved.
 			string image = Path.Combine(p.dataDir, "card.png");
 			File.WriteAllBytes(image, new byte[0]);
