@@ -66,7 +66,6 @@ public class EventDelegate
 	public string methodName;
 	public Parameter[] parameters;
 
-
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
 		this.target = target;
