@@ -30,8 +30,6 @@ public class DialogManager
 		return lastId;
 	}
 
-	public static bool Pending { get { return open.Count > 0; } }
-
 	// yes and ok press the first button, no the cancel button.
 	internal static void Answer(string word)
 	{

@@ -71,7 +71,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return step; } }
 		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static int frameCount { get { return Player.frame; } }
-		public static float time { get { return Player.time; } }
 	}
 
 	public static class Screen

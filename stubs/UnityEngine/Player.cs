@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static string scene;
 		internal static int frame;
 		static double clock;
-		internal static float time { get { return (float)clock; } }
 		internal static bool quit;
 
 		static readonly List<GameObject> objects = new List<GameObject>();
@@ -39,8 +38,6 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<string, bool>> loads = new List<KeyValuePair<string, bool>>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static HashSet<MonoBehaviour> earlier = new HashSet<MonoBehaviour>();
-
-		public static bool Quitting { get { return quit; } }
 
 		public static int Main(string[] args)
 		{

@@ -66,7 +66,7 @@ namespace Game.Tests
 				Assert.DoesNotContain("MCards/get", play.Output);
 				play.Do("call butttonClick");
 				Assert.Contains("open url: https://social.example/official_account", play.Output);
-				Assert.True(Player.Quitting);
+				Assert.True(Player.quit);
 
 				PlayerPrefs.SetString("ANDROID_URL", "market://details?id=game.example");
 				Player.quit = false;
@@ -74,7 +74,7 @@ namespace Game.Tests
 				Assert.Equal("Update", Player.scene);
 				play.Do("call butttonClick");
 				Assert.Contains("open url: market://details?id=game.example", play.Output);
-				Assert.True(Player.Quitting);
+				Assert.True(Player.quit);
 			}
 		}
 
