@@ -156,6 +156,7 @@ public class DataTransfer : MonoBehaviour {
 				node.uuid = (string)muser ["uuid"];
 				node.dev_token = (string)muser ["dev_token"];
 				node.os = (string)muser ["os"];
+				node.gacha_service = (string)muser ["gacha_service"];
 
 				//次にレベル上がる時に必要な経験値
 				if( muser ["next_level_up_point"] != null ){

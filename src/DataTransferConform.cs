@@ -62,8 +62,6 @@ public class DataTransferConform : MonoBehaviour {
 	{
 		DataTransferNode node = DataTransfer.node;
 
-		// Starts from createNew so fields the node lacks, such as gacha_service, are saved as
-		// empty strings.
 		MUser user = MUser.createNew();
 			user.id = node.id;
 			user.nickname = node.nickname;
@@ -91,6 +89,7 @@ public class DataTransferConform : MonoBehaviour {
 			user.uuid = node.uuid;
 			user.dev_token = node.dev_token;
 			user.os = node.os;
+			user.gacha_service = node.gacha_service;
 		
 		MUser.SaveMUser( user );
 		// Current HP starts at the account's full hp after the transfer.

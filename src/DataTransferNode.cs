@@ -34,6 +34,7 @@ public class DataTransferNode : MonoBehaviour {
 	public string uuid{ get; set; }
 	public string dev_token{ get; set; }
 	public string os{ get; set; }
+	public string gacha_service{ get; set; }
 
 	// Use this for initialization
 	void Start () {

@@ -96,6 +96,7 @@ namespace Game.Tests
 				Assert.Equal("MyPage", Player.scene);
 				Assert.Equal("101", PlayerPrefs.GetString("muser_id"));
 				Assert.Equal("pass101", PlayerPrefs.GetString("muser_hikitugi"));
+				Assert.Equal("0", PlayerPrefs.GetString("muser_gacha_service"));
 				Assert.Equal("30", PlayerPrefs.GetString("NOW_HP"));
 				Assert.Equal(2, PlayerPrefs.GetInt("NEXT_LEVEL_UP_POINT"));
 			}
