@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Plays the reveal of a drawn card: sliding screens open on touch, then a white flash, then the
-/// card, name and comment.
+/// Plays the reveal of a drawn card: sliding screens open on touch, then the cut effect, then a
+/// white flash, then the card, name and comment.
 /// </summary>
 public class GachaAnimation : MonoBehaviour {
 
@@ -127,7 +127,7 @@ public class GachaAnimation : MonoBehaviour {
     // カット表示
     public void ShowCutEffect() {
 		
-		WhiteOut();
+		StartCoroutine ("Wait2");
     }
 
     IEnumerator Wait2() {

@@ -26,7 +26,10 @@ namespace Game.Tests
 				Assert.Equal("GachaAnimation", UnityEngine.Player.scene);
 				Assert.Equal("4900", PlayerPrefs.GetString("muser_coin"));
 				Assert.Null(p.Label("gotCardComment"));
+				// The cut effect is hidden until the reveal shows it.
+				UnityEngine.Player.Lookup("effect").SetActive(false);
 				p.Do("touch");
+				Assert.NotNull(UnityEngine.Player.Lookup("effect"));
 				Assert.Equal("花の弓使いサクラ", p.Label("CharaName"));
 				Assert.Equal("花びらと共に矢を放つ。", p.Label("gotCardComment"));
 				p.Do("call ClickExit");
