@@ -58,7 +58,6 @@ public class StatusDivide : MonoBehaviour {
 		int sum = sumPoint() - now_point;
 		if(sum > 0){
 			int deff = int.Parse(deffencePullDownCurrent.text);
-			if(deff > 0){
 				if(deff >= sum){
 					deffencePullDownCurrent.text = (deff - sum).ToString();
 				}else{
@@ -69,7 +68,6 @@ public class StatusDivide : MonoBehaviour {
 						attackPullDownCurrent.text = (attack - sum).ToString();
 					}
 				}
-			}
 		}
 	}
 	public void HpPlusOnChange(){
@@ -97,7 +95,6 @@ public class StatusDivide : MonoBehaviour {
 		int sum = sumPoint() - now_point;
 		if(sum > 0){
 			int deff = int.Parse(deffencePullDownCurrent.text);
-			if(deff > 0){
 				if(deff >= sum){
 					deffencePullDownCurrent.text = (deff - sum).ToString();
 				}else{
@@ -108,7 +105,6 @@ public class StatusDivide : MonoBehaviour {
 						hpPullDownCurrent.text = (hp - sum).ToString();
 					}
 				}
-			}
 		}
 	}
 	public void AttackPlusOnChange(){
@@ -136,7 +132,6 @@ public class StatusDivide : MonoBehaviour {
 		int sum = sumPoint() - now_point;
 		if(sum > 0){
 			int attack = int.Parse(attackPullDownCurrent.text);
-			if(attack > 0){
 				if(attack >= sum){
 					attackPullDownCurrent.text = (attack - sum).ToString();
 				}else{
@@ -147,7 +142,6 @@ public class StatusDivide : MonoBehaviour {
 						hpPullDownCurrent.text = (hp - sum).ToString();
 					}
 				}
-			}
 		}
 	}
 	public void DeffencePlusOnChange(){

@@ -45,6 +45,8 @@ namespace Game.Tests
 			{
 				play.Do("call HpPlusOnChange", "call HpPlusOnChange", "call AttackPlusOnChange", "call DeffencePlusOnChange", "call HpPlusOnChange");
 				Assert.Equal("2 1 0", Points(play));
+				play.Do("select HpPullDown 3", "call hpPullDownChange");
+				Assert.Equal("3 0 0", Points(play));
 				play.Do("select deffencePullDown 3", "call deffencePullDownChange");
 				Assert.Equal("0 0 3", Points(play));
 				play.Do("call HpMinusOnChange", "call DeffenceMinusOnChange");
