@@ -222,7 +222,7 @@ public class CardDispose : MonoBehaviour {
          //このタイミングでキープを破棄
         Destroy(CardBox.keepCardNode);
         
-        if (CardAndTreasure.flag != null) {
+        if (PlayerPrefs.GetString("CardDisposeBackScene").Equals("CardDisposeBox")) {
             Application.LoadLevel("CardDisposeBox");
         }else{
             Application.LoadLevel("CardBox");
@@ -234,7 +234,7 @@ public class CardDispose : MonoBehaviour {
         //このタイミングでキープを破棄
         Destroy(CardBox.keepCardNode);
 
-        if (CardAndTreasure.flag != null) {
+        if (PlayerPrefs.GetString("CardDisposeBackScene").Equals("CardDisposeBox")) {
             Application.LoadLevel("CardDisposeBox");
         }else{
             Application.LoadLevel("CardBox");

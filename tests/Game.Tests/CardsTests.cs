@@ -118,6 +118,9 @@ namespace Game.Tests
 
 				play.Do("scene CardDisposeBox");
 				Assert.Equal("1003 1004 1005 1006 ", Ids());
+				// opened from the dispose box, back returns to the dispose box
+				play.Do("click Node", "call ClickBack");
+				Assert.Equal("CardDisposeBox", UnityEngine.Player.scene);
 			}
 		}
 
