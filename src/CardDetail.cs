@@ -138,6 +138,7 @@ public class CardDetail : MonoBehaviour {
                 buttonSetFavorite.SetActive(false);
                 buttonUpgrade.SetActive(false);
                 buttonEvolution.SetActive(false);
+                buttonDispose.SetActive(true);
                 assert.SetActive(false);
             }
         }else{

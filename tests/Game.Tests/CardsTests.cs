@@ -59,6 +59,8 @@ namespace Game.Tests
 				play.Do("call ClickBack", "click Node", "call nextClick", "call nextClick", "call nextClick", "call nextClick");
 				Assert.Equal("花の精ツバキ", play.Label("CharaName"));
 				Assert.True(Shown("ButtonDispose"));
+				play.Do("call ClickBack", "click Node", "call nextClick", "call nextClick");
+				Assert.True(play.Label("CharaName") == "花の弓使いサクラ" && Shown("ButtonDispose"));
 			}
 			// The box is extended by one tosei until the server's limit.
 			using (Play play = Player101().Begin("CardBox"))
