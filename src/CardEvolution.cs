@@ -38,6 +38,7 @@ public class CardEvolution : MonoBehaviour {
         // copy survives across scene loads.
         Destroy(keepCardNode);
         Destroy(keepCardEvolution);
+        Destroy(CardUpgrade.keepCardNode);
         Application.LoadLevelAdditive("Footer");
 
         emptyDisp = GameObject.Find("emptyDisp");

@@ -19,6 +19,7 @@ public class CardUpgrade : MonoBehaviour {
         // across scene loads.
         Destroy(keepCardNode);
         Destroy(keepCardUpgrade);
+        Destroy(CardEvolution.keepCardNode);
         // 永続化ノードの作成
         GameObject keepCardNodeTemp = new GameObject ("CardNode");
         keepCardNode = keepCardNodeTemp.AddComponent<CardNode> ();

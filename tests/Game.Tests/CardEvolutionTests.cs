@@ -25,6 +25,10 @@ namespace Game.Tests
 				Assert.Contains("== scene CardEvolutionAnimation", play.Output);
 				Assert.Equal(1, PlayerPrefs.GetInt("MCard2"));
 				Assert.Equal("CardEvolutionBox", Player.scene);
+
+				// after a look at the upgrade screen from the card detail, evolution opens its own card's detail
+				play.Do("scene CardBox", "click Node", "call ClickUpGrade", "call SelectUpgradeCard", "call ClickEvolution", "call cardDetailClick");
+				Assert.Equal("雪の剣士ユキ", play.Label("CharaName"));
 			}
 		}
 
