@@ -82,6 +82,7 @@ public class CardUpgradeConform : MonoBehaviour {
             IDictionary tUserCard = obj["TUserCard"] as IDictionary;
             CardNode card = CardBox.keepCardNode;
             card.level = tUserCard["level"].ToString();
+            card.exp = tUserCard["exp"].ToString();
             // The JSON number arrives as long and must be unboxed as long before narrowing to int.
             this.result = (int)(long)obj["Result"];
             if((bool)obj["DeckCheckResult"]) {

@@ -54,6 +54,8 @@ namespace Game.Tests
 				play.Do("call ClickExit");
 				Assert.Equal("LV： 6", play.Label("UpgradeNode/level"));
 				Assert.Equal(new[] { "1003", "1004", "1005", "1006" }, Materials());
+				play.Do("toggle Toggle on", "call GroupingCheck");
+				Assert.Equal("510", play.Label("nowExp"));
 				play.Do("call SelectUpgradeCard");
 				Assert.Equal("CardUpgradeBox", Player.scene);
 			}
