@@ -575,7 +575,8 @@ public class DeckEdit : MonoBehaviour {
 		
 		/// <summary>
 		/// The slot is shown as empty again: the add button comes back, which later marks the slot
-		/// as free for deckCopyClick. The leader thumbnail is left untouched.
+		/// as free for deckCopyClick. The four card thumbnails lose their card ids, so a tap on one
+		/// opens the empty deck for editing. The leader thumbnail is left untouched.
 		/// </summary>
 		private void deleteData(int type, int num) {
 			DeckListData deckData;
@@ -593,6 +594,10 @@ public class DeckEdit : MonoBehaviour {
 			deckData.thumb2.GetComponent<UI2DSprite>().sprite2D = Resources.Load<Sprite>("Images/katananasi");
 			deckData.thumb3.GetComponent<UI2DSprite>().sprite2D = Resources.Load<Sprite>("Images/katananasi");
 			deckData.thumb4.GetComponent<UI2DSprite>().sprite2D = Resources.Load<Sprite>("Images/katananasi");
+			deckData.thumb1.GetComponent<CardNode>().tUserCardId = "";
+			deckData.thumb2.GetComponent<CardNode>().tUserCardId = "";
+			deckData.thumb3.GetComponent<CardNode>().tUserCardId = "";
+			deckData.thumb4.GetComponent<CardNode>().tUserCardId = "";
 		}
 		
 		/// <summary>

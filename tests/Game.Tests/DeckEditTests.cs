@@ -38,6 +38,10 @@ namespace Game.Tests
 
 				p.Do("call backAttackButtonClick");
 				Assert.Equal("DeckEdit", LastScene(p));
+
+				// A deleted deck's blank card opens that deck for editing.
+				p.Do("call attack1Delete", "dialog yes", "call deckCardClick attack1-1");
+				Assert.Equal("DeckEditDetail", LastScene(p));
 			}
 		}
 
