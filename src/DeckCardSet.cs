@@ -212,9 +212,8 @@ public class DeckCardSet : MonoBehaviour {
 			IList dataList = dicData["data"] as IList;
 			
 			foreach (IDictionary card in dataList) {
-				// The list ends at the first entry holding MUser; any cards after it are not
-				// shown.
-				if(card.Contains("MUser"))	break;
+				// The entry holding MUser is no card: it is skipped and the list goes on.
+				if(card.Contains("MUser"))	continue;
 				IDictionary tCard = (IDictionary)card["TUserCard"];
 				IDictionary mCard = (IDictionary)card["MCard"];
 				

@@ -20,7 +20,8 @@ namespace Game.Tests
 		[Fact]
 		public void OpensADeckRemovesACardAndSetsAnotherInASlot()
 		{
-			using (Play p = Player101(new Play()))
+			// The card list's answer starts with the entry holding MUser.
+			using (Play p = Player101(new Play((name, json) => name == "TUserCards/get_card_list_for_deck" ? json.Replace("\"data\": [", "\"data\": [{\"MUser\": {\"id\": \"101\"}},") : json)))
 			{
 				p.Begin("DeckEdit");
 				Assert.Equal("雪月の陣", UnityEngine.Player.Lookup("deckName1").GetComponent<UIInput>().value);
@@ -31,7 +32,9 @@ namespace Game.Tests
 				Assert.Equal("攻撃コスト 9/20", p.Label("costLabel"));
 				Assert.Equal("攻撃力:400 防御力:320", p.Label("powerLabel"));
 
-				p.Do("call del2ButtonClick", "dialog yes", "call set3ButtonClick", "click decideButton", "dialog yes");
+				p.Do("call del2ButtonClick", "dialog yes", "call set3ButtonClick");
+				Assert.Equal("雪の剣士ユキ", p.Label("cardname#3"));
+				p.Do("click decideButton", "dialog yes");
 				Assert.Contains("TUserDecks/delete_card id=101&type=1&num=1&delete_column_name=t_user_card2", p.Output);
 				Assert.Contains("TUserDecks/set_card id=101&type=1&num=1&tuser_card_id=1004&set_column_name=t_user_card3", p.Output);
 				Assert.Equal("DeckEditDetail", LastScene(p));
