@@ -34,12 +34,16 @@ public class DeckEdit : MonoBehaviour {
 		void Awake() {
 			// Every screen that hands a card to the next scene keeps its own static holder marked
 			// DontDestroyOnLoad. These holders outlive their scenes, so all of them are destroyed
-			// on entry here before this screen makes its own.
+			// on entry here before this screen makes its own. No battle flow passes through here,
+			// so the battle screens' flags go too: a deck opened from this list goes back to it.
 			Destroy(keepCardNode);
 			Destroy(CardEvolution.keepCardNode);
 			Destroy(CardUpgrade.keepCardNode);
 			Destroy(DeckEditDetail.keepCardNode);
 			Destroy(DeckCardSet.keepCardNode);
+			Destroy(UserBattleStandby.flag);
+			Destroy(BossAppear.flag);
+			Destroy(EventBossAppear.flag);
 			
 			ConnectDialog.Instance.ShowDialog();
 		    // The leader request runs first, and its callback then requests the deck list. setData

@@ -45,6 +45,10 @@ namespace Game.Tests
 				// A deleted deck's blank card opens that deck for editing.
 				p.Do("call attack1Delete", "dialog yes", "call deckCardClick attack1-1");
 				Assert.Equal("DeckEditDetail", LastScene(p));
+
+				// A deck edit from a battle screen, left by the footer: the deck list forgets the battle.
+				p.Do("scene UserBattleStandby", "call ClickDeckEdit", "touch card", "call ClickDeckEdit", "call attack1Edit", "call backAttackButtonClick");
+				Assert.Equal("DeckEdit", LastScene(p));
 			}
 		}
 
