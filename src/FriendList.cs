@@ -231,14 +231,14 @@ public class FriendList : MonoBehaviour {
             // isNotApprovalFirstView is set here but read nowhere in this class.
             isNotApprovalFirstView = true;
             
-            // The empty-state hints depend on which tab is visible when this reply lands, since it
-            // may arrive before or after getFriendList.
+            // The empty-state hints depend on which tab is visible when this reply lands. On the
+            // friend tab the no-friends hint follows emptyDisp; a later getFriendList sets both.
             if(not_friend_count == 0){
                 if(notApprovalScrollView.activeSelf){
                     NaviSerif.SetActive(false);
                     NaviSerif2.SetActive(true);
                 }else{
-                    NaviSerif.SetActive(true);
+                    NaviSerif.SetActive(emptyDisp.activeSelf);
                     NaviSerif2.SetActive(false);
                 }
             }else{

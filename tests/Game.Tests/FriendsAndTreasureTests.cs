@@ -37,6 +37,12 @@ namespace Game.Tests
 				Assert.Contains("TFriends/request_friend id=101&friend_user_id=205", o);
 				Assert.Contains("TFriends/request_friend id=101&friend_user_id=206", o);
 			}
+			// No pending requests: the no-friends hint stays off beside the two friends.
+			using (Play play = Profile(new Play((name, json) => name == "TFriends/get_not_approval" ? "{\"error\": null, \"data\": []}" : json)))
+			{
+				play.Begin("Friend").Do("call listClick");
+				Assert.Null(Player.Lookup("NaviSerif"));
+			}
 		}
 
 		static Play FullList(string tousei, string ceiling = "50")
