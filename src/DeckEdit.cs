@@ -34,12 +34,16 @@ public class DeckEdit : MonoBehaviour {
 		void Awake() {
 			// Every screen that hands a card to the next scene keeps its own static holder marked
 			// DontDestroyOnLoad. These holders outlive their scenes, so all of them are destroyed
-			// on entry here before this screen makes its own.
+			// on entry here before this screen makes its own. No battle flow passes through here,
+			// so the battle screens' flags go too: a deck opened from this list goes back to it.
 			Destroy(keepCardNode);
 			Destroy(CardEvolution.keepCardNode);
 			Destroy(CardUpgrade.keepCardNode);
 			Destroy(DeckEditDetail.keepCardNode);
 			Destroy(DeckCardSet.keepCardNode);
+			Destroy(UserBattleStandby.flag);
+			Destroy(BossAppear.flag);
+			Destroy(EventBossAppear.flag);
 			
 			ConnectDialog.Instance.ShowDialog();
 		    // The leader request runs first, and its callback then requests the deck list. setData
@@ -575,7 +579,8 @@ public class DeckEdit : MonoBehaviour {
 		
 		/// <summary>
 		/// The slot is shown as empty again: the add button comes back, which later marks the slot
-		/// as free for deckCopyClick. The leader thumbnail is left untouched.
+		/// as free for deckCopyClick. The four card thumbnails lose their card ids, so a tap on one
+		/// opens the empty deck for editing. The leader thumbnail is left untouched.
 		/// </summary>
 		private void deleteData(int type, int num) {
 			DeckListData deckData;
@@ -593,6 +598,10 @@ public class DeckEdit : MonoBehaviour {
 			deckData.thumb2.GetComponent<UI2DSprite>().sprite2D = Resources.Load<Sprite>("Images/katananasi");
 			deckData.thumb3.GetComponent<UI2DSprite>().sprite2D = Resources.Load<Sprite>("Images/katananasi");
 			deckData.thumb4.GetComponent<UI2DSprite>().sprite2D = Resources.Load<Sprite>("Images/katananasi");
+			deckData.thumb1.GetComponent<CardNode>().tUserCardId = "";
+			deckData.thumb2.GetComponent<CardNode>().tUserCardId = "";
+			deckData.thumb3.GetComponent<CardNode>().tUserCardId = "";
+			deckData.thumb4.GetComponent<CardNode>().tUserCardId = "";
 		}
 		
 		/// <summary>
