@@ -22,6 +22,7 @@ public class TreasureBox : MonoBehaviour
 		// Removes the holder kept from a previous visit before Start makes a new one, so only one
 		// survives across loads.
 		Destroy( keepTreasureNode );
+		Destroy( UserBattleSelectTreasure.flag );
 		Application.LoadLevelAdditive("Footer");
 
 		Sound.Instance.startMainSound();

@@ -185,7 +185,7 @@ public class TreasureBoxNext : MonoBehaviour
 	public void ClickBack() {
 		Destroy(keepSelectTreasureNode);
 		// Returns to the screen the flow came from: the battle treasure choice when its flag is
-		// set, else the series list.
+		// set (TreasureBox's Awake clears it), else the series list.
 		if(UserBattleSelectTreasure.flag != null){
 			Application.LoadLevel("UserBattleSelectTreasure");
 		}else{

@@ -105,6 +105,8 @@ namespace Game.Tests
 				play.Do("click TreasureNode#5", "call ClickGetCard");
 				Assert.Contains("treasure_change_card data[MSeries][id]=1&data[MUser][id]=101&data[MCard][id]=1", play.Output);
 				Assert.Equal("GachaAnimation", Player.scene);
+				play.Do("scene Battle", "click SelectTreasureNode", "touch card", "call ClickTreasureBox", "click Scroll View/TreasureNode#2", "call ClickBack");
+				Assert.Equal("TreasureBox", Player.scene);
 			}
 		}
 
