@@ -366,11 +366,11 @@ public class UserBattleStandby : MonoBehaviour {
 		nickname.text = "名前：" + mUser.nickname;
 		
 		//属性アイコン
-		if(mUser.zokusei.Equals("1")){
+		if(mLeaderCard["zokusei"].Equals("1")){
 			zokuseiIconSprite.sprite2D = Resources.Load<Sprite>("Images/UserBattle/iconyuki");
-		}else if(mUser.zokusei.Equals("2")){
+		}else if(mLeaderCard["zokusei"].Equals("2")){
 			zokuseiIconSprite.sprite2D = Resources.Load<Sprite>("Images/UserBattle/icontuki");
-		}else if(mUser.zokusei.Equals("3")){
+		}else if(mLeaderCard["zokusei"].Equals("3")){
 			zokuseiIconSprite.sprite2D = Resources.Load<Sprite>("Images/UserBattle/iconhana");
 		}
 	}

@@ -81,9 +81,10 @@ namespace Game.Tests
 				Assert.Contains("dialog: コインが足りません", p.Output);
 				Assert.Equal("UserBattleStandby", DeckEditTests.LastScene(p));
 			}
-			using (Play p = ToStandby(new Play((name, json) => name == "TUserDecks/get_list_with_leader" ? NoDecks(json) : json)))
+			using (Play p = ToStandby(new Play((name, json) => name == "TUserDecks/get_list_with_leader" ? NoDecks(json.Replace("\"zokusei\": \"1\"", "\"zokusei\": \"3\"")) : json)))
 			{
 				Assert.Equal("攻撃力:150", p.Label("BattleUserPlayerSideNode/attack"));
+				Assert.Equal("Images/UserBattle/iconhana", Player.Lookup("BattleUserPlayerSideNode/attribute").GetComponent<UI2DSprite>().sprite2D.name);
 				p.Do("call ClickDeckChange");
 				Assert.Contains("dialog: 変更するデッキがありません。", p.Output);
 			}
