@@ -25,6 +25,15 @@ public class ItemList : MonoBehaviour {
 		StoreInventory.BuyItem(productId);
 	}
 
+	public void backClick() {
+		//ボス戦を中断して来たならボス戦に戻る
+		if(PlayerPrefs.GetInt("BOSS_BATTLE_SUSPEND_DATA") > 0) {
+			Application.LoadLevel("BossBattle");
+		} else {
+			Application.LoadLevel("Shop");
+		}
+	}
+
 	private void onMarketPurchase(PurchasableVirtualItem pvi, string payload, Dictionary<string, string> extra) {
 		int count = ((VirtualCurrencyPack)pvi).CurrencyAmount;
 		ConnectDialog.Instance.ShowDialog();

@@ -163,7 +163,8 @@ namespace Game.Tests
 			{
 				PlayerPrefs.SetInt("BOSS_BATTLE_SUSPEND_DATA", 600);
 				PlayerPrefs.SetString("NOW_HP", "2");
-				p.Begin("BossBattle");
+				p.Begin("ItemList").Do("call backClick");
+				Assert.Equal("BossBattle", Player.scene);
 				Assert.Equal(0.2f, Slider("BossProgressBar"), 3);
 				p.Do("dialog yes", "wait 2", "call tatakauClick", "wait 4");
 				Assert.Contains("server: POST /api/MQuests/set_quest_clear", p.Output);
