@@ -7,7 +7,7 @@ public static class Const {
     public const bool PLAYABLE_EVENT_QUEST = true;
 
     //API-URL
-    public static string API_URL = @"http://game.example/api/";
+    public static string API_URL = @"https://game.example/api/";
     
     //ユーザー情報の取得先
     public static string USER_GET = string.Empty;
