@@ -50,16 +50,16 @@ public class HttpApi : MonoBehaviour{
 		yield return api;
 		ConnectDialog.Instance.CloseDialog();
 		
-		if(api.error != null && "208".IndexOf(api.error) != -1){
+		if(api.error != null && api.error.IndexOf("208") != -1){
 			// 処理完走したが、結果は空
 			callback(null);
-		}else if(api.text != null && !string.Empty.Equals(api.text)){
+		}else if(string.IsNullOrEmpty(api.error) && api.text != null && !string.Empty.Equals(api.text)){
 			// 帰ってきたデータIN
 			callback(api.text);
 		}else{
 			callback(string.Empty);
 		}
-
+		api.Dispose();
 	}
 	
 	private IEnumerator connectToSetCookie(WWW api, connectCallback callback)
@@ -90,6 +90,7 @@ public class HttpApi : MonoBehaviour{
 			}
 		}
 		callback(api.text);
+		api.Dispose();
 	}
 
 	// ############################################################

@@ -110,8 +110,8 @@ public class Loading : MonoBehaviour {
 					// tried again later.
 					if(iFlg){
 						PlayerPrefs.SetInt("MCardThumDownload"+MCard["id"],1);
+						addPer += cardperprogress;
 					}
-                    addPer += cardperprogress;
                     // Once about 1% of progress builds up, the bar is updated and the method
                     // returns. The same response is parsed again after 0.5 s, and done items are
                     // then skipped. Example: at 0.004 per card, three cards (0.012) trigger a
@@ -153,8 +153,8 @@ public class Loading : MonoBehaviour {
 					}	
 					if(iFlg){
 						PlayerPrefs.SetInt("MZako"+MZako["id"],1);
+						addPer += zakoperprogress;
 					}
-                    addPer += zakoperprogress;
                     if (addPer >= 0.01f)
                     {
                         progressslide.value -= addPer;
@@ -191,8 +191,8 @@ public class Loading : MonoBehaviour {
 					}
 					if(iFlg){
 						PlayerPrefs.SetInt("MBoss"+MBoss["id"],1);
+						addPer += bossperprogress;
 					}
-                    addPer += bossperprogress;
                     if (addPer >= 0.01f)
                     {
                         progressslide.value -= addPer;
@@ -229,8 +229,8 @@ public class Loading : MonoBehaviour {
 					}	
 					if(iFlg){
 						PlayerPrefs.SetInt("MBackground"+MBackground["id"],1);
+						addPer += bgperprogress;
 					}
-                    addPer += bgperprogress;
                     if (addPer >= 0.01f)
                     {
                         progressslide.value -= addPer;
@@ -270,8 +270,8 @@ public class Loading : MonoBehaviour {
 					}
 					if(iFlg){
 						PlayerPrefs.SetInt("MSound"+MSound["id"],1);
+						addPer += soundperprogress;
 					}
-                    addPer += soundperprogress;
                     if (addPer >= 0.01f)
                     {
                         progressslide.value -= addPer;
@@ -310,8 +310,8 @@ public class Loading : MonoBehaviour {
 					}	
 					if(iFlg){
 						PlayerPrefs.SetInt("MTreasure"+MTreasure["id"],1);
+						addPer += treasureperprogress;
 					}
-                    addPer += treasureperprogress;
                     if (addPer >= 0.01f)
                     {
                         progressslide.value -= addPer;
@@ -349,7 +349,7 @@ public class Loading : MonoBehaviour {
 	{
 		Debug.Log("DownloadNormal "+filename);
 		// The "img/normal" file is saved to the local "alpha" folder.
-		WWW loader = new WWW(Const.API_URL+"img/normal/"+filename+".png");
+		using WWW loader = new WWW(Const.API_URL+"img/normal/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -377,7 +377,7 @@ public class Loading : MonoBehaviour {
 	{
 		Debug.Log("DownloadAlpha "+filename);
 		// The "img/alpha" file is saved to the local "normal" folder.
-		WWW loader = new WWW(Const.API_URL+"img/alpha/"+filename+".png");
+		using WWW loader = new WWW(Const.API_URL+"img/alpha/"+filename+".png");
 		
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
@@ -405,7 +405,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadThumb(string filename,string cardId)
 	{
 		Debug.Log("DownloadThumb "+filename);
-		WWW loader = new WWW(Const.API_URL+"img/thumb/"+filename+".png");
+		using WWW loader = new WWW(Const.API_URL+"img/thumb/"+filename+".png");
 		
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
@@ -432,7 +432,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadBackground(string filename,string Id)
 	{
 		Debug.Log("DownloadBackground "+filename);
-		WWW loader = new WWW(Const.API_URL+"img/background/"+filename+".png");
+		using WWW loader = new WWW(Const.API_URL+"img/background/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -457,7 +457,7 @@ public class Loading : MonoBehaviour {
 	{
 		Debug.Log("DownloadSound "+filename);
 		// The sound filename already carries its own extension.
-		WWW loader = new WWW(Const.API_URL+"sounds/"+filename);
+		using WWW loader = new WWW(Const.API_URL+"sounds/"+filename);
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -481,7 +481,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadZako(string filename,string Id)
 	{
 		Debug.Log("DownloadZako "+filename);
-		WWW loader = new WWW(Const.API_URL+"img/zako/"+filename+".png");
+		using WWW loader = new WWW(Const.API_URL+"img/zako/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -505,7 +505,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadBoss(string filename,string Id)
 	{
 		Debug.Log("DownloadBoss "+filename);
-		WWW loader = new WWW(Const.API_URL+"img/boss/"+filename+".png");
+		using WWW loader = new WWW(Const.API_URL+"img/boss/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -529,7 +529,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadTreasure(string filename,string series_id,string zokusei,string num)
 	{
 		Debug.Log("DownloadTreasure "+filename);
-		WWW loader = new WWW(Const.API_URL+"img/treasure/"+filename+".png");
+		using WWW loader = new WWW(Const.API_URL+"img/treasure/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -563,7 +563,8 @@ public class Loading : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Delayed login that does the same thing as the direct call in treasureInfoGet.
+	/// Delayed login that does the same thing as the direct call in treasureInfoGet; OK on the
+	/// connection failure dialog starts it again.
 	/// </summary>
 	IEnumerator Login()
 	{
@@ -598,6 +599,7 @@ public class Loading : MonoBehaviour {
 			DialogManager.Instance.SetLabel("OK", "CANCEL", "閉じる");
 			DialogManager.Instance.ShowSubmitDialog("通信に失敗しました、もう一度やり直してください", result => 
 			{
+				StartCoroutine("Login");
 			});
 			Debug.Log ("CONNECTION ERROR");
 		}

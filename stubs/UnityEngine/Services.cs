@@ -68,7 +68,7 @@ namespace UnityEngine
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields)); } }
 	}
 
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false });
 		internal static readonly List<WWW> pending = new List<WWW>();
@@ -134,5 +134,6 @@ namespace UnityEngine
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Dictionary<string, string> responseHeaders { get { return isDone ? headers : new Dictionary<string, string>(); } }
 		public AudioClip audioClip { get { return new AudioClip { name = "audio" }; } }
+		public void Dispose() { }
 	}
 }

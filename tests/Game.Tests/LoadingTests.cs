@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -89,6 +93,57 @@ namespace Game.Tests
 				Assert.Contains("dialog: エラーが発生しました、初めからやり直してください", play.Output);
 				play.Do("dialog ok");
 				Assert.Equal("ZokuseiSetting", Player.scene);
+			}
+		}
+
+		// A server that answers the game's data files and an error page for anything else.
+		static HttpListener ServerWithErrors(Play play, out string api)
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			api = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			HttpListener server = new HttpListener();
+			server.Prefixes.Add(api);
+			server.Start();
+			Task.Run(async () =>
+			{
+				while (server.IsListening)
+				{
+					HttpListenerContext c = await server.GetContextAsync();
+					string file = Path.Combine(play.serverRoot, c.Request.Url.AbsolutePath.Substring(5) + ".json");
+					if (!File.Exists(file)) c.Response.StatusCode = 500;
+					byte[] body = File.Exists(file) ? File.ReadAllBytes(file) : Encoding.UTF8.GetBytes("<html>Internal Server Error</html>");
+					c.Response.OutputStream.Write(body, 0, body.Length);
+					c.Response.Close();
+				}
+			});
+			api += "api/";
+			return server;
+		}
+
+		[Fact]
+		public void MissingImagesEndEachPhaseAndAFailedLoginSaysSoAndOkTriesAgain()
+		{
+			using (Play play = new Play())
+			{
+				PlayerPrefs.SetString("muser_id", "101");
+				PlayerPrefs.SetString("muser_zokusei", "1");
+				string api = Const.API_URL, login = Path.Combine(play.serverRoot, "MUsers", "login_update.json"), answer = File.ReadAllText(login);
+				File.Delete(login);
+				using (ServerWithErrors(play, out Const.API_URL))
+				{
+					Player.Load("Loading", false);
+					for (int frames = 0; !play.Output.Contains("dialog:") && frames < 2000; frames++) Player.Frame();
+				}
+				Assert.Equal("100%", play.Label("percent"));
+				Assert.Equal("", PlayerPrefs.GetString("MCardThumb1"));
+				Assert.Contains("dialog: 通信に失敗しました、もう一度やり直してください", play.Output);
+				Assert.DoesNotContain("error:", play.Output);
+				File.WriteAllText(login, answer);
+				Const.API_URL = api;
+				play.Do("dialog ok");
+				Assert.Equal("MyPage", Player.scene);
 			}
 		}
 	}
