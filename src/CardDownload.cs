@@ -4,7 +4,8 @@ using System.Collections;
 using System.IO;
 
 /// <summary>
-/// Downloads card images and records their paths; the MCard flag marks a card as fully cached.
+/// Downloads card images and records their paths; the MCard flag marks a card's images as cached
+/// (the normal one alone for a material).
 /// </summary>
 public class CardDownload : MonoBehaviour {
     
@@ -12,7 +13,7 @@ public class CardDownload : MonoBehaviour {
     }
 
     public void downloadCard(string id, string image) {
-        if(PlayerPrefs.GetInt("MCard" + id) != 1) {
+        if(PlayerPrefs.GetInt("MCard" + id) != 1 || PlayerPrefs.GetString("MCardAlpha" + id) == string.Empty) {
             //１つでも落とせない場合はDOWNLOADフラグを保存しない
             bool nextflg = true;
             if(!DownloadNormal(image, id)) { nextflg = false; }
@@ -25,8 +26,8 @@ public class CardDownload : MonoBehaviour {
     }
 
     /// <summary>
-    /// Materials need only the normal image, but they set the same flag, so such a card is then
-    /// never fetched in alpha.
+    /// Materials need only the normal image, but they set the same flag, so downloadCard also
+    /// looks for the alpha image's path.
     /// </summary>
     public void downloadCardForMaterial(string id, string image) {
         if(PlayerPrefs.GetInt("MCard" + id) != 1) {

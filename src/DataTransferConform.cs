@@ -27,7 +27,7 @@ public class DataTransferConform : MonoBehaviour {
 		
 		var dict = Json.Deserialize(callback) as Dictionary<string, object>;
 		
-		if( dict != null ){
+		if( dict != null && dict["data"] is IList ){
 			//カード、プロト情報取得
 			var data = dict["data"] as IList;
 			foreach( IDictionary d in data){
@@ -95,13 +95,13 @@ public class DataTransferConform : MonoBehaviour {
 		// Current HP starts at the account's full hp after the transfer.
 		PlayerPrefs.SetString ( "NOW_HP", user.hp );
 		// The node is destroyed only after its values are copied into user.
-		Destroy (DataTransfer.node);
+		if (DataTransfer.node != null) Destroy (DataTransfer.node.gameObject);
 		Application.LoadLevel ("MyPage");
 	}
 
 	public void ClickBack()
 	{
-		Destroy (DataTransfer.node);
+		if (DataTransfer.node != null) Destroy (DataTransfer.node.gameObject);
 		Application.LoadLevel("UserRegist");
 	}
 }

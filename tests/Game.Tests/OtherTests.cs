@@ -99,6 +99,22 @@ namespace Game.Tests
 				Assert.Equal("0", PlayerPrefs.GetString("muser_gacha_service"));
 				Assert.Equal("30", PlayerPrefs.GetString("NOW_HP"));
 				Assert.Equal(2, PlayerPrefs.GetInt("NEXT_LEVEL_UP_POINT"));
+				// Card 3, taken over as a material, is fetched whole as the prize of its treasure series.
+				p.Do("scene TreasureBox", "click TreasureNode#3");
+				Assert.NotEqual("", PlayerPrefs.GetString("MCardAlpha3"));
+			}
+		}
+
+		[Fact]
+		public void ACardListErrorStillLetsTheTakeOverFinish()
+		{
+			using (Play p = new Play((name, json) => name == "TUserCards/get_card_list" ? "{\"error\": \"x\", \"data\": null}" : json))
+			{
+				p.Begin("DataTransfer").Do("input userId テスト勇者", "input password pass101", "call ClickDataTransfer userId password");
+				Assert.DoesNotContain("error:", p.Output);
+				p.Do("call ClickOK");
+				Assert.Equal("MyPage", Player.scene);
+				Assert.Equal("101", PlayerPrefs.GetString("muser_id"));
 			}
 		}
 
