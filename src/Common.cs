@@ -55,7 +55,7 @@ public class Common : MonoBehaviour {
                 } else {
                     PlayerPrefs.SetString("NOW_HP", maxHp.ToString());
                 }
-                PlayerPrefs.SetString("LastHpChargeTime", DateTime.Now.ToString());
+                PlayerPrefs.SetString("LastHpChargeTime", beforeCharge.AddMinutes(minute).ToString());
             }
         } else {
             // First run only records the start time; no stamina is added.

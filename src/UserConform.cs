@@ -33,8 +33,9 @@ public class UserConform : MonoBehaviour {
     ConnectDialog.Instance.CloseDialog();
     if( text != null && text.Length > 0 ){
       Dictionary<string, object> ht = Json.Deserialize( text ) as Dictionary<string, object>;
-      // An "error" key with a null value means success; a missing key would throw here.
-      object err = (Dictionary<string, object>)ht["error"];
+      // An "error" key with a null value means success; a missing key would throw here. A reply
+      // that is not a JSON object counts as an error.
+      object err = ht != null ? (Dictionary<string, object>)ht["error"] : text;
       
       if( err == null ){
 	Dictionary<string, object> data = (Dictionary<string, object>)ht["data"];
