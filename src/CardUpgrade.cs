@@ -43,11 +43,12 @@ public class CardUpgrade : MonoBehaviour {
         // recorded previous scene.
         if(CardBox.keepCardNode == null){
             // カードが選択されてない時は強化画面を出さない
+            keepCardUpgrade = gameObject;
             isBackOK = true;
             SelectUpgradeCard();
         }else{
             SetUpgradeCard();
-            // Stored only on this path; CardUpgradeAnimation reads it and assumes it is set.
+            // CardUpgradeAnimation reads it and assumes it is set.
             keepCardUpgrade = gameObject;
             //HTTP通信
             ConnectDialog.Instance.ShowDialog();

@@ -88,6 +88,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void UpgradeWithNoCardGoesBackAndIsNotKeptPastTheNextVisit()
+		{
+			using (Play play = new Play().LoggedIn())
+			{
+				PlayerPrefs.SetString("CardUpgradeBackScene", "CardUpgradeBox");
+				play.Begin("CardUpgrade");
+				Assert.Equal("CardUpgradeBox", Player.scene);
+				play.Do("click Node");
+				Assert.Equal("CardUpgrade", Player.scene);
+				Assert.Null(Player.Lookup("CardUpgrade#2"));
+			}
+		}
+
+		[Fact]
 		public void CardAtTopLevelGetsNoMaterialsAndClearedDeckIsToldOnExit()
 		{
 			using (Play play = Start((name, json) => name == "TUserCards/get_card_list" ? json.Replace("\"level\": \"5\"", "\"level\": \"10\"") : json))
