@@ -36,9 +36,9 @@ public class CardEvolution : MonoBehaviour {
     void Awake() {
         // Clears the nodes kept from a previous visit before new ones are created, so only one
         // copy survives across scene loads.
-        Destroy(keepCardNode);
+        if (keepCardNode != null) Destroy(keepCardNode.gameObject);
         Destroy(keepCardEvolution);
-        Destroy(CardUpgrade.keepCardNode);
+        if (CardUpgrade.keepCardNode != null) Destroy(CardUpgrade.keepCardNode.gameObject);
         Application.LoadLevelAdditive("Footer");
 
         emptyDisp = GameObject.Find("emptyDisp");
@@ -61,6 +61,7 @@ public class CardEvolution : MonoBehaviour {
 
         // 進化素材の検索
         if (CardBox.keepCardNode == null) {
+            keepCardEvolution = gameObject;
             SelectEvolutionCard();
             return;
         }
@@ -257,8 +258,6 @@ public class CardEvolution : MonoBehaviour {
 
                 UI2DSprite sprite = prefab.transform.FindChild("thumb").GetComponent<UI2DSprite>();
                 sprite.sprite2D = CardData.getThumbSprite(material);
-                // The thumbnail is drawn at half brightness to mark the material as missing.
-                sprite.color = new Color(0.5f ,0.5f , 0.5f);
                 UILabel label_level = prefab.transform.FindChild("level").GetComponent<UILabel>();
                 UILabel label_attack_cost = prefab.transform.FindChild("attackCost").GetComponent<UILabel>();
                 UILabel label_defence_cost = prefab.transform.FindChild("defenceCost").GetComponent<UILabel>();
@@ -275,7 +274,10 @@ public class CardEvolution : MonoBehaviour {
                 paramChange.obj = prefab;
                 t.onChange = buttonChange;
 
-                NGUITools.AddChild(scrollView, prefab);
+                // The thumbnail is drawn at half brightness to mark the material as missing; the copy
+                // is tinted, not the prefab that later nodes are made from.
+                GameObject node = NGUITools.AddChild(scrollView, prefab);
+                node.transform.FindChild("thumb").GetComponent<UI2DSprite>().color = new Color(0.5f ,0.5f , 0.5f);
             }
 
             grid.Reposition();

@@ -17,9 +17,9 @@ public class CardUpgrade : MonoBehaviour {
     private void Awake(){
         // Clears the nodes left by a previous visit before making new ones, since both are kept
         // across scene loads.
-        Destroy(keepCardNode);
+        if (keepCardNode != null) Destroy(keepCardNode.gameObject);
         Destroy(keepCardUpgrade);
-        Destroy(CardEvolution.keepCardNode);
+        if (CardEvolution.keepCardNode != null) Destroy(CardEvolution.keepCardNode.gameObject);
         // 永続化ノードの作成
         GameObject keepCardNodeTemp = new GameObject ("CardNode");
         keepCardNode = keepCardNodeTemp.AddComponent<CardNode> ();
