@@ -18,7 +18,7 @@ public class CardBox : MonoBehaviour {
 
 	void Awake()
 	{
-		DestroyObject(keepCardNode);
+		if (keepCardNode != null) DestroyObject(keepCardNode.gameObject);
 		
 		// カードNode削除
 		if (keepCardNodeList != null && keepCardNodeList.cardNodeList != null)
@@ -28,7 +28,7 @@ public class CardBox : MonoBehaviour {
 				DestroyObject(obj);
 			}
 		}
-		DestroyObject(keepCardNodeList);
+		if (keepCardNodeList != null) DestroyObject(keepCardNodeList.gameObject);
 		
 		Sound.Instance.startMainSound ();
 		
@@ -156,6 +156,14 @@ public class CardBox : MonoBehaviour {
 	{
 		ConnectDialog.Instance.CloseDialog();
 		
+		// 前回のカードNode削除
+		if (keepCardNodeList.cardNodeList != null)
+		{
+			foreach (GameObject obj in keepCardNodeList.cardNodeList)
+			{
+				DestroyObject(obj);
+			}
+		}
 		// カードリストNode格納
 		keepCardNodeList.cardNodeList = new List<GameObject>();
 		
