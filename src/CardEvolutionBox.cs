@@ -13,10 +13,10 @@ public class CardEvolutionBox : MonoBehaviour {
 	void Awake(){
 		// 情報を削除
 		Destroy(CardBox.keepCardNode);
-		Destroy(CardUpgrade.keepCardNode);
-		Destroy(DeckEdit.keepCardNode);
-		Destroy(DeckEditDetail.keepCardNode);
-		Destroy(DeckCardSet.keepCardNode);
+		if (CardUpgrade.keepCardNode != null) Destroy(CardUpgrade.keepCardNode.gameObject);
+		if (DeckEdit.keepCardNode != null) Destroy(DeckEdit.keepCardNode.gameObject);
+		if (DeckEditDetail.keepCardNode != null) Destroy(DeckEditDetail.keepCardNode.gameObject);
+		if (DeckCardSet.keepCardNode != null) Destroy(DeckCardSet.keepCardNode.gameObject);
 
 		/*音*/
 		Sound.Instance.startMainSound();

@@ -12,9 +12,9 @@ public class CardLibrary : MonoBehaviour {
     private UIAtlas atlas;
 
     private void Awake(){
-        // Destroys the CardNode component left from the previous visit, not its GameObject; Start
-        // then makes a fresh node and re-points the static field.
-        Destroy(keepCardNode);
+        // Destroys the node left from the previous visit with its GameObject; Start then makes a
+        // fresh node and re-points the static field.
+        if (keepCardNode != null) Destroy(keepCardNode.gameObject);
         Sound.Instance.startMainSound();
         // Loaded additively so the footer scene sits on top of this one instead of replacing it.
         Application.LoadLevelAdditive("Footer");
@@ -79,7 +79,7 @@ public class CardLibrary : MonoBehaviour {
         // 通信完了と同時に通信中の意を解除
         ConnectDialog.Instance.CloseDialog();
         var dict = Json.Deserialize(text) as Dictionary<string, object>;
-        if (dict != null) {
+        if (dict != null && dict["error"] == null) {
             // アイテムリストの取得
             GameObject ScrollView = GameObject.Find("Scroll View");
             UIGrid uigrid = ScrollView.GetComponent<UIGrid>();

@@ -17,10 +17,10 @@ public class CardUpgradeBox : MonoBehaviour {
         // Nodes left alive by DontDestroyOnLoad on other screens are removed here so only one kept
         // node exists once Start makes a new one.
         Destroy(CardBox.keepCardNode);
-        Destroy(CardEvolution.keepCardNode);
-        Destroy(DeckEdit.keepCardNode);
-        Destroy(DeckEditDetail.keepCardNode);
-        Destroy(DeckCardSet.keepCardNode);
+        if (CardEvolution.keepCardNode != null) Destroy(CardEvolution.keepCardNode.gameObject);
+        if (DeckEdit.keepCardNode != null) Destroy(DeckEdit.keepCardNode.gameObject);
+        if (DeckEditDetail.keepCardNode != null) Destroy(DeckEditDetail.keepCardNode.gameObject);
+        if (DeckCardSet.keepCardNode != null) Destroy(DeckCardSet.keepCardNode.gameObject);
         
         Application.LoadLevelAdditive("Footer");
         Sound.Instance.startMainSound();
