@@ -149,7 +149,7 @@ public class CardDetail : MonoBehaviour {
         nextButton.SetActive(false);
 
         //ボタンコントローラ
-        if (CardBox.keepCardNodeList != null) {
+        if (CardBox.keepCardNodeList != null && CardBox.keepCardNode != null) {
             int count = 0;
             bool found = false;
             foreach (GameObject node in CardBox.keepCardNodeList.cardNodeList) {

@@ -22,7 +22,7 @@ public class CardDispose : MonoBehaviour {
 	void Start () {
         if (CardBox.keepCardNode != null) {
             //レベル検知
-            GameObject.Find("Level").GetComponent<UILabel>().text = PlayerPrefs.GetString("muser_level");
+            GameObject.Find("Level").GetComponent<UILabel>().text = CardBox.keepCardNode.level;
 
             scrollView = GameObject.Find("Scroll View");
             disposeView = GameObject.Find("Dispose View");
