@@ -224,9 +224,9 @@ public class CardEvolutionAnimation : MonoBehaviour {
 		upgradedCard.SetActive(true);//進化後のカードを表示
 		CharaNameObj.SetActive (true);
 		gotCardComment.SetActive (true);
-		// The result screen leaves by itself after 15 seconds; ClickExit leaves sooner. Both paths
-		// go through NextDisplay.
-		StartCoroutine (Exit ());
+		// The result screen leaves by itself after 15 seconds; ClickExit leaves sooner and stops the
+		// timer. Both paths go through NextDisplay.
+		StartCoroutine ("Exit");
 		// 情報を削除
 		Destroy (CardEvolution.keepCardEvolution);
 	}
@@ -239,6 +239,7 @@ public class CardEvolutionAnimation : MonoBehaviour {
 	}
 
 	public void ClickExit(){
+		StopCoroutine ("Exit");
 		NextDisplay ();
 	}
 	

@@ -316,6 +316,12 @@ namespace UnityEngine
 			return c;
 		}
 
+		internal static void StopCoroutine(MonoBehaviour owner, string methodName)
+		{
+			foreach (Coroutine c in coroutines)
+				if (ReferenceEquals(c.owner, owner) && c.methodName == methodName) c.done = true;
+		}
+
 		static void Step(Coroutine c)
 		{
 			try
