@@ -115,8 +115,13 @@ public class GachaMenu : MonoBehaviour
     {
         ConnectDialog.Instance.CloseDialog();
         Dictionary<string, object> tJson = Json.Deserialize (callback) as Dictionary<string, object>;
-        // MiniJSON gives whole numbers as Int64, so the cast only holds if the server sends a
-        // plain integer.
+        // MiniJSON gives whole numbers as Int64; any other reply fails as a failed draw does.
+        if (tJson == null || !(tJson["data"] is Int64))
+        {
+            DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+            DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。", delegate(bool result) { isPressOK = true; });
+            return;
+        }
         Int64 tousouCount = (Int64)tJson["data"];
         // The limit comes from stored preferences; an empty or missing value makes int.Parse
         // throw.
@@ -201,6 +206,12 @@ public class GachaMenu : MonoBehaviour
     {
         ConnectDialog.Instance.CloseDialog();
         Dictionary<string, object> tJson = Json.Deserialize (callback) as Dictionary<string, object>;
+        if (tJson == null || !(tJson["data"] is Int64))
+        {
+            DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+            DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。", delegate(bool result) { isPressOK = true; });
+            return;
+        }
         Int64 tousouCount = (Int64)tJson["data"];
         int cardMaxCount = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
         if (cardMaxCount > tousouCount)
@@ -334,6 +345,12 @@ public class GachaMenu : MonoBehaviour
         }
 
         Dictionary<string, object> tJson = Json.Deserialize (callback) as Dictionary<string, object>;
+        if (tJson == null || !(tJson["data"] is Int64))
+        {
+            DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+            DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。", delegate(bool result) { isPressOK = true; });
+            return;
+        }
         Int64 tousouCount = (Int64)tJson["data"];
         int cardMaxCount = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
         if (cardMaxCount > tousouCount)

@@ -79,6 +79,12 @@ namespace Game.Tests
 				Assert.Equal(2, Count(p.Output, "dialog: 処理に失敗しました。"));
 				Assert.Equal("5000", PlayerPrefs.GetString("muser_coin"));
 			}
+			// A failed card count refuses each draw and leaves the buttons live.
+			using (Play p = Player101(new Play((name, json) => name == "TUserCards/get_card_count" ? "{\"error\": \"x\", \"data\": null}" : json)).Begin("GachaMenu"))
+			{
+				p.Do("call ClickGacha", "dialog ok", "call ClickRareGacha", "dialog ok", "call ClickEventGacha");
+				Assert.Equal(3, Count(p.Output, "dialog: 処理に失敗しました。"));
+			}
 		}
 
 		[Fact]
