@@ -75,9 +75,8 @@ public class FriendList : MonoBehaviour {
         emptyDisp.SetActive(false);
 		ConnectDialog.Instance.CloseDialog();
         friend_count = 0;
-        // The scroll view is looked up again because the not-approved tab may have hidden it; Find
-        // skips inactive objects, and this reply can arrive after a tab switch.
-        friendScrollView = GameObject.Find("Scroll View");
+        // The scroll view is the one Awake found: the not-approved tab may have hidden it since,
+        // and Find skips inactive objects, as this reply can arrive after a tab switch.
 		var response = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
 		if(response != null) {
             var data = response["data"] as IList;

@@ -83,6 +83,22 @@ namespace Game.Tests
 				Assert.Contains("dialog: 存在しないユーザです。", play.Output);
 			}
 		}
+
+		[Fact]
+		public void PendingTabTakenBeforeTheFriendsArriveKeepsTheFriendList()
+		{
+			using (Play play = Profile(new Play()))
+			{
+				// The list loads, and its tab is tapped before the replies come in.
+				play.Begin("Friend");
+				Application.LoadLevel("FriendList");
+				Player.Frame();
+				play.Do("call notApprovalTabClick", "call friendTabClick");
+				Assert.Equal("2 / 20", play.Label("FriendCount"));
+				Assert.Equal("ニックネーム:花守り", play.Label("nickname#2"));
+				Assert.DoesNotContain("error:", play.Output);
+			}
+		}
 	}
 
 	public class TreasureTests
