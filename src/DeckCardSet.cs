@@ -32,11 +32,11 @@ public class DeckCardSet : MonoBehaviour {
 	void Awake () {
 		// Only one kept CardNode from any card screen may survive between scenes, so every one is
 		// destroyed before a fresh one is made.
-		Destroy(keepCardNode);
-		Destroy(CardEvolution.keepCardNode);
-		Destroy(CardUpgrade.keepCardNode);
-		Destroy(DeckEdit.keepCardNode);
-		Destroy(DeckEditDetail.keepCardNode);
+		if (keepCardNode != null) Destroy(keepCardNode.gameObject);
+		if (CardEvolution.keepCardNode != null) Destroy(CardEvolution.keepCardNode.gameObject);
+		if (CardUpgrade.keepCardNode != null) Destroy(CardUpgrade.keepCardNode.gameObject);
+		if (DeckEdit.keepCardNode != null) Destroy(DeckEdit.keepCardNode.gameObject);
+		if (DeckEditDetail.keepCardNode != null) Destroy(DeckEditDetail.keepCardNode.gameObject);
 		
 		GameObject card = new GameObject("CardNode");
 		keepCardNode = card.AddComponent<CardNode>();

@@ -36,11 +36,11 @@ public class DeckEdit : MonoBehaviour {
 			// DontDestroyOnLoad. These holders outlive their scenes, so all of them are destroyed
 			// on entry here before this screen makes its own. No battle flow passes through here,
 			// so the battle screens' flags go too: a deck opened from this list goes back to it.
-			Destroy(keepCardNode);
-			Destroy(CardEvolution.keepCardNode);
-			Destroy(CardUpgrade.keepCardNode);
-			Destroy(DeckEditDetail.keepCardNode);
-			Destroy(DeckCardSet.keepCardNode);
+			if (keepCardNode != null) Destroy(keepCardNode.gameObject);
+			if (CardEvolution.keepCardNode != null) Destroy(CardEvolution.keepCardNode.gameObject);
+			if (CardUpgrade.keepCardNode != null) Destroy(CardUpgrade.keepCardNode.gameObject);
+			if (DeckEditDetail.keepCardNode != null) Destroy(DeckEditDetail.keepCardNode.gameObject);
+			if (DeckCardSet.keepCardNode != null) Destroy(DeckCardSet.keepCardNode.gameObject);
 			Destroy(UserBattleStandby.flag);
 			Destroy(BossAppear.flag);
 			Destroy(EventBossAppear.flag);

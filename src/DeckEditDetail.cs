@@ -32,11 +32,11 @@ public class DeckEditDetail : MonoBehaviour {
 	void Awake () {
 		// Only one persistent CardNode should survive between these screens, so every screen's
 		// kept node is destroyed before a new one is made.
-		Destroy(keepCardNode);
-		Destroy(CardEvolution.keepCardNode);
-		Destroy(CardUpgrade.keepCardNode);
-		Destroy(DeckEdit.keepCardNode);
-		Destroy(DeckCardSet.keepCardNode);
+		if (keepCardNode != null) Destroy(keepCardNode.gameObject);
+		if (CardEvolution.keepCardNode != null) Destroy(CardEvolution.keepCardNode.gameObject);
+		if (CardUpgrade.keepCardNode != null) Destroy(CardUpgrade.keepCardNode.gameObject);
+		if (DeckEdit.keepCardNode != null) Destroy(DeckEdit.keepCardNode.gameObject);
+		if (DeckCardSet.keepCardNode != null) Destroy(DeckCardSet.keepCardNode.gameObject);
 		GameObject cardNodeObj = new GameObject("CardNode");
 		keepCardNode = cardNodeObj.AddComponent<CardNode>();
 		// Survives the scene load into CardDetailReadOnly, which reads the selected card from

@@ -45,7 +45,7 @@ public class GachaMenu : MonoBehaviour
     void Awake()
     {
         // Drops the card kept from the previous draw when returning to this menu.
-        Destroy(keepCardNode);
+        if (keepCardNode != null) Destroy(keepCardNode.gameObject);
 
         // フッターをシーンの上に重ねて表示
         Application.LoadLevelAdditive("Footer");
