@@ -78,9 +78,8 @@ public class FriendList : MonoBehaviour {
         // The scroll view is the one Awake found: the not-approved tab may have hidden it since,
         // and Find skips inactive objects, as this reply can arrive after a tab switch.
 		var response = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
-		if(response != null) {
+		if(response != null && response["data"] is IList) {
             var data = response["data"] as IList;
-            // A reply with no data list throws here, since foreach on null fails.
             foreach(IDictionary usrlist in data){
                 friend_count++;
                 var FriendUser = (IDictionary)usrlist["FriendUser"];	
@@ -192,9 +191,9 @@ public class FriendList : MonoBehaviour {
     private void getNotApprovalList(string callback){
 		ConnectDialog.Instance.CloseDialog();
 		var response = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
-		if(response != null) {
+		if(response != null && response["data"] is IList) {
             var data = response["data"] as IList;
-            // The count is reset only when the reply parses; an unparsable reply leaves the
+            // The count is reset only when the reply holds a list; any other reply leaves the
             // previous value.
             not_friend_count = 0;
             foreach(IDictionary usrlist in data){

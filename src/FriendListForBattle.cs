@@ -39,9 +39,7 @@ public class FriendListForBattle : MonoBehaviour
 
 		Dictionary<string,object> dict = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
 		bool isFriend = false;
-		if (dict != null) {
-			// A null "data" would make the foreach throw; the code relies on the server always
-			// sending a list.
+		if (dict != null && dict ["data"] is IList) {
 			var friends = dict ["data"] as IList;
 
 			foreach (IDictionary friend in friends) {

@@ -40,7 +40,7 @@ public class FriendListForPresent : MonoBehaviour
 		// Stays false on an empty list or unparsable reply, sending the player back to
 		// TreasureDetail.
 		bool isFriend = false;
-		if (dict != null) {
+		if (dict != null && dict ["data"] is IList) {
 			var friends = dict ["data"] as IList;
 
 			foreach (IDictionary friend in friends) {

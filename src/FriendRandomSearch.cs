@@ -65,7 +65,7 @@ public class FriendRandomSearch : MonoBehaviour
 
 		Dictionary<string,object> dict = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
 		int cnt = 0;
-		if (dict != null) {
+		if (dict != null && dict ["data"] is IList) {
 			var friends = dict ["data"] as IList;
 
 			foreach (IDictionary friend in friends) {
