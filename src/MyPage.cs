@@ -501,7 +501,7 @@ public class MyPage : MonoBehaviour {
 
 				IDictionary tEventQuest = (IDictionary)dic["TEventQuest"];
 				IDictionary mEventQuest = (IDictionary)dic["MEventQuest"];
-				IDictionary mBoss = (IDictionary)mEventQuest["MBoss"];
+				IDictionary mBoss = mEventQuest != null ? (IDictionary)mEventQuest["MBoss"] : null;
 
 
 				//ユーザーへの通知
@@ -545,7 +545,7 @@ public class MyPage : MonoBehaviour {
 							
 							gotRecently.RemoveAt(0);
 						}
-					} else if(leftTime.Minutes <= 0 && leftTime.Seconds <= 0){
+					} else if(leftTime.TotalSeconds <= 0){
 
 						PlayerPrefs.SetInt("event_quest_flag",1);
 
@@ -691,6 +691,11 @@ public class MyPage : MonoBehaviour {
 		var data = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
 		if(data != null) {
 			var dic = data["data"] as IDictionary;
+			if(dic == null) {
+				DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+				DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。", dialogResult => {return;});
+				return;
+			}
 			//参加可能なら
 			if( bool.Parse(dic["Result"].ToString()) ) {
 				//イベント設定して、
@@ -716,6 +721,11 @@ public class MyPage : MonoBehaviour {
 		
 		
 		var data = MiniJSON.Json.Deserialize(text) as Dictionary<string, object>;
+		if(data == null || !(data["data"] is long)) {
+			DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+			DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。", dialogResult => {return;});
+			return;
+		}
 		long cardCount = (long)data["data"];
 		
 		int maxCardCount = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
