@@ -113,7 +113,7 @@ public class DeckEditDetail : MonoBehaviour {
 	void deckInfoGet(string callback) {
 		ConnectDialog.Instance.CloseDialog();
 		
-		Dictionary<string, object> resObj = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
+		IDictionary resObj = MiniJSON.Json.Deserialize(callback) as IDictionary;
 		if (resObj != null) {
 			IDictionary dataObj = resObj["data"] as IDictionary;
 			if (dataObj != null) {

@@ -93,6 +93,10 @@ public class Shop : MonoBehaviour {
 			}else{
 				Application.LoadLevel("Shop");
 			}
+		} else {
+			DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+			DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", (result) => {
+			});
 		}
 	}
 	

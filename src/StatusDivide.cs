@@ -251,6 +251,10 @@ public class StatusDivide : MonoBehaviour {
 				
 				Application.LoadLevel("MyPage");
 			}
+		} else {
+			DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+			DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", (bool result) => {
+			});
 		}
 	}
 }
