@@ -111,17 +111,20 @@ public class GachaMenu : MonoBehaviour
             HttpApi.Instance.getTUserCardCount(ClickGachaCallback);
         }
     }
+    // MiniJSON gives whole numbers as Int64; any other card count reply fails as a failed draw
+    // does, and closing its dialog makes the draw buttons live again.
+    private bool isCardCountFailed(Dictionary<string, object> tJson)
+    {
+        if (tJson != null && tJson["data"] is Int64) return false;
+        DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+        DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。", delegate(bool result) { isPressOK = true; });
+        return true;
+    }
     public void ClickGachaCallback(string callback)
     {
         ConnectDialog.Instance.CloseDialog();
         Dictionary<string, object> tJson = Json.Deserialize (callback) as Dictionary<string, object>;
-        // MiniJSON gives whole numbers as Int64; any other reply fails as a failed draw does.
-        if (tJson == null || !(tJson["data"] is Int64))
-        {
-            DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
-            DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。", delegate(bool result) { isPressOK = true; });
-            return;
-        }
+        if (isCardCountFailed(tJson)) return;
         Int64 tousouCount = (Int64)tJson["data"];
         // The limit comes from stored preferences; an empty or missing value makes int.Parse
         // throw.
@@ -206,12 +209,7 @@ public class GachaMenu : MonoBehaviour
     {
         ConnectDialog.Instance.CloseDialog();
         Dictionary<string, object> tJson = Json.Deserialize (callback) as Dictionary<string, object>;
-        if (tJson == null || !(tJson["data"] is Int64))
-        {
-            DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
-            DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。", delegate(bool result) { isPressOK = true; });
-            return;
-        }
+        if (isCardCountFailed(tJson)) return;
         Int64 tousouCount = (Int64)tJson["data"];
         int cardMaxCount = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
         if (cardMaxCount > tousouCount)
@@ -345,12 +343,7 @@ public class GachaMenu : MonoBehaviour
         }
 
         Dictionary<string, object> tJson = Json.Deserialize (callback) as Dictionary<string, object>;
-        if (tJson == null || !(tJson["data"] is Int64))
-        {
-            DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
-            DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。", delegate(bool result) { isPressOK = true; });
-            return;
-        }
+        if (isCardCountFailed(tJson)) return;
         Int64 tousouCount = (Int64)tJson["data"];
         int cardMaxCount = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
         if (cardMaxCount > tousouCount)
