@@ -9,6 +9,7 @@ public class BossAppear : MonoBehaviour {
 	private int boss_id;
 	GameObject secondView;
 	IList data;
+	IList decks = new ArrayList();
 	IDictionary tUserLeaderCard;
     IDictionary mLeaderCard;
     GameObject cardNode;
@@ -105,8 +106,8 @@ public class BossAppear : MonoBehaviour {
 
         if (dict != null) {
             IList data = dict["data"] as IList;
-			// The full list, including the MUser and leader card entries, is kept for lookup by
-			// deck number.
+			// The full list, including the MUser and leader card entries; its decks are kept in
+			// decks for lookup by deck number.
 			this.data = dict["data"] as IList;
 
 			GameObject popup = GameObject.Find("DeckPullDown");
@@ -138,6 +139,7 @@ public class BossAppear : MonoBehaviour {
 					string itemName = string.IsNullOrEmpty((string)tUserDeck["name"] ) ? ((string)tUserDeck["type"] == "1" ? "攻撃":"防御") + "デッキ" + (string)tUserDeck["num"] : (string)tUserDeck["name"];
 
 					deckList.items.Add("" + DECKNUMBER + ":" + itemName);
+					decks.Add(deckData);
 
                   
 					DECKNUMBER++;
@@ -193,9 +195,9 @@ public class BossAppear : MonoBehaviour {
 			// Only the first character is parsed, so this holds for decks 1 to 9 only.
 			int deckNum = int.Parse(label.text.Substring(0,1));
 
-			// The pulldown number is used as a 1-based index into data, which also holds the MUser
-			// and leader entries, so it relies on decks coming first in the reply.
-			IDictionary deckData = data[deckNum - 1] as IDictionary;
+			// The pulldown number is used as a 1-based index into decks, wherever the MUser and
+			// leader entries come in the reply.
+			IDictionary deckData = decks[deckNum - 1] as IDictionary;
 
 			// このインデックスは 0 からではないのね。
 			IDictionary tUserCard1 = (IDictionary)deckData["TUserCard1"];

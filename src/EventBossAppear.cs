@@ -10,6 +10,7 @@ public class EventBossAppear : MonoBehaviour {
     private int quest_num;
     private GameObject secondView;
     IList data;
+    IList decks = new ArrayList();
     IDictionary tUserLeaderCard;
     IDictionary mLeaderCard;
     GameObject cardNode;
@@ -178,6 +179,7 @@ public class EventBossAppear : MonoBehaviour {
                         name += "デッキ" + (string)tUserDeck["num"];
                     }
                     popupList.items.Add(valueNum + ":" + name);
+                    decks.Add(obj);
 
                     valueNum++;
                 }
@@ -229,7 +231,7 @@ public class EventBossAppear : MonoBehaviour {
 
             UILabel tmpDeckNum = deckValue.GetComponent<UILabel>();
             int numLen = int.Parse(tmpDeckNum.text.Substring(0, 1));
-            IDictionary deck = data[numLen - 1] as IDictionary;
+            IDictionary deck = decks[numLen - 1] as IDictionary;
 
             IDictionary tUserCard1 = (IDictionary)deck["TUserCard1"];
             IDictionary mCard1 = (IDictionary)tUserCard1["MCard"];

@@ -19,10 +19,11 @@ public class UserBattleStandby : MonoBehaviour {
 	public static UserBattleNode playerBattleNode;
 	
 	/// <summary>
-	/// Kept between callbacks because ClickDeckChange and ClickBattleStart index it by the number
-	/// prefixed to each pull-down item.
+	/// The answer's list. Its deck entries are kept in decks, in pull-down order, because
+	/// ClickDeckChange and ClickBattleStart index them by the number prefixed to each item.
 	/// </summary>
 	private System.Collections.IList data;
+	private System.Collections.IList decks = new System.Collections.ArrayList();
 	/// <summary>
 	/// Holds the entry that carries the leader card. It is serialized as the battle detail when
 	/// there is no deck to choose.
@@ -99,6 +100,7 @@ public class UserBattleStandby : MonoBehaviour {
 			                // The item text is "<i>:<name>". Code elsewhere reads back only the
 			                // first character as the index, so this prefix format must stay.
 			                uipl.items.Add(i + ":" + deck);
+			                decks.Add(datum);
 
 			                System.Collections.IDictionary tUserCard1 = datum["TUserCard1"] as System.Collections.IDictionary;  //ユーザーカード①
 							System.Collections.IDictionary mCard1 = tUserCard1["MCard"] as System.Collections.IDictionary;  //カードマスタ
@@ -182,9 +184,8 @@ public class UserBattleStandby : MonoBehaviour {
 		// Only the first character is parsed, so this works for labels "1:" to "9:" only.
 		int index = int.Parse(uiLabel.text.Substring(0, 1));							//選択したテキスト番号
 
-		// The label number minus one is used as a position in data, the raw response list, so the
-		// entry at that position must be the deck numbered in the label.
-		System.Collections.IDictionary datum = data[index - 1] as System.Collections.IDictionary;	//プルダウンで選んだデッキ情報
+		// The label number minus one is the deck's position in decks.
+		System.Collections.IDictionary datum = decks[index - 1] as System.Collections.IDictionary;	//プルダウンで選んだデッキ情報
 		System.Collections.IDictionary tUserCard1 = datum["TUserCard1"] as System.Collections.IDictionary;  //ユーザーカード①
 		System.Collections.IDictionary mCard1 = tUserCard1["MCard"] as System.Collections.IDictionary;  //カードマスタ
 
@@ -425,7 +426,7 @@ public class UserBattleStandby : MonoBehaviour {
 		if(uiPopupList != null && uiPopupList.items.Count > 0) {
 			UILabel uiLabel = DeckPullDown.GetComponent<UILabel>();				//ラベルコンポーネントを入れる
 			int index = int.Parse(uiLabel.text.Substring(0, 1));				//選択したテキスト番号
-			System.Collections.IDictionary datum = data[index - 1] as System.Collections.IDictionary;	//プルダウンで選んだデッキ情報
+			System.Collections.IDictionary datum = decks[index - 1] as System.Collections.IDictionary;	//プルダウンで選んだデッキ情報
 			
 			//ここからステータス更新する値
 			System.Collections.IDictionary tUserCard1 = datum["TUserCard1"] as System.Collections.IDictionary;

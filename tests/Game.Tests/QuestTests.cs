@@ -146,6 +146,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BossScreensReadTheDeckListWhateverItsOrder()
+		{
+			Func<string, string, string> edit = (n, j) => n == "TUserDecks/get_list_with_leader" ? UserBattleTests.UserFirst(j) : j;
+			using (Play p = Player101(edit))
+			{
+				p.Begin("BossAppear");
+				Assert.Equal("攻撃力:400", p.Label("BattleUserPlayerSideNode/attack"));
+			}
+			using (Play p = Player101(edit))
+			{
+				PlayerPrefs.SetString("EVENT_ACTIVE", "501");
+				p.Begin("EventBossAppear");
+				Assert.Equal("攻撃力:400", p.Label("BattleUserPlayerSideNode/attack"));
+			}
+		}
+
+		[Fact]
 		public void BossBattleLossOffersAContinue_SuspendedFightResumesWithTheBossHpLeft()
 		{
 			using (Play p = Player101((n, j) => n == "MQuests/get_info_before_boss_battle" ? j.Replace("\"hp\": \"3000\",\n   \"attack\": \"120\"", "\"hp\": \"9000\",\n   \"attack\": \"999\"") : j))

@@ -31,6 +31,20 @@ namespace Game.Tests
 			return MiniJSON.Json.Serialize(answer);
 		}
 
+		// The deck list with its MUser and leader entries first, before the decks.
+		internal static string UserFirst(string json)
+		{
+			var answer = (IDictionary)MiniJSON.Json.Deserialize(json);
+			var list = (IList)answer["data"];
+			for (int n = 0; n < 2; n++)
+			{
+				object last = list[list.Count - 1];
+				list.RemoveAt(list.Count - 1);
+				list.Insert(0, last);
+			}
+			return MiniJSON.Json.Serialize(answer);
+		}
+
 		[Fact]
 		public void AimsAtATreasureBeatsAnOpponentAndWinsIt()
 		{
@@ -92,6 +106,18 @@ namespace Game.Tests
 			{
 				p.Begin("Battle");
 				Assert.Equal("MyPage", DeckEditTests.LastScene(p));
+			}
+		}
+
+		[Fact]
+		public void TheDeckListMayBeginWithTheUserAndLeaderEntries()
+		{
+			using (Play p = ToStandby(new Play((name, json) => name == "TUserDecks/get_list_with_leader" ? UserFirst(json) : json)))
+			{
+				Assert.Equal("攻撃力:400", p.Label("BattleUserPlayerSideNode/attack"));
+				p.Do("select DeckPullDown 2:攻撃デッキ2", "call SelectDeck", "call ClickBattleStart", "wait 20");
+				Assert.Contains("treasure_use_trap2", p.Output);
+				Assert.DoesNotContain("dialog:", p.Output);
 			}
 		}
 	}
