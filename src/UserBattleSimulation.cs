@@ -359,6 +359,7 @@ public class UserBattleSimulation : MonoBehaviour
 	{
 		if( tUserTreasure == null )
 		{
+			wonGotTreasure = null;
 			DialogManager.Instance.SetLabel( "Yes", "No", "閉じる" );
 			DialogManager.Instance.ShowSubmitDialog( "処理に失敗しました。",
 			                                        (bool result)=>{

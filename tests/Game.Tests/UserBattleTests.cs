@@ -87,6 +87,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFailedTreasureLookupEndsTheBattleWithoutAWin()
+		{
+			using (Play p = ToStandby(new Play((name, json) => name == "TUserTreasures/get_treasure_data" ? "{\"error\": \"not found\", \"data\": null}" : json)))
+			{
+				p.Do("call ClickBattleStart", "wait 20");
+				Assert.Contains("dialog: 処理に失敗しました。", p.Output);
+				Assert.Equal("UserBattleSelectTreasure", DeckEditTests.LastScene(p));
+				Assert.DoesNotContain("treasure_steal", p.Output);
+				Assert.Equal("5000", PlayerPrefs.GetString("muser_coin"));
+			}
+		}
+
+		[Fact]
 		public void TooFewCoinsNoDeckOrNoTreasureAreRefused()
 		{
 			using (Play p = ToStandby(new Play(), "99"))
