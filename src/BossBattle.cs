@@ -771,6 +771,11 @@ public class BossBattle : MonoBehaviour {
 
             //コンティニュー実行
             retryBattleExec();
+		} else {
+            DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+            DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", delegate(bool result) {
+                hpChargeCheck();
+            });
 		}
     }
 

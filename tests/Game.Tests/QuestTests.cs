@@ -176,6 +176,17 @@ namespace Game.Tests
 				Assert.NotNull(Player.Lookup("tatakauButton"));
 				Assert.DoesNotContain("set_quest_clear", p.Output);
 			}
+			// The tosei for the continue is refused: the player is told and asked again.
+			using (Play p = Player101((n, j) => n == "MQuests/get_info_before_boss_battle" ? j.Replace("\"hp\": \"3000\",\n   \"attack\": \"120\"", "\"hp\": \"9000\",\n   \"attack\": \"999\"") : n == "MUsers/tousei_count_update" ? "{\"error\": \"busy\", \"data\": null}" : j))
+			{
+				PlayerPrefs.SetString("NOW_HP", "2");
+				p.Begin("BossBattle");
+				for (int i = 0; i < 10; i++) p.Do("wait 2", "call tatakauClick");
+				p.Do("wait 8", "dialog yes", "dialog yes");
+				Assert.Contains("dialog: 処理に失敗しました。", p.Output);
+				p.Do("dialog ok", "dialog no");
+				Assert.Equal("StageList", Player.scene);
+			}
 			using (Play p = Player101())
 			{
 				PlayerPrefs.SetInt("BOSS_BATTLE_SUSPEND_DATA", 600);
