@@ -620,7 +620,7 @@ public class UserBattleStandby : MonoBehaviour {
 			Application.LoadLevel ("DeckEditDetail");
 	    } else {
 	        DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
-	        DialogManager.Instance.ShowSubmitDialog("カードの所持数が、最大数を超えています。\nカード枚数を最大数以下にしてください。", (result) => {
+	        DialogManager.Instance.ShowSubmitDialog("カードの所持数が、最大数を超えています。\nカード枚数を最大数以下にしてください。", (dialogResult) => {
 				Application.LoadLevel ("CardBox");
 			});
 	    }
