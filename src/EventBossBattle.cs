@@ -692,6 +692,7 @@ public class EventBossBattle : MonoBehaviour
 					//シーンストップ
 					isWin=true;
 					battleStart = false; //シーンストップ
+					timerStart = false;
 				}
 			}
 		}
@@ -908,8 +909,13 @@ public class EventBossBattle : MonoBehaviour
 				PlayerPrefs.SetString("NOW_HP", now_hp.ToString());
 
 				retryBattleExec();
+				return;
 			}
 		}
+		DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+		DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", delegate(bool result) {
+			hpChargeCheck();
+		});
 	}
 
 	private void retryBattleExec() {
