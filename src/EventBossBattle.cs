@@ -1018,7 +1018,7 @@ public class EventBossBattle : MonoBehaviour
 		TimeSpan enableTime = new TimeSpan(1, 0, 0);
 		enable_timespan = server_time - created;
 		enable_timespan = enableTime - enable_timespan;
-		if (enable_timespan.Minutes >= 0 && enable_timespan.Seconds >= 0) {
+		if (enable_timespan.TotalSeconds >= 0) {
 			timeLabel.text = "残り時間 " + timeformat(enable_timespan.Minutes) + ":" + timeformat(enable_timespan.Seconds);
 		} else {
 			timeLabel.text = "残り時間 00:00";

@@ -78,7 +78,7 @@ public class StageList : MonoBehaviour {
 					enable_timespan = server_time - created;
 					enable_timespan = onehour - enable_timespan;
 					
-					if(is_join || enable_timespan.Minutes >= 0 && enable_timespan.Seconds >=0 ){
+					if(is_join || enable_timespan.TotalSeconds >= 0 ){
 						
 						GameObject bossNode = (GameObject)Resources.Load("Images/Quest/EventBossNode", typeof(GameObject));
 						GameObject boss = NGUITools.AddChild(scrollView, bossNode);
@@ -413,7 +413,7 @@ public class StageList : MonoBehaviour {
 		enable_timespan = server_time - created;
 		enable_timespan = onehour - enable_timespan;
 		
-		if(enable_timespan.Minutes >= 0 && enable_timespan.Seconds >=0){
+		if(enable_timespan.TotalSeconds >= 0){
 			timeLabel.text = "残り時間 " + timeformat(enable_timespan.Minutes) + ":" + timeformat(enable_timespan.Seconds);
 		}else{
 			timeLabel.text = "残り時間 00:00";
