@@ -21,7 +21,7 @@ public class TreasureBox : MonoBehaviour
     void Awake() {
 		// Removes the holder kept from a previous visit before Start makes a new one, so only one
 		// survives across loads.
-		Destroy( keepTreasureNode );
+		if( keepTreasureNode != null ) Destroy( keepTreasureNode.gameObject );
 		Destroy( UserBattleSelectTreasure.flag );
 		Application.LoadLevelAdditive("Footer");
 

@@ -34,7 +34,7 @@ public class TreasureBoxNext : MonoBehaviour
 
 		// The holder is destroyed here and a fresh one made in Start, so reading it must happen
 		// above this line.
-		Destroy( keepSelectTreasureNode );
+		if( keepSelectTreasureNode != null ) Destroy( keepSelectTreasureNode.gameObject );
 		Application.LoadLevelAdditive("Footer");
 		Sound.Instance.startMainSound();
     }
@@ -183,7 +183,7 @@ public class TreasureBoxNext : MonoBehaviour
 	}
     //お宝一覧へ
 	public void ClickBack() {
-		Destroy(keepSelectTreasureNode);
+		if(keepSelectTreasureNode != null) Destroy(keepSelectTreasureNode.gameObject);
 		// Returns to the screen the flow came from: the battle treasure choice when its flag is
 		// set (TreasureBox's Awake clears it), else the series list.
 		if(UserBattleSelectTreasure.flag != null){

@@ -52,7 +52,7 @@ public class UserBattleSelectResult : MonoBehaviour {
 			}
 			
 			// Destroyed so a later visit to this screen does not show the same prize again.
-			GameObject.Destroy(UserBattleSimulation.wonGotTreasure);
+			GameObject.Destroy(UserBattleSimulation.wonGotTreasure.gameObject);
 		}else{
 			treasureThumb.SetActive(false);
 			treasureMessage.SetActive(false);
@@ -60,8 +60,8 @@ public class UserBattleSelectResult : MonoBehaviour {
 
 		// Both kept nodes survive scene loads, so the old ones are destroyed before new empty ones
 		// are made below; otherwise each visit would leave stale nodes behind.
-		GameObject.Destroy(TreasureBox.keepTreasureNode);
-		GameObject.Destroy(TreasureBoxNext.keepSelectTreasureNode);
+		if(TreasureBox.keepTreasureNode != null) GameObject.Destroy(TreasureBox.keepTreasureNode.gameObject);
+		if(TreasureBoxNext.keepSelectTreasureNode != null) GameObject.Destroy(TreasureBoxNext.keepSelectTreasureNode.gameObject);
 
 		ConnectDialog.Instance.ShowDialog();
 		

@@ -18,8 +18,8 @@ public class UserBattleSelectTreasure : MonoBehaviour {
 		// Cleanup runs in Awake, before Start creates fresh kept nodes, so the old ones from an
 		// earlier visit never sit beside the new ones.
 		Destroy(flag);
-		Destroy(TreasureBox.keepTreasureNode);
-		Destroy(TreasureBoxNext.keepSelectTreasureNode);
+		if(TreasureBox.keepTreasureNode != null) Destroy(TreasureBox.keepTreasureNode.gameObject);
+		if(TreasureBoxNext.keepSelectTreasureNode != null) Destroy(TreasureBoxNext.keepSelectTreasureNode.gameObject);
 		Application.LoadLevelAdditive("Footer");
 		//BGM再生
 		Sound.Instance.startMainSound();

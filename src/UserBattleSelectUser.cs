@@ -17,7 +17,7 @@ public class UserBattleSelectUser : MonoBehaviour
     private void Awake(){
         // The static node survives scene loads, so the one left from an earlier visit is destroyed
         // before Start creates a new one.
-        Destroy(keepUserBattleNode);
+        if (keepUserBattleNode != null) Destroy(keepUserBattleNode.gameObject);
         Application.LoadLevelAdditive("Footer");
         Sound.Instance.startMainSound();
     }

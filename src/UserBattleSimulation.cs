@@ -466,10 +466,10 @@ public class UserBattleSimulation : MonoBehaviour
 
 	public void ClickPush ()
 	{
-		Destroy ( TreasureBox.keepTreasureNode );
-		Destroy ( TreasureBoxNext.keepSelectTreasureNode );
-		Destroy ( UserBattleSelectUser.keepUserBattleNode );
-		Destroy ( UserBattleStandby.playerBattleNode );
+		if ( TreasureBox.keepTreasureNode != null ) Destroy ( TreasureBox.keepTreasureNode.gameObject );
+		if ( TreasureBoxNext.keepSelectTreasureNode != null ) Destroy ( TreasureBoxNext.keepSelectTreasureNode.gameObject );
+		if ( UserBattleSelectUser.keepUserBattleNode != null ) Destroy ( UserBattleSelectUser.keepUserBattleNode.gameObject );
+		if ( UserBattleStandby.playerBattleNode != null ) Destroy ( UserBattleStandby.playerBattleNode.gameObject );
 		Destroy ( UserBattleStandby.flag );
 
 		if ( wonGotTreasure != null )

@@ -40,7 +40,7 @@ public class UserBattleStandby : MonoBehaviour {
 	/// </summary>
 	void Awake(){
 		Destroy(flag);
-		Destroy(playerBattleNode);
+		if (playerBattleNode != null) Destroy(playerBattleNode.gameObject);
 
 		Application.LoadLevelAdditive("Footer");
 

@@ -108,7 +108,7 @@ namespace Game.Tests
 				play.Do("call ClickGift", "click okbutton#2", "dialog ok");
 				Assert.Contains("treasure_pleasant data[take][user_id]=202&data[give][user_id]=101&data[treasure_id]=2", play.Output);
 				Assert.Equal("TreasureBox", Player.scene);
-				play.Do("click TreasureNode#5", "call ClickGetCard");
+				play.Do("click Scroll View/TreasureNode", "call ClickGetCard");
 				Assert.Contains("treasure_change_card data[MSeries][id]=1&data[MUser][id]=101&data[MCard][id]=1", play.Output);
 				Assert.Equal("GachaAnimation", Player.scene);
 				play.Do("scene Battle", "click SelectTreasureNode", "touch card", "call ClickTreasureBox", "click Scroll View/TreasureNode#2", "call ClickBack");
