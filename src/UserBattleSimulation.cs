@@ -350,7 +350,7 @@ public class UserBattleSimulation : MonoBehaviour
 			{
 				IDictionary resMUser = (IDictionary)data [ "MUser" ];	
 				MUser mUser = MUser.createLoadData();
-				mUser.coin = (int.Parse (mUser.coin) - 100).ToString ();
+				mUser.coin = resMUser [ "coin" ].ToString ();
 				MUser.SaveMUser(mUser);
 			}
 		}
