@@ -30,6 +30,7 @@ public class UserBattleSimulation : MonoBehaviour
 	public GameObject rMW;
 	public GameObject rML;
 
+	private bool treasureDataPending;
 	private int playerParamSum;
 	private int enemyParamSum;
 
@@ -171,6 +172,8 @@ public class UserBattleSimulation : MonoBehaviour
 			yield return new WaitForSeconds ( 1.0f );
 		}
 
+		while ( treasureDataPending )
+			yield return null;
 		BattleResult ();
 	}
 
@@ -318,6 +321,7 @@ public class UserBattleSimulation : MonoBehaviour
 		enemyParamSum = UserBattleSelectUser.keepUserBattleNode.sumAttack + UserBattleSelectUser.keepUserBattleNode.sumDefence;
 
 		// 宝物
+		treasureDataPending = true;
 		HttpApi.Instance.GetTreasureData( ImplOnGetTreasureData, enemyUser.id, (string)mTreasure["id"] );
 		yield return null;
 		
@@ -325,6 +329,7 @@ public class UserBattleSimulation : MonoBehaviour
 
 	private void ImplOnGetTreasureData( string text )
 	{
+		treasureDataPending = false;
 		Debug.Log (text);
 		var json = Json.Deserialize(text) as Dictionary<string, object>;
 		if ( json != null )
