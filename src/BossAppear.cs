@@ -513,6 +513,11 @@ public class BossAppear : MonoBehaviour {
 		ConnectDialog.Instance.CloseDialog();
 		
 		Dictionary<string, object> dict = MiniJSON.Json.Deserialize(text) as Dictionary<string, object>;
+		if (dict == null || dict["error"] != null) {
+			DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+			DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", (bool result) => { });
+			return;
+		}
 		
 		// The card count arrives as a JSON integer, which MiniJSON yields as long.
 		long cardCount = (long)dict["data"];

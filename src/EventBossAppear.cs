@@ -601,6 +601,12 @@ public class EventBossAppear : MonoBehaviour {
     {
         ConnectDialog.Instance.CloseDialog();
         Dictionary<string, object> json = Json.Deserialize(text) as Dictionary<string, object>;
+        if (json == null || json["error"] != null)
+        {
+            DialogManager.Instance.SetLabel ("Yes", "No", "閉じる");
+            DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", delegate(bool result){});
+            return;
+        }
         long resultTmp = (Int64)json["data"];
         int resultCheck = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
         

@@ -242,8 +242,15 @@ public class TreasureBoxNext : MonoBehaviour
 		ConnectDialog.Instance.CloseDialog ();
 		
 		Dictionary<string ,object> deserializedData = Json.Deserialize(text) as Dictionary<string, object>;
+		if( deserializedData == null || deserializedData["error"] != null ){
+			DialogManager.Instance.SetLabel("Yes", "No", "閉じる" );
+			DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", (bool result) => {
+				return;
+			});
+			return;
+		}
 
-		// Assumes the reply parsed and that data is a number; a failed reply throws here.
+		// A reply without error carries the count as a number in data.
 		long cnt = (long) deserializedData["data"];
 		MUser user = MUser.createLoadData ();
 		int maxCnt = int.Parse (user.max_card_count);

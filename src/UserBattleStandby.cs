@@ -598,6 +598,11 @@ public class UserBattleStandby : MonoBehaviour {
 	private void ImplOnCardCountCheck(string text) {
 		ConnectDialog.Instance.CloseDialog();
 		var result = MiniJSON.Json.Deserialize(text) as Dictionary<string, System.Object>;
+		if (result == null || result["error"] != null) {
+			DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
+			DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", (dialogResult) => {});
+			return;
+		}
 		long cardCount = (long)result["data"];
 		// The player may edit decks only while the cards they hold do not exceed the stored
 		// maximum. Equal is allowed.
