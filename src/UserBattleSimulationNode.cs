@@ -15,6 +15,7 @@ public class UserBattleSimulationNode : MonoBehaviour
 	public void EnableObject()
 	{
 		gameObject.SetActive ( true );
+		StopCoroutine ( "autoDisable" );
 		StartCoroutine ( "autoDisable" );
 	}
 

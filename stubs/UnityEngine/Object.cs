@@ -135,6 +135,7 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal bool done;
 		internal object waitingOn;
+		internal string method;
 		internal int resumeFrame;
 		internal float resumeTime;
 	}
@@ -156,8 +157,14 @@ namespace UnityEngine
 		{
 			MethodInfo m = Player.FindMethod(GetType(), methodName, 0);
 			object result = m.Invoke(this, null);
-			return result is IEnumerator e ? StartCoroutine(e) : new Coroutine { done = true };
+			if (!(result is IEnumerator e)) return new Coroutine { done = true };
+			Coroutine c = StartCoroutine(e);
+			c.method = methodName;
+			return c;
 		}
+
+		// Stops the coroutines this behaviour started by that method name.
+		public void StopCoroutine(string methodName) { Player.StopCoroutine(this, methodName); }
 	}
 
 	public class Transform : Component, IEnumerable

@@ -316,6 +316,12 @@ namespace UnityEngine
 			return c;
 		}
 
+		internal static void StopCoroutine(MonoBehaviour owner, string method)
+		{
+			foreach (Coroutine c in coroutines)
+				if ((object)c.owner == owner && c.method == method) c.done = true;
+		}
+
 		static void Step(Coroutine c)
 		{
 			try
