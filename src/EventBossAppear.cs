@@ -10,6 +10,7 @@ public class EventBossAppear : MonoBehaviour {
     private int quest_num;
     private GameObject secondView;
     IList data;
+    IList decks = new ArrayList();
     IDictionary tUserLeaderCard;
     IDictionary mLeaderCard;
     GameObject cardNode;
@@ -178,6 +179,7 @@ public class EventBossAppear : MonoBehaviour {
                         name += "デッキ" + (string)tUserDeck["num"];
                     }
                     popupList.items.Add(valueNum + ":" + name);
+                    decks.Add(obj);
 
                     valueNum++;
                 }
@@ -229,7 +231,7 @@ public class EventBossAppear : MonoBehaviour {
 
             UILabel tmpDeckNum = deckValue.GetComponent<UILabel>();
             int numLen = int.Parse(tmpDeckNum.text.Substring(0, 1));
-            IDictionary deck = data[numLen - 1] as IDictionary;
+            IDictionary deck = decks[numLen - 1] as IDictionary;
 
             IDictionary tUserCard1 = (IDictionary)deck["TUserCard1"];
             IDictionary mCard1 = (IDictionary)tUserCard1["MCard"];
@@ -599,6 +601,12 @@ public class EventBossAppear : MonoBehaviour {
     {
         ConnectDialog.Instance.CloseDialog();
         Dictionary<string, object> json = Json.Deserialize(text) as Dictionary<string, object>;
+        if (json == null || json["error"] != null)
+        {
+            DialogManager.Instance.SetLabel ("Yes", "No", "閉じる");
+            DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", delegate(bool result){});
+            return;
+        }
         long resultTmp = (Int64)json["data"];
         int resultCheck = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
         

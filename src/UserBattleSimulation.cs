@@ -30,6 +30,7 @@ public class UserBattleSimulation : MonoBehaviour
 	public GameObject rMW;
 	public GameObject rML;
 
+	private bool treasureDataPending;
 	private int playerParamSum;
 	private int enemyParamSum;
 
@@ -171,6 +172,8 @@ public class UserBattleSimulation : MonoBehaviour
 			yield return new WaitForSeconds ( 1.0f );
 		}
 
+		while ( treasureDataPending )
+			yield return null;
 		BattleResult ();
 	}
 
@@ -318,6 +321,7 @@ public class UserBattleSimulation : MonoBehaviour
 		enemyParamSum = UserBattleSelectUser.keepUserBattleNode.sumAttack + UserBattleSelectUser.keepUserBattleNode.sumDefence;
 
 		// 宝物
+		treasureDataPending = true;
 		HttpApi.Instance.GetTreasureData( ImplOnGetTreasureData, enemyUser.id, (string)mTreasure["id"] );
 		yield return null;
 		
@@ -325,6 +329,7 @@ public class UserBattleSimulation : MonoBehaviour
 
 	private void ImplOnGetTreasureData( string text )
 	{
+		treasureDataPending = false;
 		Debug.Log (text);
 		var json = Json.Deserialize(text) as Dictionary<string, object>;
 		if ( json != null )
@@ -350,7 +355,7 @@ public class UserBattleSimulation : MonoBehaviour
 			{
 				IDictionary resMUser = (IDictionary)data [ "MUser" ];	
 				MUser mUser = MUser.createLoadData();
-				mUser.coin = (int.Parse (mUser.coin) - 100).ToString ();
+				mUser.coin = resMUser [ "coin" ].ToString ();
 				MUser.SaveMUser(mUser);
 			}
 		}
@@ -359,6 +364,7 @@ public class UserBattleSimulation : MonoBehaviour
 	{
 		if( tUserTreasure == null )
 		{
+			wonGotTreasure = null;
 			DialogManager.Instance.SetLabel( "Yes", "No", "閉じる" );
 			DialogManager.Instance.ShowSubmitDialog( "処理に失敗しました。",
 			                                        (bool result)=>{
@@ -465,10 +471,10 @@ public class UserBattleSimulation : MonoBehaviour
 
 	public void ClickPush ()
 	{
-		Destroy ( TreasureBox.keepTreasureNode );
-		Destroy ( TreasureBoxNext.keepSelectTreasureNode );
-		Destroy ( UserBattleSelectUser.keepUserBattleNode );
-		Destroy ( UserBattleStandby.playerBattleNode );
+		if ( TreasureBox.keepTreasureNode != null ) Destroy ( TreasureBox.keepTreasureNode.gameObject );
+		if ( TreasureBoxNext.keepSelectTreasureNode != null ) Destroy ( TreasureBoxNext.keepSelectTreasureNode.gameObject );
+		if ( UserBattleSelectUser.keepUserBattleNode != null ) Destroy ( UserBattleSelectUser.keepUserBattleNode.gameObject );
+		if ( UserBattleStandby.playerBattleNode != null ) Destroy ( UserBattleStandby.playerBattleNode.gameObject );
 		Destroy ( UserBattleStandby.flag );
 
 		if ( wonGotTreasure != null )

@@ -146,6 +146,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BossScreensReadTheDeckListWhateverItsOrder()
+		{
+			Func<string, string, string> edit = (n, j) => n == "TUserDecks/get_list_with_leader" ? UserBattleTests.UserFirst(j) : j;
+			using (Play p = Player101(edit))
+			{
+				p.Begin("BossAppear");
+				Assert.Equal("攻撃力:400", p.Label("BattleUserPlayerSideNode/attack"));
+			}
+			using (Play p = Player101(edit))
+			{
+				PlayerPrefs.SetString("EVENT_ACTIVE", "501");
+				p.Begin("EventBossAppear");
+				Assert.Equal("攻撃力:400", p.Label("BattleUserPlayerSideNode/attack"));
+			}
+		}
+
+		[Fact]
 		public void BossBattleLossOffersAContinue_SuspendedFightResumesWithTheBossHpLeft()
 		{
 			using (Play p = Player101((n, j) => n == "MQuests/get_info_before_boss_battle" ? j.Replace("\"hp\": \"3000\",\n   \"attack\": \"120\"", "\"hp\": \"9000\",\n   \"attack\": \"999\"") : j))
@@ -158,6 +175,17 @@ namespace Game.Tests
 				Assert.Equal("25", PlayerPrefs.GetString("NOW_HP"));
 				Assert.NotNull(Player.Lookup("tatakauButton"));
 				Assert.DoesNotContain("set_quest_clear", p.Output);
+			}
+			// The tosei for the continue is refused: the player is told and asked again.
+			using (Play p = Player101((n, j) => n == "MQuests/get_info_before_boss_battle" ? j.Replace("\"hp\": \"3000\",\n   \"attack\": \"120\"", "\"hp\": \"9000\",\n   \"attack\": \"999\"") : n == "MUsers/tousei_count_update" ? "{\"error\": \"busy\", \"data\": null}" : j))
+			{
+				PlayerPrefs.SetString("NOW_HP", "2");
+				p.Begin("BossBattle");
+				for (int i = 0; i < 10; i++) p.Do("wait 2", "call tatakauClick");
+				p.Do("wait 8", "dialog yes", "dialog yes");
+				Assert.Contains("dialog: 処理に失敗しました。", p.Output);
+				p.Do("dialog ok", "dialog no");
+				Assert.Equal("StageList", Player.scene);
 			}
 			using (Play p = Player101())
 			{
