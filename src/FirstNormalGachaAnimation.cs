@@ -165,7 +165,7 @@ public class FirstNormalGachaAnimation : MonoBehaviour {
 		CharaNameObj.SetActive(true);
 		// Destroyed here, so keepCardNode must not be used after the reveal, apart from its
 		// null-checked use in ClickExit.
-		UnityEngine.Object.Destroy (GachaMenu.keepCardNode);
+		if (GachaMenu.keepCardNode != null) UnityEngine.Object.Destroy (GachaMenu.keepCardNode.gameObject);
 	}
 	
 	private void SetNotShinka() {

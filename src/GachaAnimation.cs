@@ -170,7 +170,7 @@ public class GachaAnimation : MonoBehaviour {
 		gotCardComment.SetActive (true);
 		CharaNameObj.SetActive (true);
 		// 役目を果たしたので消します
-		Destroy (GachaMenu.keepCardNode);
+		if (GachaMenu.keepCardNode != null) Destroy (GachaMenu.keepCardNode.gameObject);
 	}
 	
 	void SetNotShinka(){

@@ -133,7 +133,7 @@ public class RareGachaAnimation : MonoBehaviour {
 		gotCardComment.SetActive(true);
 		CharaNameObj.SetActive(true);
 		
-		Destroy(GachaMenu.keepCardNode);
+		if (GachaMenu.keepCardNode != null) Destroy(GachaMenu.keepCardNode.gameObject);
 	}
 	
 	//閉じる
