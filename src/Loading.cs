@@ -349,7 +349,7 @@ public class Loading : MonoBehaviour {
 	{
 		Debug.Log("DownloadNormal "+filename);
 		// The "img/normal" file is saved to the local "alpha" folder.
-		using WWW loader = new WWW(Const.API_URL+"img/normal/"+filename+".png");
+		WWW loader = new WWW(Const.API_URL+"img/normal/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -377,7 +377,7 @@ public class Loading : MonoBehaviour {
 	{
 		Debug.Log("DownloadAlpha "+filename);
 		// The "img/alpha" file is saved to the local "normal" folder.
-		using WWW loader = new WWW(Const.API_URL+"img/alpha/"+filename+".png");
+		WWW loader = new WWW(Const.API_URL+"img/alpha/"+filename+".png");
 		
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
@@ -405,7 +405,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadThumb(string filename,string cardId)
 	{
 		Debug.Log("DownloadThumb "+filename);
-		using WWW loader = new WWW(Const.API_URL+"img/thumb/"+filename+".png");
+		WWW loader = new WWW(Const.API_URL+"img/thumb/"+filename+".png");
 		
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
@@ -432,7 +432,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadBackground(string filename,string Id)
 	{
 		Debug.Log("DownloadBackground "+filename);
-		using WWW loader = new WWW(Const.API_URL+"img/background/"+filename+".png");
+		WWW loader = new WWW(Const.API_URL+"img/background/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -457,7 +457,7 @@ public class Loading : MonoBehaviour {
 	{
 		Debug.Log("DownloadSound "+filename);
 		// The sound filename already carries its own extension.
-		using WWW loader = new WWW(Const.API_URL+"sounds/"+filename);
+		WWW loader = new WWW(Const.API_URL+"sounds/"+filename);
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -481,7 +481,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadZako(string filename,string Id)
 	{
 		Debug.Log("DownloadZako "+filename);
-		using WWW loader = new WWW(Const.API_URL+"img/zako/"+filename+".png");
+		WWW loader = new WWW(Const.API_URL+"img/zako/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -505,7 +505,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadBoss(string filename,string Id)
 	{
 		Debug.Log("DownloadBoss "+filename);
-		using WWW loader = new WWW(Const.API_URL+"img/boss/"+filename+".png");
+		WWW loader = new WWW(Const.API_URL+"img/boss/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}
@@ -529,7 +529,7 @@ public class Loading : MonoBehaviour {
 	bool DownloadTreasure(string filename,string series_id,string zokusei,string num)
 	{
 		Debug.Log("DownloadTreasure "+filename);
-		using WWW loader = new WWW(Const.API_URL+"img/treasure/"+filename+".png");
+		WWW loader = new WWW(Const.API_URL+"img/treasure/"+filename+".png");
 		while (!loader.isDone) {
 			StartCoroutine(waitSecond());
 		}

@@ -35,7 +35,7 @@ public class UserConform : MonoBehaviour {
       Dictionary<string, object> ht = Json.Deserialize( text ) as Dictionary<string, object>;
       // An "error" key with a null value means success; a missing key would throw here. A reply
       // that is not a JSON object counts as an error.
-      object err = ht != null ? (Dictionary<string, object>)ht["error"] : text;
+      object err = ht != null ? (Dictionary<string, object>)ht["error"] : (object)text;
       
       if( err == null ){
 	Dictionary<string, object> data = (Dictionary<string, object>)ht["data"];
