@@ -65,12 +65,12 @@ public class CardBox : MonoBehaviour {
 		this.GetTCardList();
 		
 		// カードリスト格納
-		GameObject clusterObj = new GameObject("CardNode");
+		GameObject keepCardObj = new GameObject("CardNode");
 		
-		keepCardNode = clusterObj.AddComponent<CardNode>();
+		keepCardNode = keepCardObj.AddComponent<CardNode>();
 		DontDestroyOnLoad(keepCardNode);
 		
-		keepCardNodeList = clusterObj.AddComponent<CardNodeList>();
+		keepCardNodeList = keepCardObj.AddComponent<CardNodeList>();
 		DontDestroyOnLoad(keepCardNodeList);
 	}
 
@@ -200,15 +200,15 @@ public class CardBox : MonoBehaviour {
 				IDictionary mCardData = (IDictionary)data["MCard"];
 				
 				
-				CardDownload access = GameObject.Find("CardDownload").GetComponent<CardDownload>();
+				CardDownload cardDownload = GameObject.Find("CardDownload").GetComponent<CardDownload>();
 				
 				if (mCardData["reserv"].ToString() == "1")
 				{
-					access.downloadCard(mCardData["id"].ToString(), mCardData["image"].ToString());
+					cardDownload.downloadCard(mCardData["id"].ToString(), mCardData["image"].ToString());
 				}
 				else
 				{
-					access.downloadCardForMaterial(mCardData["id"].ToString(), mCardData["image"].ToString());
+					cardDownload.downloadCardForMaterial(mCardData["id"].ToString(), mCardData["image"].ToString());
 				}
 				
 				// カードボタンのプレハブ設定
@@ -235,10 +235,10 @@ public class CardBox : MonoBehaviour {
 				card.GetComponent<CardNode>().exp = "" + tUserCardData["exp"];
 				
 				// カード格納
-				GameObject cluster = new GameObject("CardNode");
+				GameObject cardNodeObj = new GameObject("CardNode");
 				
 				// プレハブからインスタンス作成
-				CardNode node = cluster.AddComponent<CardNode>();
+				CardNode node = cardNodeObj.AddComponent<CardNode>();
 				node.tUserCardId = "" + tUserCardData["id"];
 				node.mCardId = "" + mCardData["id"];
 				node.cardName = "" + mCardData["name"];
@@ -260,9 +260,9 @@ public class CardBox : MonoBehaviour {
 				node.isFavorite = tUserCardData["is_favorite"].ToString() == "1";
 				node.exp = "" + tUserCardData["exp"];
 				
-				DontDestroyOnLoad(cluster);
+				DontDestroyOnLoad(cardNodeObj);
 
-				keepCardNodeList.cardNodeList.Add(cluster);
+				keepCardNodeList.cardNodeList.Add(cardNodeObj);
 				
 				// ボタン設定
 				UIButton btn = card.GetComponent<UIButton>();
@@ -375,8 +375,8 @@ public class CardBox : MonoBehaviour {
 	public void ClickSort()
 	{
 		GameObject sort = GameObject.Find("SortPullDown");
-        UIPopupList sortText = sort.GetComponent<UIPopupList>();
-		PlayerPrefs.SetString("CARD_ORDER",Base64.ToBase64(sortText.value));
+        UIPopupList sortPulldown = sort.GetComponent<UIPopupList>();
+		PlayerPrefs.SetString("CARD_ORDER",Base64.ToBase64(sortPulldown.value));
 		GetTCardList();
 	}
 	
