@@ -74,8 +74,8 @@ public class CardEvolutionBox : MonoBehaviour {
 			Destroy(child.gameObject);
 		}
 
-		MUser nv = MUser.createLoadData();
-		String limitNum = null;
+		MUser user = MUser.createLoadData();
+		String sortOrder = null;
 		String zokusei = null;
 
 		//屬性のソート
@@ -91,41 +91,41 @@ public class CardEvolutionBox : MonoBehaviour {
 		GameObject pullDownTextObj;
 		pullDownTextObj = GameObject.Find ("SortPullDown");
 		UILabel pullDownLabel = pullDownTextObj.GetComponent<UILabel>();
-		// limitNum holds an ORDER BY fragment chosen by matching the label text, so the Japanese
+		// sortOrder holds an ORDER BY fragment chosen by matching the label text, so the Japanese
 		// strings must match the pull-down entries exactly. An unknown label leaves it null.
 		if(pullDownLabel.text.Length != 0) {
 			if (pullDownLabel.text.Contains("最新獲得順")) {
-				limitNum = "TUserCard.created DESC";
+				sortOrder = "TUserCard.created DESC";
 			}else if(pullDownLabel.text.Contains("LVが高い順")){
-				limitNum = "TUserCard.level DESC"; 
+				sortOrder = "TUserCard.level DESC"; 
 			}else if(pullDownLabel.text.Contains("LVが低い順")){
-				limitNum = "TUserCard.level"; 
+				sortOrder = "TUserCard.level"; 
 			}else if(pullDownLabel.text.Contains("攻撃力が高い順")){
-				limitNum = "TUserCard.attack DESC"; 
+				sortOrder = "TUserCard.attack DESC"; 
 			}else if(pullDownLabel.text.Contains("攻撃力が低い順")){
-				limitNum = "TUserCard.attack";
+				sortOrder = "TUserCard.attack";
 			}else if(pullDownLabel.text.Contains("防御力が高い順")){
-				limitNum = "TUserCard.defence DESC";
+				sortOrder = "TUserCard.defence DESC";
 			}else if(pullDownLabel.text.Contains("防御力が低い順")){
-				limitNum = "TUserCard.defence";
+				sortOrder = "TUserCard.defence";
 			}else if(pullDownLabel.text.Contains("レア度が高い順")){
-				limitNum = "MCard.shinka DESC";
+				sortOrder = "MCard.shinka DESC";
 			}else if(pullDownLabel.text.Contains("レア度が低い順")){
-				limitNum = "MCard.shinka";
+				sortOrder = "MCard.shinka";
 			}else if(pullDownLabel.text.Contains("攻撃コストが高い順")){
-				limitNum = "TUserCard.a_cost DESC";
+				sortOrder = "TUserCard.a_cost DESC";
 			}else if(pullDownLabel.text.Contains("攻撃コストが低い順")){
-				limitNum = "TUserCard.a_cost";
+				sortOrder = "TUserCard.a_cost";
 			}else if(pullDownLabel.text.Contains("防御コストが高い順")){
-				limitNum = "TUserCard.d_cost DESC";
+				sortOrder = "TUserCard.d_cost DESC";
 			}else if(pullDownLabel.text.Contains("防御コストが低い順")){
-				limitNum = "TUserCard.d_cost";
+				sortOrder = "TUserCard.d_cost";
 			}
 		}
 
 		//ローディング
 		ConnectDialog.Instance.ShowDialog();
-		HttpApi.Instance.GetTCardList(new HttpApi.connectCallback(getCardList), nv.id, zokusei, limitNum);
+		HttpApi.Instance.GetTCardList(new HttpApi.connectCallback(getCardList), user.id, zokusei, sortOrder);
 	}
 	
 	/// <summary>
@@ -186,8 +186,8 @@ public class CardEvolutionBox : MonoBehaviour {
 
 				UIButton button = cardNode.GetComponent<UIButton>();
 				button.onClick = onClick;
-				// The click handler's first parameter is bound to the prefab reference, not to the
-				// instance that AddChild returns.
+				// The click handler's first parameter is bound to the prefab; the copy AddChild makes
+				// has it bound to that copy, so ClickCardDetail gets the tapped node.
 				EventDelegate.Parameter eventParameter = clickEvent.parameters[0];
 				eventParameter.obj = cardNode;
 				

@@ -45,7 +45,7 @@ public class CardUpgradeBox : MonoBehaviour {
         }
         
         // The disabled tab marks the active filter, so "all" starts disabled and GetTCardList
-        // reads the tabs' enabled state to pick rareTitleId.
+        // reads the tabs' enabled state to pick zokusei.
         showAllTab.isEnabled = false;
         showAllSetsu.isEnabled = true;
         showAllGetsu.isEnabled = true;
@@ -79,17 +79,17 @@ public class CardUpgradeBox : MonoBehaviour {
         
         MUser muser = MUser.createLoadData();
         string orderBy = null;
-        string rareTitleId = null;
+        string zokusei = null;
 
-        // A null rareTitleId means no filter: only the "all" tab is disabled.
+        // A null zokusei means no filter: only the "all" tab is disabled.
         if(!showAllSetsu.isEnabled) {
-            rareTitleId = "1";
+            zokusei = "1";
         } else if(!showAllGetsu.isEnabled) {
             //ツキ
-            rareTitleId = "2";
+            zokusei = "2";
         } else if(!showAllKa.isEnabled) {
             //カ
-            rareTitleId = "3";
+            zokusei = "3";
         }
 
         GameObject obj = GameObject.Find("SortPullDown");
@@ -129,7 +129,7 @@ public class CardUpgradeBox : MonoBehaviour {
         
         // The wait overlay stays up until getCardList closes it.
         ConnectDialog.Instance.ShowDialog();
-        HttpApi.Instance.GetTCardList(new HttpApi.connectCallback(getCardList), muser.id, rareTitleId, orderBy);
+        HttpApi.Instance.GetTCardList(new HttpApi.connectCallback(getCardList), muser.id, zokusei, orderBy);
     }
 
     /// <summary>
@@ -152,8 +152,8 @@ public class CardUpgradeBox : MonoBehaviour {
             // Entries carrying an MUser block are skipped, as they are not card rows.
             if(map.Contains("MUser")) { continue; }
             List<EventDelegate> callbackList = new List<EventDelegate>();
-            EventDelegate back1 = new EventDelegate(this, "ClickCardDetail");
-            callbackList.Add(back1);
+            EventDelegate clickEvent = new EventDelegate(this, "ClickCardDetail");
+            callbackList.Add(clickEvent);
 
             IDictionary tUserCard = map["TUserCard"] as IDictionary;
             IDictionary mCard = map["MCard"] as IDictionary;
@@ -188,7 +188,7 @@ public class CardUpgradeBox : MonoBehaviour {
             UIButton btn = obj.GetComponent<UIButton>();
             // The click delegate's single parameter is bound to the node, so ClickCardDetail
             // receives it as its GameObject argument.
-            EventDelegate.Parameter param = back1.parameters[0];
+            EventDelegate.Parameter param = clickEvent.parameters[0];
             param.obj = obj;
             btn.onClick = callbackList;
 
