@@ -119,13 +119,13 @@ public class CardEvolution : MonoBehaviour {
     /// </summary>
     private void SetUpgradeCard() {
         // 進化したいカードを設定する
-        GameObject scrollView = GameObject.Find("EvolutionNode");
+        GameObject evolutionNode = GameObject.Find("EvolutionNode");
         // The target card's node shows its level and costs from the card chosen on the card box
         // screen.
-        UILabel label_level = scrollView.transform.FindChild("level").GetComponent<UILabel>();
-        UILabel label_attack_cost = scrollView.transform.FindChild("attackCost").GetComponent<UILabel>();
-        UILabel label_defence_cost = scrollView.transform.FindChild("defenceCost").GetComponent<UILabel>();
-        UI2DSprite sprite = scrollView.transform.FindChild("thumb").GetComponent<UI2DSprite>();
+        UILabel label_level = evolutionNode.transform.FindChild("level").GetComponent<UILabel>();
+        UILabel label_attack_cost = evolutionNode.transform.FindChild("attackCost").GetComponent<UILabel>();
+        UILabel label_defence_cost = evolutionNode.transform.FindChild("defenceCost").GetComponent<UILabel>();
+        UI2DSprite sprite = evolutionNode.transform.FindChild("thumb").GetComponent<UI2DSprite>();
         sprite.sprite2D = CardData.getThumbSprite(CardBox.keepCardNode.mCardId);
         label_level.text   = "LV： " + CardBox.keepCardNode.level;
         label_attack_cost.text = "攻撃コスト： " + CardBox.keepCardNode.attackCost;

@@ -64,10 +64,10 @@ public class CardEvolutionConform : MonoBehaviour {
 
 	public void ImplOnEvolution(string text){
 		Debug.Log (text);
-		Dictionary<string, object> json1;
-		json1 = Json.Deserialize (text) as Dictionary<string, object>;
-		if(json1 != null){
-			IDictionary data = json1["data"] as IDictionary;
+		Dictionary<string, object> json;
+		json = Json.Deserialize (text) as Dictionary<string, object>;
+		if(json != null){
+			IDictionary data = json["data"] as IDictionary;
 			if(data != null){
 				IDictionary userCard = (IDictionary)data["TUserCard"];		//User進化後カード
 				IDictionary mCard = (IDictionary)data["MCard"];				//Mカード
@@ -105,7 +105,7 @@ public class CardEvolutionConform : MonoBehaviour {
 				//アニメーションへ遷移
 				Application.LoadLevel ("CardEvolutionAnimation");
 			}else{
-				var errorMessage = json1["error"] as String;
+				var errorMessage = json["error"] as String;
 				if(errorMessage != null){
 					// The dialog is shown after LoadLevel is called, so DialogManager must outlive
 					// the scene change for the error to show.

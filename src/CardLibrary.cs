@@ -90,7 +90,7 @@ public class CardLibrary : MonoBehaviour {
                 // ClickCardDetail knows which card was pressed.
                 EventDelegate onClickDelegate = new EventDelegate (this, "ClickCardDetail");
                 onClickList.Add (onClickDelegate);
-                var mCardHistory = userCardHistory["TUserCardHistory"] as IDictionary;
+                var tCardHistory = userCardHistory["TUserCardHistory"] as IDictionary;
                 var mCard = userCardHistory["MCard"] as IDictionary;
                 // ゲーム本編用オブジェクトを作成
                 GameObject cardNode = Resources.Load<GameObject>("Images/CardBox/Node");
@@ -106,7 +106,7 @@ public class CardLibrary : MonoBehaviour {
                 UI2DSprite thumb = cardNode.transform.FindChild ("thumb").GetComponent<UI2DSprite>();
                 UIButton thumbButton = cardNode.GetComponent<UIButton> ();
                 // 未取得カードの場合はクリックできないように
-                if (mCardHistory ["id"] != null) {
+                if (tCardHistory ["id"] != null) {
                     thumb.sprite2D = CardData.getThumbSprite (mCard ["id"].ToString());
                     onClickDelegate.parameters[0].obj = cardNode;
                     thumbButton.onClick = onClickList;

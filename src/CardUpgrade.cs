@@ -97,7 +97,7 @@ public class CardUpgrade : MonoBehaviour {
                 var mCard = userCard["MCard"] as IDictionary;
                 var tUserCard = userCard["TUserCard"] as IDictionary;
 
-                // Prefab asset again, not an instance; AddChild below makes the copy.
+                // The prefab asset, not an instance; AddChild below makes the copy.
                 GameObject CardNode = Resources.Load<GameObject>("Images/CardUpgrade/UpgradeNode");
                 CardNode cn = CardNode.GetComponent<CardNode>();
                 cn.tUserCardId = ""+tUserCard["id"];
