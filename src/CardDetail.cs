@@ -192,10 +192,10 @@ public class CardDetail : MonoBehaviour {
 
             if (root != null)
             {
-                IDictionary muser = (IDictionary)root[ "TUserCard" ];
+                IDictionary leaderCard = (IDictionary)root[ "TUserCard" ];
 
-                attackCost = int.Parse(muser["a_cost"].ToString());
-                defenceCost = int.Parse(muser["d_cost"].ToString());
+                attackCost = int.Parse(leaderCard["a_cost"].ToString());
+                defenceCost = int.Parse(leaderCard["d_cost"].ToString());
             }
         }
 

@@ -64,7 +64,7 @@ public class CardEvolutionAnimation : MonoBehaviour {
 		UI2DSprite materialThumb3 = materialCard3.GetComponent<UI2DSprite>();
 		UI2DSprite materialThumb4 = materialCard4.GetComponent<UI2DSprite>();
 		UI2DSprite materialThumb5 = materialCard5.GetComponent<UI2DSprite>();
-		UI2DSprite upgradedCirclingThumb1 = EvolutionCardCircle1.GetComponent<UI2DSprite>();
+		UI2DSprite upgradeCirclingThumb1 = EvolutionCardCircle1.GetComponent<UI2DSprite>();
 		UI2DSprite materialCirclingThumb2 = EvolutionCardCircle2.GetComponent<UI2DSprite>();
 		UI2DSprite materialCirclingThumb3 = EvolutionCardCircle3.GetComponent<UI2DSprite>();
 		UI2DSprite materialCirclingThumb4 = EvolutionCardCircle4.GetComponent<UI2DSprite>();
@@ -74,7 +74,7 @@ public class CardEvolutionAnimation : MonoBehaviour {
 		upgradeThumb.sprite2D = CardData.getSprite( CardBox.keepCardNode.mCardId );
 		// Circle 1 shows the base card; circles 2 to 6 show the materials in the same reversed
 		// order as the material slots.
-		upgradedCirclingThumb1.sprite2D = CardData.getSprite( CardBox.keepCardNode.mCardId );
+		upgradeCirclingThumb1.sprite2D = CardData.getSprite( CardBox.keepCardNode.mCardId );
 		upgradedThumb.sprite2D = CardData.getSprite( cu.newCardItem.mCardId );
 		charaName.text = cu.newCardItem.cardName;
 		gotCardComment.GetComponent<UILabel>().text = cu.newCardItem.comment;

@@ -6,8 +6,8 @@ using System.Collections.Generic;
 /// </summary>
 public class CardNode : MonoBehaviour {
     /// <summary>
-    /// Every value is kept as a string, built by concatenating the raw JSON value with "", so a
-    /// missing key becomes an empty string.
+    /// Every value but the two flags is kept as a string, built by concatenating the raw JSON
+    /// value with "", so a missing key becomes an empty string.
     /// </summary>
     public string tUserCardId;
     public string mCardId;
