@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// J8 card box and detail, J11 card dispose, J12 card library.
+	// Card box and detail, card dispose, card library.
 	public class CardsTests
 	{
 		// The saved profile of player 101, as logging in leaves it.

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// J7 Gacha and J17 Shop: the player 101 as login saved him.
+	// Gacha and shop: the player 101 as login saved him.
 	public class GachaShopTests
 	{
 		static Play Player101(Play play, string coin = "5000", string tousei = "10", string ticket = "0", string age = "2")

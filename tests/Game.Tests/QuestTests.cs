@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// J5 Quest (Quest, StageList, Stage, BossAppear, FriendListForBattle, BossBattle) and
-	// J6 Event boss (EventBossAppear, EventBossBattle, EventBossResult, EventBossEnd).
+	// Quest (Quest, StageList, Stage, BossAppear, FriendListForBattle, BossBattle) and
+	// event boss (EventBossAppear, EventBossBattle, EventBossResult, EventBossEnd).
 	public class QuestTests
 	{
 		// Player 101 as login and the download screen leave him: profile, full stamina, level bounds, images.
@@ -33,7 +33,7 @@ namespace Game.Tests
 		static float Slider(string name) { return Player.Lookup(name).GetComponent<UISlider>().value; }
 
 		[Fact]
-		public void QuestJob_PlayAStageThenBeatTheBossWithAFriendsCard()
+		public void Quest_PlayAStageThenBeatTheBossWithAFriendsCard()
 		{
 			using (Play p = Player101((n, j) => n == "MQuests/get_info_before_boss_battle" ? j.Replace("\"hp\": \"3000\"", "\"hp\": \"700\"") : j))
 			{
@@ -201,7 +201,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EventBossJob_FightWinRewardsAndDamageRanking()
+		public void EventBoss_FightWinRewardsAndDamageRanking()
 		{
 			using (Play p = Player101())
 			{
