@@ -13,7 +13,7 @@ namespace Game.Tests
 			return new Play(edit).LoggedIn();
 		}
 
-		static bool Shown(string path) { return UnityEngine.Player.Lookup(path) != null; }
+		static bool Shown(string path) { return Player.Lookup(path) != null; }
 
 		[Fact]
 		public void CardBoxSortsOpensACardSetsFavouriteAndLeaderAndShowsTheImage()
@@ -39,7 +39,7 @@ namespace Game.Tests
 				Assert.False(Shown("ButtonSetLeader"));
 
 				play.Do("call cardDispClick");
-				Assert.Equal("CardDisp", UnityEngine.Player.scene);
+				Assert.Equal("CardDisp", Player.scene);
 				play.Do("call cardClick", "call ClickBack");
 				Assert.Equal("LVが高い順            ▼", play.Label("SortPullDown"));
 				Assert.DoesNotContain("error:", play.Output);
@@ -81,7 +81,7 @@ namespace Game.Tests
 			{
 				play.Do("call ClickDeckEdit", "dialog ok");
 				Assert.Contains("dialog: カードの所持数が、最大数を超えています。", play.Output);
-				Assert.Equal("CardBox", UnityEngine.Player.scene);
+				Assert.Equal("CardBox", Player.scene);
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace Game.Tests
 				Assert.Equal("5050", PlayerPrefs.GetString("muser_coin"));
 				Assert.True(Shown("Success View"));
 				play.Do("call ClickEnd");
-				Assert.Equal("CardDisposeBox", UnityEngine.Player.scene);
+				Assert.Equal("CardDisposeBox", Player.scene);
 				Assert.DoesNotContain("error:", play.Output);
 			}
 		}
@@ -116,21 +116,21 @@ namespace Game.Tests
 				play.Do("call ClickBack", "click Node#3", "call ClickDispose", "call ClickDispose", "call ClickDisposeCANCEL");
 				Assert.True(Shown("Scroll View") && !Shown("Dispose View"));
 				play.Do("call ClickBack");
-				Assert.Equal("CardBox", UnityEngine.Player.scene);
+				Assert.Equal("CardBox", Player.scene);
 
 				play.Do("scene CardDisposeBox");
 				Assert.Equal("1003 1004 1005 1006 ", Ids());
 				// opened from the dispose box, back returns to the dispose box
 				play.Do("click Node", "call ClickBack");
-				Assert.Equal("CardDisposeBox", UnityEngine.Player.scene);
+				Assert.Equal("CardDisposeBox", Player.scene);
 			}
 		}
 
 		static string Ids()
 		{
 			string ids = "";
-			for (int i = 1; UnityEngine.Player.Lookup("Scroll View/Node#" + i) != null; i++)
-				ids += UnityEngine.Player.Lookup("Scroll View/Node#" + i).GetComponent<CardNode>().tUserCardId + " ";
+			for (int i = 1; Player.Lookup("Scroll View/Node#" + i) != null; i++)
+				ids += Player.Lookup("Scroll View/Node#" + i).GetComponent<CardNode>().tUserCardId + " ";
 			return ids;
 		}
 
@@ -141,19 +141,19 @@ namespace Game.Tests
 			{
 				play.Do("scene CardLibrary");
 				Assert.Contains("get_card_history_list data[TUserCardHistory][m_user_id]=101", play.Output);
-				Assert.Equal("Images/unknown", UnityEngine.Player.Lookup("Node/thumb#2").GetComponent<UI2DSprite>().sprite2D.name);
+				Assert.Equal("Images/unknown", Player.Lookup("Node/thumb#2").GetComponent<UI2DSprite>().sprite2D.name);
 				play.Do("click Node#2");
-				Assert.Equal("CardLibrary", UnityEngine.Player.scene);
+				Assert.Equal("CardLibrary", Player.scene);
 
 				play.Do("call ClickKa");
 				Assert.Contains("data[MCard][zokusei]=3", play.Output);
 				play.Do("click Node#6");
-				Assert.Equal("CardLibraryDetail", UnityEngine.Player.scene);
+				Assert.Equal("CardLibraryDetail", Player.scene);
 				Assert.Equal("花の精ツバキ", play.Label("CharaName"));
 				Assert.Equal("花", play.Label("Zokusei"));
-				Assert.Equal("Images/CardDetail/katananameBG_f", UnityEngine.Player.Lookup("CharaNameBG").GetComponent<UI2DSprite>().sprite2D.name);
+				Assert.Equal("Images/CardDetail/katananameBG_f", Player.Lookup("CharaNameBG").GetComponent<UI2DSprite>().sprite2D.name);
 				play.Do("call ClickBack");
-				Assert.Equal("CardLibrary", UnityEngine.Player.scene);
+				Assert.Equal("CardLibrary", Player.scene);
 				Assert.DoesNotContain("error:", play.Output);
 			}
 		}

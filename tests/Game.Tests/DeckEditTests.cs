@@ -24,8 +24,8 @@ namespace Game.Tests
 			using (Play p = Player101(new Play((name, json) => name == "TUserCards/get_card_list_for_deck" ? json.Replace("\"data\": [", "\"data\": [{\"MUser\": {\"id\": \"101\"}},") : json)))
 			{
 				p.Begin("DeckEdit");
-				Assert.Equal("雪月の陣", UnityEngine.Player.Lookup("deckName1").GetComponent<UIInput>().value);
-				Assert.Equal("攻撃デッキ2", UnityEngine.Player.Lookup("deckName2").GetComponent<UIInput>().value);
+				Assert.Equal("雪月の陣", Player.Lookup("deckName1").GetComponent<UIInput>().value);
+				Assert.Equal("攻撃デッキ2", Player.Lookup("deckName2").GetComponent<UIInput>().value);
 
 				p.Do("input deckName2 速攻", "call attackDeckName2Change", "call attack1Edit");
 				Assert.Contains("server: POST /api/TUserDecks/update_name id=101&type=1&num=2&name=速攻", p.Output);

@@ -23,17 +23,17 @@ namespace Game.Tests
 			{
 				p.Do("call ClickGacha", "dialog yes");
 				Assert.Contains("server: POST /api/MSeasonGachas/try_gacha data[id]=101&data[coin]=5000", p.Output);
-				Assert.Equal("GachaAnimation", UnityEngine.Player.scene);
+				Assert.Equal("GachaAnimation", Player.scene);
 				Assert.Equal("4900", PlayerPrefs.GetString("muser_coin"));
 				Assert.Null(p.Label("gotCardComment"));
 				// The cut effect is hidden until the reveal shows it.
-				UnityEngine.Player.Lookup("effect").SetActive(false);
+				Player.Lookup("effect").SetActive(false);
 				p.Do("touch");
-				Assert.NotNull(UnityEngine.Player.Lookup("effect"));
+				Assert.NotNull(Player.Lookup("effect"));
 				Assert.Equal("花の弓使いサクラ", p.Label("CharaName"));
 				Assert.Equal("花びらと共に矢を放つ。", p.Label("gotCardComment"));
 				p.Do("call ClickExit");
-				Assert.Equal("GachaMenu", UnityEngine.Player.scene);
+				Assert.Equal("GachaMenu", Player.scene);
 				Assert.Equal("4900", p.Label("coin"));
 			}
 		}
@@ -65,7 +65,7 @@ namespace Game.Tests
 				Assert.Equal(2, Count(p.Output, "dialog: 刀精が足りません。"));
 				Assert.DoesNotContain("try_", p.Output);
 				p.Do("call ClickRareGacha", "dialog yes");
-				Assert.Equal("Shop", UnityEngine.Player.scene);
+				Assert.Equal("Shop", Player.scene);
 			}
 			using (Play p = Player101(new Play((name, json) => name == "TUserCards/get_card_count" ? json.Replace("6", "50") : json)).Begin("GachaMenu"))
 			{
@@ -98,12 +98,12 @@ namespace Game.Tests
 				p.Do("dialog ok", "call shopClick", "call over20Click");
 				Assert.Contains("server: POST /api/MUsers/update_age id=101&age=20", p.Output);
 				Assert.Equal("2", PlayerPrefs.GetString("muser_age"));
-				Assert.Equal("ItemList", UnityEngine.Player.scene);
+				Assert.Equal("ItemList", Player.scene);
 				p.Do("call buyClick tosei6");
 				Assert.Contains("dialog: 購入できませんでした。", p.Output);
 				Assert.Equal(1, Count(p.Output, "tousei_count_update"));
 				p.Do("dialog ok", "scene Shop", "call shopClick");
-				Assert.Equal("ItemList", UnityEngine.Player.scene);
+				Assert.Equal("ItemList", Player.scene);
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace Game.Tests
 			{
 				StoreEvents.OnMarketPurchase(Tosei.TOSEI_6_PACK, "", null);
 				StoreEvents.OnMarketPurchase(Tosei.TOSEI_WOMAN_12_PACK, "", null);
-				UnityEngine.Player.Settle();
+				Player.Settle();
 				Assert.Contains("tousei_count_update id=101&tousei_count=6&payment=1", p.Output);
 				Assert.Contains("tousei_count_update id=101&tousei_woman_count=12&payment=1", p.Output);
 				Assert.Equal(2, Count(p.Output, "dialog: 刀精を購入しました。"));
