@@ -11,18 +11,18 @@ public static class Base64 {
 	}
 
 	public static string spaceandpulldown(string s){
-		string professionalism = string.Empty;
+		string padding = string.Empty;
 		// Padding widths are tuned per sort label so the arrow lines up in the pulldown; other
 		// labels get one space.
 		if(s == "最新獲得順" ){
-			professionalism = "             ▼";
+			padding = "             ▼";
 		}else if(s== "LVが高い順" || s == "LVが低い順"){
-			professionalism = "            ▼";
+			padding = "            ▼";
 		}else if(s== "攻撃力が高い順" || s == "攻撃力が低い順" || s == "防御力が高い順" || s =="防御力が低い順" || s == "レア度が高い順" || s == "レア度が低い順"){
-			professionalism = "      ▼";
+			padding = "      ▼";
 		}else{
-			professionalism = " ▼";
+			padding = " ▼";
 		}
-		return professionalism;
+		return padding;
 	}
 }

@@ -8,7 +8,7 @@ public class ConnectDialog : MonoBehaviour {
 
     private static ConnectDialog instance;
     public GameObject dialog;
-    private GameObject footerStab;
+    private GameObject footerTab;
 
     public static ConnectDialog Instance {
         get {
@@ -48,12 +48,12 @@ public class ConnectDialog : MonoBehaviour {
 
         // The footer is looked up once and cached; a later scene's footer is found only if the
         // cached one was destroyed.
-        if(footerStab == null) {
-            footerStab = GameObject.Find("Footer");
+        if(footerTab == null) {
+            footerTab = GameObject.Find("Footer");
         }
 
-        if(footerStab != null) {
-            footerStab.SetActive(false);
+        if(footerTab != null) {
+            footerTab.SetActive(false);
         }
     }
 
@@ -68,8 +68,8 @@ public class ConnectDialog : MonoBehaviour {
             instance.dialog.SetActive(false);
         }
 
-        if(footerStab != null) {
-            footerStab.SetActive(true);
+        if(footerTab != null) {
+            footerTab.SetActive(true);
         }
     }
 }

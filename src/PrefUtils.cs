@@ -16,16 +16,14 @@ public class PrefUtils {
 
 	public string toBase64(string text) {
 		if (!string.Empty.Equals(text)) {
-			string encoded = Convert.ToBase64String(Encoding.Unicode.GetBytes(text));
-			return encoded;
+			return Convert.ToBase64String(Encoding.Unicode.GetBytes(text));
 		}
 		return string.Empty;
 	}
 
 	public string toPlainText(string text) {
 		if (!string.Empty.Equals(text)) {
-			string decoded = Encoding.Unicode.GetString(Convert.FromBase64String(text));
-			return decoded;
+			return Encoding.Unicode.GetString(Convert.FromBase64String(text));
 		}
 		return string.Empty;
 	}
