@@ -31,18 +31,18 @@ public class HttpApi : MonoBehaviour{
 		return form;
 	}
 
-	private Dictionary<string, object> jointDictionary(Dictionary<string, object> from, Dictionary<string, object> to)
+	private Dictionary<string, object> jointDictionary(Dictionary<string, object> target, Dictionary<string, object> source)
 	{
-		foreach(KeyValuePair<string, object> entry in to)
+		foreach(KeyValuePair<string, object> entry in source)
 		{
-			from.Add(entry.Key, entry.Value.ToString());
+			target.Add(entry.Key, entry.Value.ToString());
 		}
-		return from;
+		return target;
 	}
 
-	private WWW createConnector(string url, WWWForm entries)
+	private WWW createConnector(string url, WWWForm form)
 	{
-		return new WWW(url, entries.data, hsHeader);
+		return new WWW(url, form.data, hsHeader);
 	}
 
 	private IEnumerator connect(WWW api, connectCallback callback)
@@ -1285,15 +1285,15 @@ public class HttpApi : MonoBehaviour{
 	/**
 	 * カード進化
 	 */
-	public void UpgradeUserCard(connectCallback callback, string upgradeTUserCardId, IList<CardNode> materialTUserCardIds){
+	public void UpgradeUserCard(connectCallback callback, string upgradeTUserCardId, IList<CardNode> materialCards){
 		
 		string url = Const.API_URL+ "TUserCards/upgread_user_card";
 		
 		Dictionary<string, object> dic = new Dictionary<string, object>();
 		dic.Add("data[id]", upgradeTUserCardId);
 		
-		for(int i = 0; i < materialTUserCardIds.Count; i += 1){
-			dic.Add("data[materials][" + i + "]" , materialTUserCardIds[i].tUserCardId);
+		for(int i = 0; i < materialCards.Count; i += 1){
+			dic.Add("data[materials][" + i + "]" , materialCards[i].tUserCardId);
 		}
 		
 		WWWForm form = createForm(dic);
@@ -1307,15 +1307,15 @@ public class HttpApi : MonoBehaviour{
 	/**
 	 * 進化する前にデッキの確認ロジックを通す
 	 */
-	public void beforeUpgradeUserCard(connectCallback callback, string upgradeTUserCardId, IList<CardNode> materialTUserCardIds){
+	public void beforeUpgradeUserCard(connectCallback callback, string upgradeTUserCardId, IList<CardNode> materialCards){
 		
 		string url = Const.API_URL+ "TUserCards/before_upgrade_check";
 		
 		Dictionary<string, object> dic = new Dictionary<string, object>();
 		dic.Add("data[id]", upgradeTUserCardId);
 		
-		for(int i = 0; i < materialTUserCardIds.Count; i += 1){
-			dic.Add("data[materials][" + i + "]" , materialTUserCardIds[i].tUserCardId);
+		for(int i = 0; i < materialCards.Count; i += 1){
+			dic.Add("data[materials][" + i + "]" , materialCards[i].tUserCardId);
 		}
 		
 		WWWForm form = createForm(dic);
@@ -1329,15 +1329,15 @@ public class HttpApi : MonoBehaviour{
 	/**
 	 * カードのExp全振り
 	 */
-	public void EvolutionUserCard(connectCallback callback, string upgradeTUserCardId, IList<CardNode> materialTUserCardIds){
+	public void EvolutionUserCard(connectCallback callback, string upgradeTUserCardId, IList<CardNode> materialCards){
 		
 		string url = Const.API_URL+ "TUserCards/evolution_user_card";
 		
 		Dictionary<string, object> dic = new Dictionary<string, object>();
 		dic.Add("data[id]", upgradeTUserCardId);
 		
-		for(int i = 0; i < materialTUserCardIds.Count; i += 1){
-			dic.Add("data[materials][" + i + "]" , materialTUserCardIds[i].tUserCardId);
+		for(int i = 0; i < materialCards.Count; i += 1){
+			dic.Add("data[materials][" + i + "]" , materialCards[i].tUserCardId);
 		}
 		
 		WWWForm form = createForm(dic);
