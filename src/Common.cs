@@ -10,15 +10,15 @@ public class Common : MonoBehaviour {
     }
 
     void Start() {
-        GameObject divideStatus = GameObject.Find("ButtonStatusDivide");
+        GameObject statusButton = GameObject.Find("ButtonStatusDivide");
         GameObject dividestatus = GameObject.Find("dividestatus");
-        if(divideStatus != null) {
+        if(statusButton != null) {
             int point = PlayerPrefs.GetInt("NEXT_LEVEL_UP_POINT");
             if(point <= 0) {
                 GameObject.Find("ButtonStatusDivide").SetActive(false);
                 dividestatus.SetActive(false);
             } else {
-                divideStatus.SetActive(true);
+                statusButton.SetActive(true);
                 dividestatus.SetActive(true);
                 dividestatus.GetComponent<UILabel>().text = point.ToString();
             }

@@ -12,9 +12,7 @@ public class Sound : MonoBehaviour {
 	
 	public static Sound Instance {
 		get {
-			if (instance != null) {
-				
-			} else {
+			if (instance == null) {
 				GameObject go = new GameObject("Sound");
 				instance = go.AddComponent<Sound>();
 				DontDestroyOnLoad(instance);
