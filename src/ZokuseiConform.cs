@@ -10,8 +10,8 @@ using System.Collections.Generic;
 /// first card.
 /// </summary>
 public class ZokuseiConform : MonoBehaviour {
-  private GameObject setshDetail;
-  private GameObject getshDetail;
+  private GameObject setsuDetail;
+  private GameObject getsuDetail;
   private GameObject kaDetail;
   public static GameObject flg;
   private int selectGacha;
@@ -19,18 +19,18 @@ public class ZokuseiConform : MonoBehaviour {
   // Use this for initialization
   
   void Start () {
-    setshDetail = GameObject.Find("SetsuDetails");
-    getshDetail = GameObject.Find("GetsuDetails");
+    setsuDetail = GameObject.Find("SetsuDetails");
+    getsuDetail = GameObject.Find("GetsuDetails");
     kaDetail = GameObject.Find("KaDetails");
-    setshDetail.SetActive(false);
-    getshDetail.SetActive(false);
+    setsuDetail.SetActive(false);
+    getsuDetail.SetActive(false);
     kaDetail.SetActive(false);
     // The element is read from the name of the object ZokuseiSetting keeps alive; an unknown name
     // returns to that screen.
     if (ZokuseiSetting.zokuseiKeep.name.Equals("setsu")) {
-      setshDetail.SetActive(true);
+      setsuDetail.SetActive(true);
     }else if (ZokuseiSetting.zokuseiKeep.name.Equals("getsu")) {
-      getshDetail.SetActive(true);
+      getsuDetail.SetActive(true);
     }else if (ZokuseiSetting.zokuseiKeep.name.Equals("ka")) {
       kaDetail.SetActive(true);
     }else{
@@ -157,9 +157,9 @@ public class ZokuseiConform : MonoBehaviour {
       IDictionary data = ht["data"] as IDictionary;
       
       if( data != null ){
-	GameObject gne = new GameObject();
+	GameObject cardNodeObj = new GameObject();
 	// The drawn card is kept on a scene-surviving object so the animation scene can read it.
-	GachaMenu.keepCardNode = gne.AddComponent<CardNode>();
+	GachaMenu.keepCardNode = cardNodeObj.AddComponent<CardNode>();
 	
 	DontDestroyOnLoad( GachaMenu.keepCardNode );
 	
