@@ -582,9 +582,9 @@ public class Loading : MonoBehaviour {
 			var _error = (Dictionary<string, object>)_dic ["error"];
 			if(_error == null){ 
 				var _data = (Dictionary<string, object>)_dic ["data"];
-				var _datAUser = (Dictionary<string, object>)_data ["MUser"];
+				var _dataMUser = (Dictionary<string, object>)_data ["MUser"];
 				// Merges server fields into the locally loaded user before saving it.
-				_muser = MUser.SetParams (_muser, _datAUser);
+				_muser = MUser.SetParams (_muser, _dataMUser);
 				MUser.SaveMUser (_muser);
 				Application.LoadLevel ("MyPage");
 			} else {
