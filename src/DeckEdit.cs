@@ -420,7 +420,7 @@ public class DeckEdit : MonoBehaviour {
 			if (!string.IsNullOrEmpty(name)) {
 				deckData.textObj.GetComponent<UIInput>().value = name;
 			} else {
-				deckData.textObj.GetComponent<UIInput>().value = ((int)type == 1 ? "攻撃" : "防御") + "デッキ" + num;
+				deckData.textObj.GetComponent<UIInput>().value = (type == 1 ? "攻撃" : "防御") + "デッキ" + num;
 			}
 			
 			CardNode cardNode = null;

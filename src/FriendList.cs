@@ -131,7 +131,7 @@ public class FriendList : MonoBehaviour {
         string user_id = targetIdObj.GetComponent<FriendNode>().friendId;
         // On Windows the confirmation dialog is skipped and the node is destroyed immediately.
         if(SystemInfo.operatingSystem.Contains("Windows")){
-            Destroy ((UnityEngine.Object)targetIdObj);
+            Destroy (targetIdObj);
             HttpApi.Instance.deleteTFriend (deleteAfter, PlayerPrefs.GetString ("muser_id"), user_id);
         }else{
             DialogManager.Instance.SetLabel("はい","いいえ","OK");
@@ -139,7 +139,7 @@ public class FriendList : MonoBehaviour {
                 if(result){
                     // The node is removed before the server answers, so a failed delete leaves it
                     // missing until deleteAfter reloads the scene.
-                    Destroy ((UnityEngine.Object)targetIdObj);
+                    Destroy (targetIdObj);
                     ConnectDialog.Instance.ShowDialog();
                     HttpApi.Instance.deleteTFriend (deleteAfter, PlayerPrefs.GetString ("muser_id"), user_id);
                 }
@@ -326,13 +326,13 @@ public class FriendList : MonoBehaviour {
         // Refusing reuses deleteTFriend; on Windows it skips confirmation and the connecting
         // dialog.
         if(SystemInfo.operatingSystem.Contains("Windows")){
-            Destroy ((UnityEngine.Object)targetIdObj);
+            Destroy (targetIdObj);
 		    HttpApi.Instance.deleteTFriend (approval_deleteAfter, PlayerPrefs.GetString ("muser_id"), user_id);
         }else{
             DialogManager.Instance.SetLabel("はい","いいえ","OK");
             DialogManager.Instance.ShowSelectDialog("フレンド申請を拒否します。よろしいですか？",(bool result)=>{
                 if(result){
-                    Destroy ((UnityEngine.Object)targetIdObj);
+                    Destroy (targetIdObj);
                     ConnectDialog.Instance.ShowDialog();
 		            HttpApi.Instance.deleteTFriend (approval_deleteAfter, PlayerPrefs.GetString ("muser_id"), user_id);
                 }

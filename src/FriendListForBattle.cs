@@ -35,7 +35,7 @@ public class FriendListForBattle : MonoBehaviour
 		
 		ConnectDialog.Instance.CloseDialog ();
 
-		GameObject sv = (GameObject)GameObject.Find("Scroll View");
+		GameObject sv = GameObject.Find("Scroll View");
 
 		Dictionary<string,object> dict = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
 		bool isFriend = false;
@@ -50,7 +50,7 @@ public class FriendListForBattle : MonoBehaviour
 				IDictionary fMCard = (IDictionary)friend["MCard"];
 				IDictionary fTUserCard = (IDictionary)friend["TUserCard"];
 
-				GameObject fn = (GameObject) Resources.Load<GameObject>("Images/Friend/FriendNodeForBattle");
+				GameObject fn = Resources.Load<GameObject>("Images/Friend/FriendNodeForBattle");
 				GameObject fnGO = NGUITools.AddChild(sv, fn);  
 				fnGO.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:" + fFriendUser["login_date"];
 				fnGO.transform.Find("level").GetComponent<UILabel>().text = "Lv:" + fFriendUser["level"];
@@ -82,7 +82,7 @@ public class FriendListForBattle : MonoBehaviour
 			}
 			// Reposition runs once after all children are added, so the grid lays them out in one
 			// pass.
-			UIGrid grid = (UIGrid)sv.GetComponent<UIGrid>();
+			UIGrid grid = sv.GetComponent<UIGrid>();
 			grid.Reposition ();
 
 		}
@@ -105,9 +105,9 @@ public class FriendListForBattle : MonoBehaviour
 
 	public void okButtonClick(UnityEngine.Object id){
 		GameObject fn = (GameObject)id;
-		string cardId = (string)fn.GetComponent<FriendNode>().cardId;
-		int attack = (int)fn.GetComponent<FriendNode>().attack;
-		int deffence = (int)fn.GetComponent<FriendNode>().deffence;
+		string cardId = fn.GetComponent<FriendNode>().cardId;
+		int attack = fn.GetComponent<FriendNode>().attack;
+		int deffence = fn.GetComponent<FriendNode>().deffence;
 		// BossBattle reads the chosen friend card from these PlayerPrefs keys, so the key names
 		// must match there.
 		PlayerPrefs.SetString("BossBattleFriendCardId", cardId);

@@ -34,7 +34,7 @@ public class FriendListForPresent : MonoBehaviour
 		
 		ConnectDialog.Instance.CloseDialog ();
 
-		GameObject sv = (GameObject)GameObject.Find("Scroll View");
+		GameObject sv = GameObject.Find("Scroll View");
 
 		Dictionary<string,object> dict = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
 		// Stays false on an empty list or unparsable reply, sending the player back to
@@ -49,7 +49,7 @@ public class FriendListForPresent : MonoBehaviour
 				IDictionary fMCard = (IDictionary)friend["MCard"];
 				IDictionary fTUserCard = (IDictionary)friend["TUserCard"];
 
-				GameObject fn = (GameObject) Resources.Load<GameObject>("Images/Friend/FriendNodeForPresent");
+				GameObject fn = Resources.Load<GameObject>("Images/Friend/FriendNodeForPresent");
 				GameObject fnGO = NGUITools.AddChild(sv, fn); 
 				fnGO.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:" + fFriendUser["login_date"];
 				fnGO.transform.Find("level").GetComponent<UILabel>().text = "Lv:" + fFriendUser["level"];
@@ -75,7 +75,7 @@ public class FriendListForPresent : MonoBehaviour
 				kindofButton.onClick.Add(btn);
 
 			}
-			UIGrid grid = (UIGrid)sv.GetComponent<UIGrid>();
+			UIGrid grid = sv.GetComponent<UIGrid>();
 			grid.Reposition ();
 
 		}
@@ -92,7 +92,7 @@ public class FriendListForPresent : MonoBehaviour
 
 	public void okButtonClick(UnityEngine.Object id){
 		GameObject fn = (GameObject)id;
-		string friendId = (string)fn.GetComponent<FriendNode>().friendId;
+		string friendId = fn.GetComponent<FriendNode>().friendId;
 		// Depends on TreasureBoxNext having stored the selected treasure before this scene loaded;
 		// a null here throws.
 		TreasureNode treasureNode = TreasureBoxNext.keepSelectTreasureNode;

@@ -78,7 +78,7 @@ public class FriendRandomSearch : MonoBehaviour
 				}
 				// Counts shown rows; zero, including a failed parse, shows emptyDisp.
 				cnt = cnt + 1;
-				GameObject fn = (GameObject) Resources.Load<GameObject>("Images/Friend/RandomSearchNode");
+				GameObject fn = Resources.Load<GameObject>("Images/Friend/RandomSearchNode");
 				GameObject fnGO = NGUITools.AddChild(FriendRandomScrollView, fn);  
 
 				fnGO.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:" + fMUser["login_date"];
@@ -102,7 +102,7 @@ public class FriendRandomSearch : MonoBehaviour
 				kindofButton.onClick.Add(btn);
 				
 			}
-			UIGrid grid = (UIGrid)FriendRandomScrollView.GetComponent<UIGrid>();
+			UIGrid grid = FriendRandomScrollView.GetComponent<UIGrid>();
 			grid.Reposition ();
 
 		}
