@@ -76,8 +76,8 @@ public class FriendListForBattle : MonoBehaviour
 				EventDelegate btn = new EventDelegate (this, "okButtonClick");
 				EventDelegate.Parameter param = btn.parameters[0];
 				param.obj = fnGO;
-				UIButton kindofButton = fnGO.transform.Find("okbutton").GetComponent<UIButton>();
-				kindofButton.onClick.Add(btn);
+				UIButton okButton = fnGO.transform.Find("okbutton").GetComponent<UIButton>();
+				okButton.onClick.Add(btn);
 
 			}
 			// Reposition runs once after all children are added, so the grid lays them out in one

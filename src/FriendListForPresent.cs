@@ -71,8 +71,8 @@ public class FriendListForPresent : MonoBehaviour
 				EventDelegate btn = new EventDelegate (this, "okButtonClick");
 				EventDelegate.Parameter param = btn.parameters[0];
 				param.obj = fnGO;
-				UIButton kindofButton = fnGO.transform.Find("okbutton").GetComponent<UIButton>();
-				kindofButton.onClick.Add(btn);
+				UIButton okButton = fnGO.transform.Find("okbutton").GetComponent<UIButton>();
+				okButton.onClick.Add(btn);
 
 			}
 			UIGrid grid = sv.GetComponent<UIGrid>();

@@ -98,8 +98,8 @@ public class FriendRandomSearch : MonoBehaviour
 				EventDelegate btn = new EventDelegate (this, "detailButtonClick");
 				EventDelegate.Parameter param = btn.parameters[0];
 				param.obj = fnGO;
-				UIButton kindofButton = fnGO.transform.Find("okbutton").GetComponent<UIButton>();
-				kindofButton.onClick.Add(btn);
+				UIButton okButton = fnGO.transform.Find("okbutton").GetComponent<UIButton>();
+				okButton.onClick.Add(btn);
 				
 			}
 			UIGrid grid = FriendRandomScrollView.GetComponent<UIGrid>();
