@@ -423,13 +423,13 @@ public class MyPage : MonoBehaviour {
 				// each help request shows once across visits.
 				foreach(IDictionary row in dic) {
 					bool alreadyIn = false;
-					IDictionary mEventQuest = (IDictionary)row["TEventQuest"];
+					IDictionary tEventQuest = (IDictionary)row["TEventQuest"];
 					//参加済みイベントを除く
 					foreach (string id in splitedEvent) {
 						if ( string.IsNullOrEmpty(id)) {
 							continue;
 						}
-						if(id.Equals((string)mEventQuest["id"])){
+						if(id.Equals((string)tEventQuest["id"])){
 							alreadyIn = true;
 							break;
 						}
@@ -443,9 +443,9 @@ public class MyPage : MonoBehaviour {
 				// All returned ids are saved, including those already known, as the baseline for
 				// the next comparison.
 				foreach(IDictionary row in dic) {
-					IDictionary mEventQuest = (IDictionary)row["TEventQuest"];
+					IDictionary tEventQuest = (IDictionary)row["TEventQuest"];
 					setEventQuestNum++;
-					setVar = setVar + (string)mEventQuest["id"] + ",";
+					setVar = setVar + (string)tEventQuest["id"] + ",";
 				}
 
 				PlayerPrefs.SetInt("event_quest_count", setEventQuestNum);
