@@ -126,44 +126,44 @@ public class DeckEditDetail : MonoBehaviour {
 					GameObject.Find("deckNameLabel").GetComponent<UILabel>().text = (deckType == 1 ? "攻撃" : "防御") + "デッキ" + deckNum;
 				}
 				
-				IDictionary tUserCard = (IDictionary)dataObj["TUserCard1"];
-				if (tUserCard != null) {
-					IDictionary card = (IDictionary)tUserCard["MCard"];
-					setData(1, card, tUserCard);
+				IDictionary tUserCard1 = (IDictionary)dataObj["TUserCard1"];
+				if (tUserCard1 != null) {
+					IDictionary card = (IDictionary)tUserCard1["MCard"];
+					setData(1, card, tUserCard1);
 				} else {
 					setData(1, null, null);
 				}
 				
-				IDictionary tUserCard1 = (IDictionary)dataObj["TUserCard2"];
-				if (tUserCard1 != null) {
-					IDictionary card = (IDictionary)tUserCard1["MCard"];
-					setData(2, card, tUserCard1);
+				IDictionary tUserCard2 = (IDictionary)dataObj["TUserCard2"];
+				if (tUserCard2 != null) {
+					IDictionary card = (IDictionary)tUserCard2["MCard"];
+					setData(2, card, tUserCard2);
 				} else {
 					setData(2, null, null);
 				}
 				
-				IDictionary tUserCard2 = (IDictionary)dataObj["TUserCard3"];
-				if (tUserCard2 != null) {
-					IDictionary card = (IDictionary)tUserCard2["MCard"];
-					setData(3, card, tUserCard2);
+				IDictionary tUserCard3 = (IDictionary)dataObj["TUserCard3"];
+				if (tUserCard3 != null) {
+					IDictionary card = (IDictionary)tUserCard3["MCard"];
+					setData(3, card, tUserCard3);
 				} else {
 					setData(3, null, null);
 				}
 				
-				IDictionary tUserCard3 = (IDictionary)dataObj["TUserCard4"];
-				if (tUserCard3 != null) {
-					IDictionary card = (IDictionary)tUserCard3["MCard"];
-					setData(4, card, tUserCard3);
+				IDictionary tUserCard4 = (IDictionary)dataObj["TUserCard4"];
+				if (tUserCard4 != null) {
+					IDictionary card = (IDictionary)tUserCard4["MCard"];
+					setData(4, card, tUserCard4);
 				} else {
 					setData(4, null, null);
 				}
 				
 				// The leader's master card sits at the top level of "data", not inside "TUserCard"
 				// like the slot cards.
-				IDictionary tUserCard4 = (IDictionary)dataObj["TUserCard"];
-				if (tUserCard4 != null) {
+				IDictionary leaderTUserCard = (IDictionary)dataObj["TUserCard"];
+				if (leaderTUserCard != null) {
 					IDictionary card = (IDictionary)dataObj["MCard"];
-					setDataLeader(card, tUserCard4);
+					setDataLeader(card, leaderTUserCard);
 				} else {
 					setDataLeader(null, null);
 				}
@@ -176,34 +176,34 @@ public class DeckEditDetail : MonoBehaviour {
 					int _diffence = 0;
 					// A card without the cost key for this deck type adds nothing to cost, attack
 					// or defence.
-					if (tUserCard != null && tUserCard["a_cost"] != null) {
-						_nowCost = _nowCost + int.Parse(tUserCard["a_cost"].ToString());
-						card1Cost = int.Parse(tUserCard["a_cost"].ToString());
-						_attack = _attack + int.Parse(tUserCard["attack"].ToString());
-						_diffence = _diffence + int.Parse(tUserCard["defence"].ToString());
-					}
 					if (tUserCard1 != null && tUserCard1["a_cost"] != null) {
 						_nowCost = _nowCost + int.Parse(tUserCard1["a_cost"].ToString());
-						card2Cost = int.Parse(tUserCard1["a_cost"].ToString());
+						card1Cost = int.Parse(tUserCard1["a_cost"].ToString());
 						_attack = _attack + int.Parse(tUserCard1["attack"].ToString());
 						_diffence = _diffence + int.Parse(tUserCard1["defence"].ToString());
 					}
 					if (tUserCard2 != null && tUserCard2["a_cost"] != null) {
 						_nowCost = _nowCost + int.Parse(tUserCard2["a_cost"].ToString());
-						card3Cost = int.Parse(tUserCard2["a_cost"].ToString());
+						card2Cost = int.Parse(tUserCard2["a_cost"].ToString());
 						_attack = _attack + int.Parse(tUserCard2["attack"].ToString());
 						_diffence = _diffence + int.Parse(tUserCard2["defence"].ToString());
 					}
 					if (tUserCard3 != null && tUserCard3["a_cost"] != null) {
 						_nowCost = _nowCost + int.Parse(tUserCard3["a_cost"].ToString());
-						card4Cost = int.Parse(tUserCard3["a_cost"].ToString());
+						card3Cost = int.Parse(tUserCard3["a_cost"].ToString());
 						_attack = _attack + int.Parse(tUserCard3["attack"].ToString());
 						_diffence = _diffence + int.Parse(tUserCard3["defence"].ToString());
 					}
 					if (tUserCard4 != null && tUserCard4["a_cost"] != null) {
 						_nowCost = _nowCost + int.Parse(tUserCard4["a_cost"].ToString());
+						card4Cost = int.Parse(tUserCard4["a_cost"].ToString());
 						_attack = _attack + int.Parse(tUserCard4["attack"].ToString());
 						_diffence = _diffence + int.Parse(tUserCard4["defence"].ToString());
+					}
+					if (leaderTUserCard != null && leaderTUserCard["a_cost"] != null) {
+						_nowCost = _nowCost + int.Parse(leaderTUserCard["a_cost"].ToString());
+						_attack = _attack + int.Parse(leaderTUserCard["attack"].ToString());
+						_diffence = _diffence + int.Parse(leaderTUserCard["defence"].ToString());
 					}
 					nowCost = _nowCost;
 					costLabel.text = costLabel.text + _nowCost + "/" + PlayerPrefs.GetString("muser_a_cost");
@@ -212,34 +212,34 @@ public class DeckEditDetail : MonoBehaviour {
 					int _nowCost = 0;
 					int _attack  = 0;
 					int _diffence = 0;
-					if (tUserCard != null && tUserCard["d_cost"] != null) {
-						_nowCost = _nowCost + int.Parse(tUserCard["d_cost"].ToString());
-						card1Cost = int.Parse(tUserCard["d_cost"].ToString());
-						_attack = _attack + int.Parse(tUserCard["attack"].ToString());
-						_diffence = _diffence + int.Parse(tUserCard["defence"].ToString());
-					}
 					if (tUserCard1 != null && tUserCard1["d_cost"] != null) {
 						_nowCost = _nowCost + int.Parse(tUserCard1["d_cost"].ToString());
-						card2Cost = int.Parse(tUserCard1["d_cost"].ToString());
+						card1Cost = int.Parse(tUserCard1["d_cost"].ToString());
 						_attack = _attack + int.Parse(tUserCard1["attack"].ToString());
 						_diffence = _diffence + int.Parse(tUserCard1["defence"].ToString());
 					}
 					if (tUserCard2 != null && tUserCard2["d_cost"] != null) {
 						_nowCost = _nowCost + int.Parse(tUserCard2["d_cost"].ToString());
-						card3Cost = int.Parse(tUserCard2["d_cost"].ToString());
+						card2Cost = int.Parse(tUserCard2["d_cost"].ToString());
 						_attack = _attack + int.Parse(tUserCard2["attack"].ToString());
 						_diffence = _diffence + int.Parse(tUserCard2["defence"].ToString());
 					}
 					if (tUserCard3 != null && tUserCard3["d_cost"] != null) {
 						_nowCost = _nowCost + int.Parse(tUserCard3["d_cost"].ToString());
-						card4Cost = int.Parse(tUserCard3["d_cost"].ToString());
+						card3Cost = int.Parse(tUserCard3["d_cost"].ToString());
 						_attack = _attack + int.Parse(tUserCard3["attack"].ToString());
 						_diffence = _diffence + int.Parse(tUserCard3["defence"].ToString());
 					}
 					if (tUserCard4 != null && tUserCard4["d_cost"] != null) {
 						_nowCost = _nowCost + int.Parse(tUserCard4["d_cost"].ToString());
+						card4Cost = int.Parse(tUserCard4["d_cost"].ToString());
 						_attack = _attack + int.Parse(tUserCard4["attack"].ToString());
 						_diffence = _diffence + int.Parse(tUserCard4["defence"].ToString());
+					}
+					if (leaderTUserCard != null && leaderTUserCard["d_cost"] != null) {
+						_nowCost = _nowCost + int.Parse(leaderTUserCard["d_cost"].ToString());
+						_attack = _attack + int.Parse(leaderTUserCard["attack"].ToString());
+						_diffence = _diffence + int.Parse(leaderTUserCard["defence"].ToString());
 					}
 					nowCost = _nowCost;
 					costLabel.text = costLabel.text + _nowCost + "/" + PlayerPrefs.GetString("muser_d_cost");
