@@ -268,7 +268,7 @@ public class DeckCardSet : MonoBehaviour {
 				
 				//決定ボタンをアタッチ
 				EventDelegate eventDelegate = new EventDelegate(this, "decideButtonClick");
-				// NGUI fills the first parameter with the row object, so the handler knows which
+				// The row object is bound as the first parameter, so the handler knows which
 				// card was chosen.
 				EventDelegate.Parameter parameter = eventDelegate.parameters[0]; 
 				parameter.obj = tcard; 

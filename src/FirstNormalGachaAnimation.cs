@@ -163,8 +163,8 @@ public class FirstNormalGachaAnimation : MonoBehaviour {
 		gotCardMsg.SetActive(true);
 		gotCardComment.SetActive(true);
 		CharaNameObj.SetActive(true);
-		// Destroyed here, so keepCardNode must not be used after the reveal, apart from its
-		// null-checked use in ClickExit.
+		// Destroyed here; ClickExit still reads its tUserCardId afterwards, which the destroyed
+		// component keeps.
 		if (GachaMenu.keepCardNode != null) UnityEngine.Object.Destroy (GachaMenu.keepCardNode.gameObject);
 	}
 	
