@@ -59,11 +59,11 @@ public class MyPage : MonoBehaviour {
 					AndroidJavaObject context = cls.GetStatic<AndroidJavaObject>("currentActivity").Call<AndroidJavaObject>("getApplicationContext");
 					AndroidJavaObject pmanager = context.Call<AndroidJavaObject>("getPackageManager");
 					AndroidJavaObject info = pmanager.Call<AndroidJavaObject>("getPackageInfo", context.Call<string>("getPackageName"), pmanager.GetStatic<int>("GET_ACTIVITIES"));
-					int versionInAdrStore = info.Get<int>("versionCode");
+					int installedVersion = info.Get<int>("versionCode");
 					// The version code installed on the device is compared with the server's
 					// required code. Example: installed 12 against required 13 opens the Update
 					// scene and keeps the store address for that scene.
-					if (versionInAdrStore < version) {
+					if (installedVersion < version) {
 						PlayerPrefs.SetString("ANDROID_URL",dic ["ANDROID_URL"].ToString() );
 						Application.LoadLevel ("Update");
 						return;
@@ -359,23 +359,23 @@ public class MyPage : MonoBehaviour {
 		var data = MiniJSON.Json.Deserialize(text) as Dictionary<string, object>;
 		if(data != null) {
 			// The invite count arrives as a long and is stored as an int.
-			long setvar = (long)data["data"];
+			long shotaiIdCount = (long)data["data"];
 			long remainder = (long)data["data"];
 
 			MUser user = MUser.createLoadData();
 
 			//ガチャ無料チケットの増え具合
-			if (MInformation.GetShotaiIdCount() != setvar && ! user.gacha_service.Equals("0")) {
+			if (MInformation.GetShotaiIdCount() != shotaiIdCount && ! user.gacha_service.Equals("0")) {
 				remainder = remainder - MInformation.GetShotaiIdCount();
 
 				//お知らせに表示
-				var dicHeader= new Dictionary<string, object>();
-				var dicBody = new Dictionary<string, object>();
-				dicHeader.Add("title", "お知らせ");
-				dicHeader.Add("contents", new StringBuilder().Append("ユーザーを\n").Append(remainder).Append("人招待しました。\n\nレアガチャ無料サービスを\n").Append(remainder).Append("回追加します。").ToString());
-				dicBody.Add("MInformation", dicHeader);
-				gotRecently.Add(dicBody);
-				MInformation.SaveShotaiIdCount((int)setvar);
+				var mInformation= new Dictionary<string, object>();
+				var row = new Dictionary<string, object>();
+				mInformation.Add("title", "お知らせ");
+				mInformation.Add("contents", new StringBuilder().Append("ユーザーを\n").Append(remainder).Append("人招待しました。\n\nレアガチャ無料サービスを\n").Append(remainder).Append("回追加します。").ToString());
+				row.Add("MInformation", mInformation);
+				gotRecently.Add(row);
+				MInformation.SaveShotaiIdCount((int)shotaiIdCount);
 
 				if(message.activeSelf) {
 					//表示していた
@@ -385,8 +385,8 @@ public class MyPage : MonoBehaviour {
 					UILabel bodyLabel = scrollView.transform.FindChild("Text").GetComponent<UILabel>();
 					UILabel headerLabel = message.transform.FindChild("Header").GetComponent<UILabel>();
 
-					headerLabel.text = (string)dicHeader["title"];
-					bodyLabel.text = (string)dicHeader["contents"];
+					headerLabel.text = (string)mInformation["title"];
+					bodyLabel.text = (string)mInformation["contents"];
 					
 					gotRecently.RemoveAt(0);
 				}
@@ -404,7 +404,7 @@ public class MyPage : MonoBehaviour {
 		// The request list is cleared before the response is parsed. A null or empty response
 		// therefore leaves it empty, and every request is treated as new on the next visit.
 		string joined_event_quest = PlayerPrefs.GetString("event_quest");
-		string setVar = string.Empty;
+		string eventQuestIds = string.Empty;
 		//参加イベントのリスト
 		string[] splitedEvent = joined_event_quest.Split(',');
 
@@ -445,11 +445,11 @@ public class MyPage : MonoBehaviour {
 				foreach(IDictionary row in dic) {
 					IDictionary tEventQuest = (IDictionary)row["TEventQuest"];
 					setEventQuestNum++;
-					setVar = setVar + (string)tEventQuest["id"] + ",";
+					eventQuestIds = eventQuestIds + (string)tEventQuest["id"] + ",";
 				}
 
 				PlayerPrefs.SetInt("event_quest_count", setEventQuestNum);
-				PlayerPrefs.SetString("event_quest", setVar);
+				PlayerPrefs.SetString("event_quest", eventQuestIds);
 
 				// A help request is shown only while the news panel is hidden. Otherwise the queue
 				// waits for ClickClose to show it.
@@ -525,12 +525,12 @@ public class MyPage : MonoBehaviour {
 					if(int.Parse(tEventQuest["hp"].ToString()) <= 0) {
 						PlayerPrefs.SetInt("event_quest_flag",1);
 
-						var dicHeader= new Dictionary<string, object>();
-						var dicBody = new Dictionary<string, object>();
-						dicHeader.Add("title", "イベントボス戦決着のお知らせ");
-						dicHeader.Add("contents", "参加していたイベントボス戦に決着がつきました。\n結果と報奨については、「クエスト」メニューからご確認できます。");
-						dicBody.Add("MInformation", dicHeader);
-						gotRecently.Add(dicBody);
+						var mInformation= new Dictionary<string, object>();
+						var row = new Dictionary<string, object>();
+						mInformation.Add("title", "イベントボス戦決着のお知らせ");
+						mInformation.Add("contents", "参加していたイベントボス戦に決着がつきました。\n結果と報奨については、「クエスト」メニューからご確認できます。");
+						row.Add("MInformation", mInformation);
+						gotRecently.Add(row);
 						
 						if(message.activeSelf) {
 							//表示していた
@@ -540,8 +540,8 @@ public class MyPage : MonoBehaviour {
 							UILabel bodyLabel = scrollView.transform.FindChild("Text").GetComponent<UILabel>();
 							UILabel headerLabel = message.transform.FindChild("Header").GetComponent<UILabel>();
 							
-							headerLabel.text = (string)dicHeader["title"];
-							bodyLabel.text = (string)dicHeader["contents"];
+							headerLabel.text = (string)mInformation["title"];
+							bodyLabel.text = (string)mInformation["contents"];
 							
 							gotRecently.RemoveAt(0);
 						}
@@ -549,12 +549,12 @@ public class MyPage : MonoBehaviour {
 
 						PlayerPrefs.SetInt("event_quest_flag",1);
 
-						var dicHeader= new Dictionary<string, object>();
-						var dicBody = new Dictionary<string, object>();
-						dicHeader.Add("title", "イベントボス戦決着のお知らせ");
-						dicHeader.Add("contents", "参加していたイベントボス戦に決着がつきました。\n結果と報奨については、「クエスト」メニューからご確認できます。");
-						dicBody.Add("MInformation", dicHeader);
-						gotRecently.Add(dicBody);
+						var mInformation= new Dictionary<string, object>();
+						var row = new Dictionary<string, object>();
+						mInformation.Add("title", "イベントボス戦決着のお知らせ");
+						mInformation.Add("contents", "参加していたイベントボス戦に決着がつきました。\n結果と報奨については、「クエスト」メニューからご確認できます。");
+						row.Add("MInformation", mInformation);
+						gotRecently.Add(row);
 						
 						if(message.activeSelf) {
 							//表示していた
@@ -564,8 +564,8 @@ public class MyPage : MonoBehaviour {
 							UILabel bodyLabel = scrollView.transform.FindChild("Text").GetComponent<UILabel>();
 							UILabel headerLabel = message.transform.FindChild("Header").GetComponent<UILabel>();
 							
-							headerLabel.text = (string)dicHeader["title"];
-							bodyLabel.text = (string)dicHeader["contents"];
+							headerLabel.text = (string)mInformation["title"];
+							bodyLabel.text = (string)mInformation["contents"];
 							
 							gotRecently.RemoveAt(0);
 						}
