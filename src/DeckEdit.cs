@@ -16,7 +16,7 @@ public class DeckEdit : MonoBehaviour {
 		private string attackCost;
 		private string diffenceCost;
 		private UILabel costLabel;
-		private UILabel explane;
+		private UILabel explanationLabel;
 		
 		private string leaderCardId;
 		private IDictionary leaderMCard;
@@ -57,7 +57,7 @@ public class DeckEdit : MonoBehaviour {
 			
 			changeAttackButtonObject = GameObject.Find("changeAttackButton");
 			changeDiffenceButtonObject = GameObject.Find("changeDiffenceButton");
-			explane = GameObject.Find("explanationLabel").GetComponent<UILabel>();
+			explanationLabel = GameObject.Find("explanationLabel").GetComponent<UILabel>();
 			attackScroll = GameObject.Find("attackScroll");
 			diffenceScroll = GameObject.Find("diffenceScroll");
 			
@@ -347,7 +347,7 @@ public class DeckEdit : MonoBehaviour {
 			diffenceScroll.SetActive(false);
 			changeDiffenceButtonObject.SetActive(true);
 			attackScroll.SetActive(true);
-			explane.text = "最大5デッキまで編成できます。";
+			explanationLabel.text = "最大5デッキまで編成できます。";
 		}
 
 		public void changeDiffenceButton() {
@@ -357,7 +357,7 @@ public class DeckEdit : MonoBehaviour {
 			diffenceScroll.SetActive(true);
 			changeDiffenceButtonObject.SetActive(false);
 			attackScroll.SetActive(false);
-			explane.text = "最大1デッキまで編成できます。";
+			explanationLabel.text = "最大1デッキまで編成できます。";
 		}
 
 		public void battleClick() {

@@ -162,7 +162,7 @@ public class Friend : MonoBehaviour {
 		UILabel coinLabel = GameObject.Find("coin").GetComponent<UILabel>();
 		UILabel aCostLabel = GameObject.Find("attack").GetComponent<UILabel>();
 		UILabel dCostLabel = GameObject.Find("defence").GetComponent<UILabel>();
-		UILabel hpLbel = GameObject.Find("hp").GetComponent<UILabel>();
+		UILabel hpLabel = GameObject.Find("hp").GetComponent<UILabel>();
 		UILabel kaifukuLabel = GameObject.Find("kaifuku").GetComponent<UILabel>();
 		
 		levelLabel.text = PlayerPrefs.GetString("muser_level");
@@ -170,7 +170,7 @@ public class Friend : MonoBehaviour {
 		aCostLabel.text = PlayerPrefs.GetString("muser_a_cost");
 		dCostLabel.text = PlayerPrefs.GetString("muser_d_cost");
 		// Shown as "current / max", e.g. "80 / 100".
-		hpLbel.text = PlayerPrefs.GetString("NOW_HP")+" / "+PlayerPrefs.GetString("muser_hp");
+		hpLabel.text = PlayerPrefs.GetString("NOW_HP")+" / "+PlayerPrefs.GetString("muser_hp");
 		kaifukuLabel.text = PlayerPrefs.GetString("muser_tousei_count");
 	}
 }

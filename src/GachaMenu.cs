@@ -125,13 +125,13 @@ public class GachaMenu : MonoBehaviour
         ConnectDialog.Instance.CloseDialog();
         Dictionary<string, object> tJson = Json.Deserialize (callback) as Dictionary<string, object>;
         if (isCardCountFailed(tJson)) return;
-        Int64 tousouCount = (Int64)tJson["data"];
+        Int64 cardCount = (Int64)tJson["data"];
         // The limit comes from stored preferences; an empty or missing value makes int.Parse
         // throw.
         int cardMaxCount = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
         // Strictly greater, so there must be at least one free slot. At 50 max with 50 held, the
         // draw is refused.
-        if (cardMaxCount > tousouCount)
+        if (cardMaxCount > cardCount)
         {
             MUser mu = MUser.createLoadData();
             int nowCoin = int.Parse(mu.coin);
@@ -210,9 +210,9 @@ public class GachaMenu : MonoBehaviour
         ConnectDialog.Instance.CloseDialog();
         Dictionary<string, object> tJson = Json.Deserialize (callback) as Dictionary<string, object>;
         if (isCardCountFailed(tJson)) return;
-        Int64 tousouCount = (Int64)tJson["data"];
+        Int64 cardCount = (Int64)tJson["data"];
         int cardMaxCount = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
-        if (cardMaxCount > tousouCount)
+        if (cardMaxCount > cardCount)
         {
             MUser mu = MUser.createLoadData();
             int tousei = int.Parse(mu.tousei_count);
@@ -344,9 +344,9 @@ public class GachaMenu : MonoBehaviour
 
         Dictionary<string, object> tJson = Json.Deserialize (callback) as Dictionary<string, object>;
         if (isCardCountFailed(tJson)) return;
-        Int64 tousouCount = (Int64)tJson["data"];
+        Int64 cardCount = (Int64)tJson["data"];
         int cardMaxCount = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
-        if (cardMaxCount > tousouCount)
+        if (cardMaxCount > cardCount)
         {
             MUser mu = MUser.createLoadData();
             int tousei = int.Parse(mu.tousei_count);
