@@ -85,15 +85,15 @@ public class FriendList : MonoBehaviour {
                 var FriendUser = (IDictionary)usrlist["FriendUser"];	
                 var mcard = (IDictionary)usrlist["MCard"];	
                 GameObject nodePrefab = Resources.Load<GameObject>("Images/Friend/Node");
-				GameObject nodeObjed = NGUITools.AddChild(friendScrollView, nodePrefab);
-                nodeObjed.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+FriendUser["login_date"];
-                nodeObjed.transform.Find("level").GetComponent<UILabel>().text = "Lv:"+FriendUser["level"];
-                nodeObjed.transform.Find("nickname").GetComponent<UILabel>().text = "ニックネーム:"+FriendUser["nickname"];
-                nodeObjed.GetComponent<FriendNode>().friendId = ""+FriendUser["id"];
+				GameObject nodeObj = NGUITools.AddChild(friendScrollView, nodePrefab);
+                nodeObj.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+FriendUser["login_date"];
+                nodeObj.transform.Find("level").GetComponent<UILabel>().text = "Lv:"+FriendUser["level"];
+                nodeObj.transform.Find("nickname").GetComponent<UILabel>().text = "ニックネーム:"+FriendUser["nickname"];
+                nodeObj.GetComponent<FriendNode>().friendId = ""+FriendUser["id"];
                 
-                nodeObjed.transform.Find("thumb").GetComponent<UI2DSprite>().sprite2D = CardData.getThumbSprite(mcard["id"].ToString());
+                nodeObj.transform.Find("thumb").GetComponent<UI2DSprite>().sprite2D = CardData.getThumbSprite(mcard["id"].ToString());
 
-                RectTransform nodeRect = nodeObjed.GetComponent<RectTransform>();
+                RectTransform nodeRect = nodeObj.GetComponent<RectTransform>();
                 // The scale is set to 256.5 on every axis after AddChild, presumably to counter
                 // the parent's scale so nodes draw at their intended size.
                 nodeRect.transform.localScale = new Vector3(256.5f,256.5f,256.5f);
@@ -102,8 +102,8 @@ public class FriendList : MonoBehaviour {
         		// parameter, so renaming the method or changing its signature breaks the binding
         		// silently.
         		EventDelegate onClick= new EventDelegate(this, "delButtonClick");
-        		onClick.parameters[0].obj = nodeObjed;
-                UIButton myBt = nodeObjed.transform.Find("delbutton").GetComponent<UIButton>();
+        		onClick.parameters[0].obj = nodeObj;
+                UIButton myBt = nodeObj.transform.Find("delbutton").GetComponent<UIButton>();
         		myBt.onClick.Add(onClick);
             }
 
@@ -201,25 +201,25 @@ public class FriendList : MonoBehaviour {
                 var muser = (IDictionary)usrlist["MUser"];	
                 var mcard = (IDictionary)usrlist["MCard"];	
                 GameObject nodePrefab = Resources.Load<GameObject>("Images/Friend/NotApprovalNode");
-				GameObject nodeObjed = NGUITools.AddChild(notApprovalScrollView, nodePrefab);
-                nodeObjed.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+muser["login_date"];
-                nodeObjed.transform.Find("level").GetComponent<UILabel>().text = "Lv:"+muser["level"];
-                nodeObjed.transform.Find("nickname").GetComponent<UILabel>().text = "ニックネーム:"+muser["nickname"];
-                nodeObjed.GetComponent<FriendNode>().friendId = ""+muser["id"];
+				GameObject nodeObj = NGUITools.AddChild(notApprovalScrollView, nodePrefab);
+                nodeObj.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+muser["login_date"];
+                nodeObj.transform.Find("level").GetComponent<UILabel>().text = "Lv:"+muser["level"];
+                nodeObj.transform.Find("nickname").GetComponent<UILabel>().text = "ニックネーム:"+muser["nickname"];
+                nodeObj.GetComponent<FriendNode>().friendId = ""+muser["id"];
                 
-                nodeObjed.transform.Find("thumb").GetComponent<UI2DSprite>().sprite2D = CardData.getThumbSprite(mcard["id"].ToString());
+                nodeObj.transform.Find("thumb").GetComponent<UI2DSprite>().sprite2D = CardData.getThumbSprite(mcard["id"].ToString());
 
-                RectTransform nodeRect = nodeObjed.GetComponent<RectTransform>();
+                RectTransform nodeRect = nodeObj.GetComponent<RectTransform>();
                 nodeRect.transform.localScale = new Vector3(256.5f,256.5f,256.5f);
 
         		EventDelegate onClick= new EventDelegate(this, "okButtonClick");
-        		onClick.parameters[0].obj = nodeObjed;
-                UIButton okbutton = nodeObjed.transform.Find("okbutton").GetComponent<UIButton>();
+        		onClick.parameters[0].obj = nodeObj;
+                UIButton okbutton = nodeObj.transform.Find("okbutton").GetComponent<UIButton>();
         		okbutton.onClick.Add(onClick);
 				
         		EventDelegate onClick2= new EventDelegate(this, "ngButtonClick");
-        		onClick2.parameters[0].obj = nodeObjed;
-                UIButton ngbutton = nodeObjed.transform.Find("ngbutton").GetComponent<UIButton>();
+        		onClick2.parameters[0].obj = nodeObj;
+                UIButton ngbutton = nodeObj.transform.Find("ngbutton").GetComponent<UIButton>();
         		ngbutton.onClick.Add(onClick2);
             }
 
