@@ -80,10 +80,10 @@ public class FriendList : MonoBehaviour {
 		var response = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
 		if(response != null && response["data"] is IList) {
             var data = response["data"] as IList;
-            foreach(IDictionary usrlist in data){
+            foreach(IDictionary row in data){
                 friend_count++;
-                var FriendUser = (IDictionary)usrlist["FriendUser"];	
-                var mcard = (IDictionary)usrlist["MCard"];	
+                var FriendUser = (IDictionary)row["FriendUser"];	
+                var mcard = (IDictionary)row["MCard"];	
                 GameObject nodePrefab = Resources.Load<GameObject>("Images/Friend/Node");
 				GameObject nodeObj = NGUITools.AddChild(friendScrollView, nodePrefab);
                 nodeObj.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+FriendUser["login_date"];
@@ -196,10 +196,10 @@ public class FriendList : MonoBehaviour {
             // The count is reset only when the reply holds a list; any other reply leaves the
             // previous value.
             not_friend_count = 0;
-            foreach(IDictionary usrlist in data){
+            foreach(IDictionary row in data){
                 not_friend_count++;
-                var muser = (IDictionary)usrlist["MUser"];	
-                var mcard = (IDictionary)usrlist["MCard"];	
+                var muser = (IDictionary)row["MUser"];	
+                var mcard = (IDictionary)row["MCard"];	
                 GameObject nodePrefab = Resources.Load<GameObject>("Images/Friend/NotApprovalNode");
 				GameObject nodeObj = NGUITools.AddChild(notApprovalScrollView, nodePrefab);
                 nodeObj.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+muser["login_date"];

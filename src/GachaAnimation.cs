@@ -174,8 +174,8 @@ public class GachaAnimation : MonoBehaviour {
 	}
 	
 	void SetNotShinka(){
-		SpriteRenderer cut = base_bg.GetComponent<SpriteRenderer> ();
-		cut.sprite = null;
+		SpriteRenderer bg = base_bg.GetComponent<SpriteRenderer> ();
+		bg.sprite = null;
 		base_bg3.SetActive(true);
 	}
 	// メニューに戻る

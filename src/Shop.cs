@@ -137,9 +137,9 @@ public class Shop : MonoBehaviour {
 	{
 		ConnectDialog.Instance.CloseDialog();
 		
-		var react = Json.Deserialize(text) as Dictionary<string, object>;
-		if(react != null) {
-			IDictionary data = react ["data"] as IDictionary;
+		var results = Json.Deserialize(text) as Dictionary<string, object>;
+		if(results != null) {
+			IDictionary data = results ["data"] as IDictionary;
 			if( data.Count != 0) {
 				DialogManager.Instance.SetLabel("Yes", "No", "閉じる");
 				DialogManager.Instance.ShowSubmitDialog("カードBOXを拡張しました。",
