@@ -80,20 +80,20 @@ public class FriendList : MonoBehaviour {
 		var response = MiniJSON.Json.Deserialize(callback) as Dictionary<string, object>;
 		if(response != null && response["data"] is IList) {
             var data = response["data"] as IList;
-            foreach(IDictionary usrlist in data){
+            foreach(IDictionary row in data){
                 friend_count++;
-                var FriendUser = (IDictionary)usrlist["FriendUser"];	
-                var mcard = (IDictionary)usrlist["MCard"];	
+                var FriendUser = (IDictionary)row["FriendUser"];	
+                var mcard = (IDictionary)row["MCard"];	
                 GameObject nodePrefab = Resources.Load<GameObject>("Images/Friend/Node");
-				GameObject nodeObjed = NGUITools.AddChild(friendScrollView, nodePrefab);
-                nodeObjed.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+FriendUser["login_date"];
-                nodeObjed.transform.Find("level").GetComponent<UILabel>().text = "Lv:"+FriendUser["level"];
-                nodeObjed.transform.Find("nickname").GetComponent<UILabel>().text = "ニックネーム:"+FriendUser["nickname"];
-                nodeObjed.GetComponent<FriendNode>().friendId = ""+FriendUser["id"];
+				GameObject nodeObj = NGUITools.AddChild(friendScrollView, nodePrefab);
+                nodeObj.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+FriendUser["login_date"];
+                nodeObj.transform.Find("level").GetComponent<UILabel>().text = "Lv:"+FriendUser["level"];
+                nodeObj.transform.Find("nickname").GetComponent<UILabel>().text = "ニックネーム:"+FriendUser["nickname"];
+                nodeObj.GetComponent<FriendNode>().friendId = ""+FriendUser["id"];
                 
-                nodeObjed.transform.Find("thumb").GetComponent<UI2DSprite>().sprite2D = CardData.getThumbSprite(mcard["id"].ToString());
+                nodeObj.transform.Find("thumb").GetComponent<UI2DSprite>().sprite2D = CardData.getThumbSprite(mcard["id"].ToString());
 
-                RectTransform nodeRect = nodeObjed.GetComponent<RectTransform>();
+                RectTransform nodeRect = nodeObj.GetComponent<RectTransform>();
                 // The scale is set to 256.5 on every axis after AddChild, presumably to counter
                 // the parent's scale so nodes draw at their intended size.
                 nodeRect.transform.localScale = new Vector3(256.5f,256.5f,256.5f);
@@ -102,8 +102,8 @@ public class FriendList : MonoBehaviour {
         		// parameter, so renaming the method or changing its signature breaks the binding
         		// silently.
         		EventDelegate onClick= new EventDelegate(this, "delButtonClick");
-        		onClick.parameters[0].obj = nodeObjed;
-                UIButton myBt = nodeObjed.transform.Find("delbutton").GetComponent<UIButton>();
+        		onClick.parameters[0].obj = nodeObj;
+                UIButton myBt = nodeObj.transform.Find("delbutton").GetComponent<UIButton>();
         		myBt.onClick.Add(onClick);
             }
 
@@ -131,7 +131,7 @@ public class FriendList : MonoBehaviour {
         string user_id = targetIdObj.GetComponent<FriendNode>().friendId;
         // On Windows the confirmation dialog is skipped and the node is destroyed immediately.
         if(SystemInfo.operatingSystem.Contains("Windows")){
-            Destroy ((UnityEngine.Object)targetIdObj);
+            Destroy (targetIdObj);
             HttpApi.Instance.deleteTFriend (deleteAfter, PlayerPrefs.GetString ("muser_id"), user_id);
         }else{
             DialogManager.Instance.SetLabel("はい","いいえ","OK");
@@ -139,7 +139,7 @@ public class FriendList : MonoBehaviour {
                 if(result){
                     // The node is removed before the server answers, so a failed delete leaves it
                     // missing until deleteAfter reloads the scene.
-                    Destroy ((UnityEngine.Object)targetIdObj);
+                    Destroy (targetIdObj);
                     ConnectDialog.Instance.ShowDialog();
                     HttpApi.Instance.deleteTFriend (deleteAfter, PlayerPrefs.GetString ("muser_id"), user_id);
                 }
@@ -196,30 +196,30 @@ public class FriendList : MonoBehaviour {
             // The count is reset only when the reply holds a list; any other reply leaves the
             // previous value.
             not_friend_count = 0;
-            foreach(IDictionary usrlist in data){
+            foreach(IDictionary row in data){
                 not_friend_count++;
-                var muser = (IDictionary)usrlist["MUser"];	
-                var mcard = (IDictionary)usrlist["MCard"];	
+                var muser = (IDictionary)row["MUser"];	
+                var mcard = (IDictionary)row["MCard"];	
                 GameObject nodePrefab = Resources.Load<GameObject>("Images/Friend/NotApprovalNode");
-				GameObject nodeObjed = NGUITools.AddChild(notApprovalScrollView, nodePrefab);
-                nodeObjed.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+muser["login_date"];
-                nodeObjed.transform.Find("level").GetComponent<UILabel>().text = "Lv:"+muser["level"];
-                nodeObjed.transform.Find("nickname").GetComponent<UILabel>().text = "ニックネーム:"+muser["nickname"];
-                nodeObjed.GetComponent<FriendNode>().friendId = ""+muser["id"];
+				GameObject nodeObj = NGUITools.AddChild(notApprovalScrollView, nodePrefab);
+                nodeObj.transform.Find("logindate").GetComponent<UILabel>().text = "最終ログイン日時:"+muser["login_date"];
+                nodeObj.transform.Find("level").GetComponent<UILabel>().text = "Lv:"+muser["level"];
+                nodeObj.transform.Find("nickname").GetComponent<UILabel>().text = "ニックネーム:"+muser["nickname"];
+                nodeObj.GetComponent<FriendNode>().friendId = ""+muser["id"];
                 
-                nodeObjed.transform.Find("thumb").GetComponent<UI2DSprite>().sprite2D = CardData.getThumbSprite(mcard["id"].ToString());
+                nodeObj.transform.Find("thumb").GetComponent<UI2DSprite>().sprite2D = CardData.getThumbSprite(mcard["id"].ToString());
 
-                RectTransform nodeRect = nodeObjed.GetComponent<RectTransform>();
+                RectTransform nodeRect = nodeObj.GetComponent<RectTransform>();
                 nodeRect.transform.localScale = new Vector3(256.5f,256.5f,256.5f);
 
         		EventDelegate onClick= new EventDelegate(this, "okButtonClick");
-        		onClick.parameters[0].obj = nodeObjed;
-                UIButton okbutton = nodeObjed.transform.Find("okbutton").GetComponent<UIButton>();
+        		onClick.parameters[0].obj = nodeObj;
+                UIButton okbutton = nodeObj.transform.Find("okbutton").GetComponent<UIButton>();
         		okbutton.onClick.Add(onClick);
 				
         		EventDelegate onClick2= new EventDelegate(this, "ngButtonClick");
-        		onClick2.parameters[0].obj = nodeObjed;
-                UIButton ngbutton = nodeObjed.transform.Find("ngbutton").GetComponent<UIButton>();
+        		onClick2.parameters[0].obj = nodeObj;
+                UIButton ngbutton = nodeObj.transform.Find("ngbutton").GetComponent<UIButton>();
         		ngbutton.onClick.Add(onClick2);
             }
 
@@ -326,13 +326,13 @@ public class FriendList : MonoBehaviour {
         // Refusing reuses deleteTFriend; on Windows it skips confirmation and the connecting
         // dialog.
         if(SystemInfo.operatingSystem.Contains("Windows")){
-            Destroy ((UnityEngine.Object)targetIdObj);
+            Destroy (targetIdObj);
 		    HttpApi.Instance.deleteTFriend (approval_deleteAfter, PlayerPrefs.GetString ("muser_id"), user_id);
         }else{
             DialogManager.Instance.SetLabel("はい","いいえ","OK");
             DialogManager.Instance.ShowSelectDialog("フレンド申請を拒否します。よろしいですか？",(bool result)=>{
                 if(result){
-                    Destroy ((UnityEngine.Object)targetIdObj);
+                    Destroy (targetIdObj);
                     ConnectDialog.Instance.ShowDialog();
 		            HttpApi.Instance.deleteTFriend (approval_deleteAfter, PlayerPrefs.GetString ("muser_id"), user_id);
                 }
