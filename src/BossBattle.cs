@@ -463,9 +463,9 @@ public class BossBattle : MonoBehaviour {
                     else if (moveObj == friend) {
                         thumbSlide = friendSlide;
                     }
-                    Vector2 thumbPos = boss.transform.position;
+                    Vector2 bossPos = boss.transform.position;
                     iTween.MoveTo(boss, iTween.Hash("x", moveObj.transform.position.x, "y", moveObj.transform.position.y, "time", 0.2f));
-                    iTween.MoveTo(boss, iTween.Hash("x", thumbPos.x, "y", thumbPos.y, "time", 0.2f, "delay", 0.2f));
+                    iTween.MoveTo(boss, iTween.Hash("x", bossPos.x, "y", bossPos.y, "time", 0.2f, "delay", 0.2f));
                     for (int i=0; i<5; i++) {
                         iTween.FadeTo(moveObj, iTween.Hash("a", 0, "time", 0.05f, "delay", 0.1f*(i-1)));
                         iTween.FadeTo(moveObj, iTween.Hash("a", 1, "time", 0.05f, "delay", 0.05f + 0.1f*(i-1)));

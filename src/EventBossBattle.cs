@@ -418,9 +418,9 @@ public class EventBossBattle : MonoBehaviour
 		//タイム
 		if (timerStart) {
 			DateTime nowTime = DateTime.Now;
-			TimeSpan intervalTime = nowTime - local_start_time;
+			TimeSpan elapsed = nowTime - local_start_time;
 			local_start_time = nowTime;
-			server_time += intervalTime;
+			server_time += elapsed;
 			timeLabelDisp();
 		}
 		// 背景変更タイマー
@@ -491,7 +491,7 @@ public class EventBossBattle : MonoBehaviour
 					int shootDmage = 0;
 					
 					if (leader.GetComponent<SpriteRenderer>().sprite != null) {
-						Vector2 leaderPosition = (Vector2)leader.transform.position;
+						Vector2 leaderPosition = leader.transform.position;
 						iTween.MoveTo(leader, iTween.Hash("x", boss.transform.position.x, "y", boss.transform.position.y, "time", 0.2f));
 						iTween.MoveTo(leader, iTween.Hash("x", leaderPosition.x, "y", leaderPosition.y, "time", 0.2f, "delay", 0.2f));
 						iTween.FadeTo(boss, iTween.Hash("a", 0, "time", 0.05f));
@@ -500,7 +500,7 @@ public class EventBossBattle : MonoBehaviour
 						shootDmage += leaderParam.attack;
 					}
 					if (thumb1.GetComponent<SpriteRenderer>().sprite != null) {
-						Vector2 thumb1Position = (Vector2)thumb1.transform.position;
+						Vector2 thumb1Position = thumb1.transform.position;
 						iTween.MoveTo(thumb1, iTween.Hash("x", boss.transform.position.x, "y", boss.transform.position.y, "time", 0.2f, "delay", moveTime));
 						iTween.MoveTo(thumb1, iTween.Hash("x", thumb1Position.x, "y", thumb1Position.y, "time", 0.2f, "delay", moveTime + 0.2f));
 						iTween.FadeTo(boss, iTween.Hash("a", 0, "time", 0.05f, "delay", moveTime));
@@ -509,7 +509,7 @@ public class EventBossBattle : MonoBehaviour
 						shootDmage += thumb1Param.attack;
 					}
 					if (thumb2.GetComponent<SpriteRenderer>().sprite != null) {
-						Vector2 thumb2Position = (Vector2)thumb2.transform.position;
+						Vector2 thumb2Position = thumb2.transform.position;
 						iTween.MoveTo(thumb2, iTween.Hash("x", boss.transform.position.x, "y", boss.transform.position.y, "time", 0.2f, "delay", moveTime));
 						iTween.MoveTo(thumb2, iTween.Hash("x", thumb2Position.x, "y", thumb2Position.y, "time", 0.2f, "delay", moveTime + 0.2f));
 						iTween.FadeTo(boss, iTween.Hash("a", 0, "time", 0.05f, "delay", moveTime));
@@ -518,7 +518,7 @@ public class EventBossBattle : MonoBehaviour
 						shootDmage += thumb2Param.attack;
 					}
 					if (thumb3.GetComponent<SpriteRenderer>().sprite != null) {
-						Vector2 thumb3Position = (Vector2)thumb3.transform.position;
+						Vector2 thumb3Position = thumb3.transform.position;
 						iTween.MoveTo(thumb3, iTween.Hash("x", boss.transform.position.x, "y", boss.transform.position.y, "time", 0.2f, "delay", moveTime));
 						iTween.MoveTo(thumb3, iTween.Hash("x", thumb3Position.x, "y", thumb3Position.y, "time", 0.2f, "delay", moveTime + 0.2f));
 						iTween.FadeTo(boss, iTween.Hash("a", 0, "time", 0.05f, "delay", moveTime));
@@ -527,7 +527,7 @@ public class EventBossBattle : MonoBehaviour
 						shootDmage += thumb3Param.attack;
 					}
 					if (thumb4.GetComponent<SpriteRenderer>().sprite != null) {
-						Vector2 thumb4Position = (Vector2)thumb4.transform.position;
+						Vector2 thumb4Position = thumb4.transform.position;
 						iTween.MoveTo(thumb4, iTween.Hash("x", boss.transform.position.x, "y", boss.transform.position.y, "time", 0.2f, "delay", moveTime));
 						iTween.MoveTo(thumb4, iTween.Hash("x", thumb4Position.x, "y", thumb4Position.y, "time", 0.2f, "delay", moveTime + 0.2f));
 						iTween.FadeTo(boss, iTween.Hash("a", 0, "time", 0.05f, "delay", moveTime));
@@ -542,7 +542,7 @@ public class EventBossBattle : MonoBehaviour
 					
 					foreach (Object friend in friendList) {
 						GameObject obj = (GameObject)friend;
-						Vector2 v = (Vector2)obj.transform.position;
+						Vector2 v = obj.transform.position;
 						iTween.MoveTo(obj, iTween.Hash("x", boss.transform.position.x, "y", boss.transform.position.y, "time", 0.2f, "delay", moveTime));
 						iTween.MoveTo(obj, iTween.Hash("x", v.x, "y", v.y, "time", 0.2f, "delay", moveTime + 0.2f));
 					}
@@ -565,21 +565,21 @@ public class EventBossBattle : MonoBehaviour
 						thumbs.Add(thumb4);
 					}
 					// ランダムで攻撃
-					GameObject selectedObj = (GameObject)thumbs[UnityEngine.Random.Range(0, thumbs.Count)];
-					UISlider obj = null;
+					GameObject selectedObj = thumbs[UnityEngine.Random.Range(0, thumbs.Count)];
+					UISlider thumbSlide = null;
 					if (selectedObj == leader) {
-						obj = leaderSlide;
+						thumbSlide = leaderSlide;
 					} else if (selectedObj == thumb1) {
-						obj = thumb1Slide;
+						thumbSlide = thumb1Slide;
 					} else if (selectedObj == thumb2) {
-						obj = thumb2Slide;
+						thumbSlide = thumb2Slide;
 					} else if (selectedObj == thumb3) {
-						obj = thumb3Slide;
+						thumbSlide = thumb3Slide;
 					} else if (selectedObj == thumb4) {
-						obj = thumb4Slide;
+						thumbSlide = thumb4Slide;
 					}
 					
-					Vector2 bossPosition = (Vector2)boss.transform.position;
+					Vector2 bossPosition = boss.transform.position;
 					iTween.MoveTo(boss, iTween.Hash("x", selectedObj.transform.position.x, "y", selectedObj.transform.position.y, "time", 0.2f));
 					iTween.MoveTo(boss, iTween.Hash("x", bossPosition.x, "y", bossPosition.y, "time", 0.2f, "delay", 0.2f));
 					for (int i = 0; i < 5; i++) {
@@ -589,9 +589,9 @@ public class EventBossBattle : MonoBehaviour
 					
 					BattleParam p = selectedObj.GetComponent<BattleParam>();
 					p.hp -= bossParam.attack;
-					if (obj != null) {
+					if (thumbSlide != null) {
 						p.hp_float -= bossParam.attack;
-						obj.value = p.hp_float / p.max_hp_float;
+						thumbSlide.value = p.hp_float / p.max_hp_float;
 					}
 					if (p.hp <= 0) {
 						iTween.FadeTo(selectedObj, iTween.Hash("a", 0, "time", 1f, "delay", 0.5f));
@@ -1095,10 +1095,10 @@ public class EventBossBattle : MonoBehaviour
 		if (friendLocationList.Count > 0) {
 			int index = UnityEngine.Random.Range(0, friendLocationList.Count);
 			int num = 0;
-			foreach (Vector3 list in friendLocationList) {
+			foreach (Vector3 location in friendLocationList) {
 				if (num == index) {
-					friendLocationList.Remove(list);
-					return list;
+					friendLocationList.Remove(location);
+					return location;
 				}
 				num++;
 			}
