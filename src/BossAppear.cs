@@ -268,14 +268,14 @@ public class BossAppear : MonoBehaviour {
 			{
 				UserBattleNode node = cardNode.GetComponent<UserBattleNode>();
 
-				UILabel ex = ((Component)cardNode.transform.FindChild("exp")).GetComponent<UILabel>();
-				UILabel cost = ((Component)cardNode.transform.FindChild("cost")).GetComponent<UILabel>();
-				UILabel level = ((Component)cardNode.transform.FindChild("level")).GetComponent<UILabel>();
-				UILabel attack = ((Component)cardNode.transform.FindChild("attack")).GetComponent<UILabel>();
-				UILabel defence = ((Component)cardNode.transform.FindChild("defence")).GetComponent<UILabel>();
-				UILabel nickname = ((Component)cardNode.transform.FindChild("nickname")).GetComponent<UILabel>();
+				UILabel ex = cardNode.transform.FindChild("exp").GetComponent<UILabel>();
+				UILabel cost = cardNode.transform.FindChild("cost").GetComponent<UILabel>();
+				UILabel level = cardNode.transform.FindChild("level").GetComponent<UILabel>();
+				UILabel attack = cardNode.transform.FindChild("attack").GetComponent<UILabel>();
+				UILabel defence = cardNode.transform.FindChild("defence").GetComponent<UILabel>();
+				UILabel nickname = cardNode.transform.FindChild("nickname").GetComponent<UILabel>();
 
-				UI2DSprite attribute = ((Component)cardNode.transform.FindChild("attribute")).GetComponent<UI2DSprite>();
+				UI2DSprite attribute = cardNode.transform.FindChild("attribute").GetComponent<UI2DSprite>();
 
 
 
@@ -304,10 +304,10 @@ public class BossAppear : MonoBehaviour {
 				node.sumDefence = sumDefence;
 
 
-				UI2DSprite thumb1 = ((Component)cardNode.transform.FindChild("TreasureThumb2")).GetComponent<UI2DSprite>();
-				UI2DSprite thumb2 = ((Component)cardNode.transform.FindChild("TreasureThumb3")).GetComponent<UI2DSprite>();
-				UI2DSprite thumb3 = ((Component)cardNode.transform.FindChild("TreasureThumb4")).GetComponent<UI2DSprite>();
-				UI2DSprite thumb4 = ((Component)cardNode.transform.FindChild("TreasureThumb5")).GetComponent<UI2DSprite>();
+				UI2DSprite thumb1 = cardNode.transform.FindChild("TreasureThumb2").GetComponent<UI2DSprite>();
+				UI2DSprite thumb2 = cardNode.transform.FindChild("TreasureThumb3").GetComponent<UI2DSprite>();
+				UI2DSprite thumb3 = cardNode.transform.FindChild("TreasureThumb4").GetComponent<UI2DSprite>();
+				UI2DSprite thumb4 = cardNode.transform.FindChild("TreasureThumb5").GetComponent<UI2DSprite>();
 
 
 				if (mCard1 != null)
@@ -386,13 +386,13 @@ public class BossAppear : MonoBehaviour {
 		
 		UserBattleNode node = cardNode.GetComponent<UserBattleNode>();
 		
-		UILabel ex = ((Component)cardNode.transform.FindChild("exp")).GetComponent<UILabel>();
-		UILabel cost = ((Component)cardNode.transform.FindChild("cost")).GetComponent<UILabel>();
-		UILabel level = ((Component)cardNode.transform.FindChild("level")).GetComponent<UILabel>();
-		UILabel attack = ((Component)cardNode.transform.FindChild("attack")).GetComponent<UILabel>();
-		UILabel defence = ((Component)cardNode.transform.FindChild("defence")).GetComponent<UILabel>();
-		UILabel nickname = ((Component)cardNode.transform.FindChild("nickname")).GetComponent<UILabel>();
-		UI2DSprite attribute = ((Component)cardNode.transform.FindChild("attribute")).GetComponent<UI2DSprite>();
+		UILabel ex = cardNode.transform.FindChild("exp").GetComponent<UILabel>();
+		UILabel cost = cardNode.transform.FindChild("cost").GetComponent<UILabel>();
+		UILabel level = cardNode.transform.FindChild("level").GetComponent<UILabel>();
+		UILabel attack = cardNode.transform.FindChild("attack").GetComponent<UILabel>();
+		UILabel defence = cardNode.transform.FindChild("defence").GetComponent<UILabel>();
+		UILabel nickname = cardNode.transform.FindChild("nickname").GetComponent<UILabel>();
+		UI2DSprite attribute = cardNode.transform.FindChild("attribute").GetComponent<UI2DSprite>();
 
         node.tUserLeaderCard = tUserLeaderCard;
         node.mLeaderCard = mLeaderCard;

@@ -192,11 +192,11 @@ public class EventBossAppear : MonoBehaviour {
                 leaderImg.sprite2D = CardData.getThumbSprite((string)mLeaderCard["id"]);
             }
 
-            UILabel leaderName = deckObj.GetComponent<UILabel>();
+            UILabel deckLabel = deckObj.GetComponent<UILabel>();
 
             if (popupList.items.Count > 0)
             {
-                leaderName.text = popupList.items[0];
+                deckLabel.text = popupList.items[0];
                 ClickDeckChange();
             }
             else
@@ -229,9 +229,9 @@ public class EventBossAppear : MonoBehaviour {
         else
         {
 
-            UILabel tmpDeckNum = deckValue.GetComponent<UILabel>();
-            int numLen = int.Parse(tmpDeckNum.text.Substring(0, 1));
-            IDictionary deck = decks[numLen - 1] as IDictionary;
+            UILabel deckLabel = deckValue.GetComponent<UILabel>();
+            int deckNum = int.Parse(deckLabel.text.Substring(0, 1));
+            IDictionary deck = decks[deckNum - 1] as IDictionary;
 
             IDictionary tUserCard1 = (IDictionary)deck["TUserCard1"];
             IDictionary mCard1 = (IDictionary)tUserCard1["MCard"];
@@ -401,8 +401,8 @@ public class EventBossAppear : MonoBehaviour {
         UILabel nickname = cardNode.transform.FindChild("nickname").GetComponent<UILabel>();
         UI2DSprite attribute = cardNode.transform.FindChild("attribute").GetComponent<UI2DSprite>();
 
-        userNode.tUserLeaderCard = (IDictionary)tUserLeaderCard;
-        userNode.mLeaderCard = (IDictionary)mLeaderCard;
+        userNode.tUserLeaderCard = tUserLeaderCard;
+        userNode.mLeaderCard = mLeaderCard;
         userNode.sumCost = sumCost;
         userNode.sumAttack = sumAttack;
         userNode.sumDefence = sumDefence;
@@ -430,10 +430,10 @@ public class EventBossAppear : MonoBehaviour {
     public void SelectDeck()
     {
         GameObject deckValue = GameObject.Find("DeckPullDown");
-        UILabel tmpDeckNum = deckValue.GetComponent<UILabel>();
+        UILabel deckLabel = deckValue.GetComponent<UILabel>();
         UIPopupList popupList = deckValue.GetComponent<UIPopupList>();
         string selectVal = popupList.value.Trim();
-        tmpDeckNum.text = popupList.value.Trim();
+        deckLabel.text = popupList.value.Trim();
 
     }
 
@@ -607,10 +607,10 @@ public class EventBossAppear : MonoBehaviour {
             DialogManager.Instance.ShowSubmitDialog("処理に失敗しました。\nもう一度お試しください。", delegate(bool result){});
             return;
         }
-        long resultTmp = (Int64)json["data"];
-        int resultCheck = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
+        long cardCount = (Int64)json["data"];
+        int maxCardCount = int.Parse(PlayerPrefs.GetString("muser_max_card_count"));
         
-        if (resultCheck >= resultTmp)
+        if (maxCardCount >= cardCount)
         {
             UnityEngine.Object.DontDestroyOnLoad(flag);
             GameObject node = GameObject.Find("BattleUserPlayerSideNode");
