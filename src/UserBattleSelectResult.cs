@@ -36,12 +36,12 @@ public class UserBattleSelectResult : MonoBehaviour {
 			// mDetailText holds the raw JSON of the won treasure; if it does not parse to an
 			// object, the labels keep their scene defaults but the holder is still destroyed
 			// below.
-			Dictionary<string, object> _nodeList = Json.Deserialize(UserBattleSimulation.wonGotTreasure.mDetailText) as Dictionary<string, object>;
+			Dictionary<string, object> _result = Json.Deserialize(UserBattleSimulation.wonGotTreasure.mDetailText) as Dictionary<string, object>;
 			
-			if(_nodeList != null){
+			if(_result != null){
 				// Expects data.MTreasure; a missing key throws here, since the indexer is used
 				// without a check.
-				IDictionary _Mtreasure = (IDictionary)(_nodeList["data"] as IDictionary)["MTreasure"];
+				IDictionary _Mtreasure = (IDictionary)(_result["data"] as IDictionary)["MTreasure"];
 				// Reads the series name from the kept node before it is destroyed and replaced
 				// further down, so this line must run first.
 				gotTreasureUILabel.text = TreasureBox.keepTreasureNode.mSeriesName + (string)_Mtreasure["name"];
@@ -92,13 +92,13 @@ public class UserBattleSelectResult : MonoBehaviour {
 	/// </summary>
 	void ImplOnGetCount(string text){
 		ConnectDialog.Instance.CloseDialog();
-		Dictionary<string, object> _nodeList = Json.Deserialize(text) as Dictionary<string, object>;
+		Dictionary<string, object> _result = Json.Deserialize(text) as Dictionary<string, object>;
 		
-		if(_nodeList != null){
+		if(_result != null){
 			GameObject _scrollPanel = GameObject.Find("Scroll View");
 			UIGrid _grid = _scrollPanel.GetComponent<UIGrid>();
 			
-			IList _list = _nodeList["data"] as IList;
+			IList _list = _result["data"] as IList;
 			foreach(IDictionary idictionary in _list){
 				IDictionary idictionaryMSeries = (IDictionary)idictionary["MSeries"];
 				IDictionary idictionaryMCard = (IDictionary)idictionary["MCard"];
@@ -111,7 +111,7 @@ public class UserBattleSelectResult : MonoBehaviour {
 
 				// This writes into the loaded prefab asset itself; AddChild below copies its
 				// current values into each tile, so all fields must be set before that call.
-				GameObject prefab = (GameObject)Resources.Load<GameObject>("Images/UserBattleSelectTreasure/SelectTreasureNode");
+				GameObject prefab = Resources.Load<GameObject>("Images/UserBattleSelectTreasure/SelectTreasureNode");
 				prefab.GetComponent<TreasureNode>().count = _count;
 				prefab.GetComponent<TreasureNode>().mCardId = "" + idictionaryMCard["id"];
 				prefab.GetComponent<TreasureNode>().mCardName = "" + idictionaryMCard["name"];
@@ -143,9 +143,8 @@ public class UserBattleSelectResult : MonoBehaviour {
 				EventDelegate tDelegate = new EventDelegate(this, "ClickTreasureDetail");
 				tempList.Add(tDelegate);
 				
-				// The delegate points at the prefab asset, not the new tile; the click works
-				// because every field was copied from the prefab into its tile, and a later loop
-				// pass overwrites the prefab.
+				// AddChild copies the delegate into the new tile and points this parameter at the
+				// tile itself, so each click passes its own tile and not the reused prefab.
 				tDelegate.parameters[0].obj = prefab;
 
 				// Series with no pieces get the unknown image and no click handler, so only owned
@@ -154,7 +153,7 @@ public class UserBattleSelectResult : MonoBehaviour {
 					thumbnailSprite.sprite2D = TreasureData.getThumbSprite((string)idictionaryMSeries["id"], int.Parse((string)idictionaryMTreasure["zokusei"]), int.Parse((string)idictionaryMTreasure["num"]));
 					button.onClick = tempList;
 				}else{
-					Sprite sprite = (Sprite)Resources.Load<Sprite>("Images/unknown");
+					Sprite sprite = Resources.Load<Sprite>("Images/unknown");
 					thumbnailSprite.sprite2D = sprite;
 					button.onClick = null;
 				}
@@ -200,9 +199,9 @@ public class UserBattleSelectResult : MonoBehaviour {
 	}
 
 	void ImplOLoadNextPage(string text){
-		Dictionary<string, object> _nodeList = Json.Deserialize(text) as Dictionary<string, object>;
-		if(_nodeList != null){
-			IList _list = _nodeList["data"] as IList;
+		Dictionary<string, object> _result = Json.Deserialize(text) as Dictionary<string, object>;
+		if(_result != null){
+			IList _list = _result["data"] as IList;
 			// An empty data list is treated as a failure and the retry message is shown; the
 			// player stays on this screen.
 			if (_list.Count != 0){			

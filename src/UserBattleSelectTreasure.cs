@@ -57,13 +57,13 @@ public class UserBattleSelectTreasure : MonoBehaviour {
 	/// </summary>
 	void ImplOnGetCount(string text){
 		ConnectDialog.Instance.CloseDialog();
-		Dictionary<string, object> _nodeList = Json.Deserialize(text) as Dictionary<string, object>;
+		Dictionary<string, object> _result = Json.Deserialize(text) as Dictionary<string, object>;
 		
-		if(_nodeList != null){
+		if(_result != null){
 			GameObject _scrollPanel = GameObject.Find("Scroll View");
 			UIGrid _grid = _scrollPanel.GetComponent<UIGrid>();
 			
-			IList _list = _nodeList["data"] as IList;
+			IList _list = _result["data"] as IList;
 			foreach(IDictionary idictionary in _list){
 				IDictionary idictionaryMSeries = (IDictionary)idictionary["MSeries"];
 				IDictionary idictionaryMCard = (IDictionary)idictionary["MCard"];
@@ -76,7 +76,7 @@ public class UserBattleSelectTreasure : MonoBehaviour {
 
 				// Fields are set on the loaded prefab asset and copied out by AddChild below, so
 				// they must be set before it.
-				GameObject prefab = (GameObject)Resources.Load<GameObject>("Images/UserBattleSelectTreasure/SelectTreasureNode");
+				GameObject prefab = Resources.Load<GameObject>("Images/UserBattleSelectTreasure/SelectTreasureNode");
 				prefab.GetComponent<TreasureNode>().count = _count;
 				prefab.GetComponent<TreasureNode>().mCardId = "" + idictionaryMCard["id"];
 				prefab.GetComponent<TreasureNode>().mCardName = "" + idictionaryMCard["name"];
@@ -116,7 +116,7 @@ public class UserBattleSelectTreasure : MonoBehaviour {
 					thumbnailSprite.sprite2D = TreasureData.getThumbSprite((string)idictionaryMSeries["id"], int.Parse((string)idictionaryMTreasure["zokusei"]), int.Parse((string)idictionaryMTreasure["num"]));
 					button.onClick = tempList;
 				}else{
-					Sprite sprite = (Sprite)Resources.Load<Sprite>("Images/unknown");
+					Sprite sprite = Resources.Load<Sprite>("Images/unknown");
 					thumbnailSprite.sprite2D = sprite;
 					button.onClick = null;
 				}
@@ -136,13 +136,13 @@ public class UserBattleSelectTreasure : MonoBehaviour {
 	/// </summary>
 	void ImplOnGetTreasureList(string text){
 		ConnectDialog.Instance.CloseDialog();
-		Dictionary<string, object> _nodeList = Json.Deserialize(text) as Dictionary<string, object>;
+		Dictionary<string, object> _result = Json.Deserialize(text) as Dictionary<string, object>;
 		
-		if(_nodeList != null){
+		if(_result != null){
 			GameObject _scrollPanel = GameObject.Find("Scroll View");
 			UIGrid _grid = _scrollPanel.GetComponent<UIGrid>();
 			
-			IList _list = _nodeList["data"] as IList;
+			IList _list = _result["data"] as IList;
 			foreach(IDictionary idictionary in _list){
 				IDictionary idictionaryTUserTreasure = (IDictionary)idictionary["TUserTreasure"];
 				IDictionary idictionaryMTreasure = (IDictionary)idictionary["MTreasure"];
@@ -150,7 +150,7 @@ public class UserBattleSelectTreasure : MonoBehaviour {
 				IDictionary idictionaryMCard = (IDictionary)idictionary["MCard"];
 				IDictionary idictionaryMCardlevel = (IDictionary)idictionary["MCardLevel"];
 				
-				GameObject prefab = (GameObject)Resources.Load<GameObject>("Images/UserBattleSelectTreasure/SelectTreasureNode");
+				GameObject prefab = Resources.Load<GameObject>("Images/UserBattleSelectTreasure/SelectTreasureNode");
 				
 				int count = 0;
 				// A non-numeric or missing num leaves count at zero rather than throwing.
@@ -234,9 +234,9 @@ public class UserBattleSelectTreasure : MonoBehaviour {
 
 	void ImplOLoadNextPage(string text){
 		ConnectDialog.Instance.CloseDialog();
-		Dictionary<string, object> _nodeList = Json.Deserialize(text) as Dictionary<string, object>;
-		if(_nodeList != null){
-			IList _list = _nodeList["data"] as IList;
+		Dictionary<string, object> _result = Json.Deserialize(text) as Dictionary<string, object>;
+		if(_result != null){
+			IList _list = _result["data"] as IList;
 			// An empty data list gives the retry message instead of moving to the next screen.
 			if (_list.Count != 0){			
 				TreasureBox.keepTreasureNode.mDetailText = text;

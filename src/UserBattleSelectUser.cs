@@ -84,21 +84,21 @@ public class UserBattleSelectUser : MonoBehaviour
                 IDictionary MUser = (IDictionary)dict["MUser"]; // プロフィール情報
 
 
-                GameObject node = (GameObject)Resources.Load<GameObject>("Images/UserBattleSelectUser/BattleUserNode");
+                GameObject node = Resources.Load<GameObject>("Images/UserBattleSelectUser/BattleUserNode");
                 GameObject.Instantiate(node, new Vector3(0,0,0), Quaternion.identity);
                 UserBattleNode defendNode = node.GetComponent<UserBattleNode>();
 
                 defendNode.mDetail = Json.Serialize(dict);
 
                 IDictionary dict_MCard;
-                IDictionary dict_MCard2;
+                IDictionary dict_TUserCard;
                 // The server sends one of two deck shapes: a single TUserCard, or four TUserCard
                 // entries plus a TUserLeaderCard. In the single shape, only that one card's stats
                 // are summed.
                 if(dict.Contains("TUserCard"))
                 {
-                    dict_MCard2 = (IDictionary)dict["TUserCard"]; 
-                    dict_MCard = (IDictionary)dict_MCard2["MCard"];
+                    dict_TUserCard = (IDictionary)dict["TUserCard"]; 
+                    dict_MCard = (IDictionary)dict_TUserCard["MCard"];
                 }
                 else
                 {
@@ -106,8 +106,8 @@ public class UserBattleSelectUser : MonoBehaviour
                     IDictionary TUserCard2 = (IDictionary)dict["TUserCard2"]; 
                     IDictionary TUserCard3 = (IDictionary)dict["TUserCard3"]; 
                     IDictionary TUserCard4 = (IDictionary)dict["TUserCard4"]; 
-                    dict_MCard2 = (IDictionary)dict["TUserLeaderCard"]; 
-                    dict_MCard = (IDictionary)dict_MCard2["MCard"];
+                    dict_TUserCard = (IDictionary)dict["TUserLeaderCard"]; 
+                    dict_MCard = (IDictionary)dict_TUserCard["MCard"];
                     int convInt;
                     // A value that fails to parse adds 0 to the total rather than stopping the
                     // row.
@@ -142,11 +142,11 @@ public class UserBattleSelectUser : MonoBehaviour
                 // The leader card, or the lone TUserCard, is added in both shapes. For example,
                 // four cards costing 3, 4, 5 and 2 plus a leader costing 6 give a cost of 20.
                 int convInt2;
-                int.TryParse((string)dict_MCard2["d_cost"],out convInt2);
+                int.TryParse((string)dict_TUserCard["d_cost"],out convInt2);
                 sumCost = sumCost + convInt2;
-                int.TryParse((string)dict_MCard2["attack"],out convInt2);
+                int.TryParse((string)dict_TUserCard["attack"],out convInt2);
                 sumAttack = sumAttack + convInt2;
-                int.TryParse((string)dict_MCard2["defence"],out convInt2);
+                int.TryParse((string)dict_TUserCard["defence"],out convInt2);
                 sumDefence = sumDefence + convInt2;
 
                 UI2DSprite Thumb = node.transform.FindChild("thumb").GetComponent<UI2DSprite>();
@@ -166,7 +166,7 @@ public class UserBattleSelectUser : MonoBehaviour
                 defendNode.tUserCard3 = (IDictionary)dict["TUserCard3"];
                 defendNode.tUserCard4 = (IDictionary)dict["TUserCard4"];
                 defendNode.tUserLeaderCard = (IDictionary)dict["TUserLeaderCard"];
-                defendNode.mLeaderCard = (IDictionary)dict_MCard2["MCard"];
+                defendNode.mLeaderCard = (IDictionary)dict_TUserCard["MCard"];
                 defendNode.sumCost = sumCost;
                 defendNode.sumAttack = sumAttack;
                 defendNode.sumDefence = sumDefence;
@@ -183,15 +183,15 @@ public class UserBattleSelectUser : MonoBehaviour
 				// 属性の出しわけ
 				if(dict_MCard["zokusei"].Equals("1"))
 				{
-					attribute.sprite2D = (Sprite)Resources.Load<Sprite>("Images/UserBattle/iconyuki");
+					attribute.sprite2D = Resources.Load<Sprite>("Images/UserBattle/iconyuki");
 				}
 				else if(dict_MCard["zokusei"].Equals("2"))
 				{
-					attribute.sprite2D = (Sprite)Resources.Load<Sprite>("Images/UserBattle/icontuki");
+					attribute.sprite2D = Resources.Load<Sprite>("Images/UserBattle/icontuki");
 				}
 				else if(dict_MCard["zokusei"].Equals("3"))
 				{
-					attribute.sprite2D = (Sprite)Resources.Load<Sprite>("Images/UserBattle/iconhana");
+					attribute.sprite2D = Resources.Load<Sprite>("Images/UserBattle/iconhana");
 				}
 
 				// クリックイベントバインド

@@ -28,7 +28,7 @@ public class UserBattleStandby : MonoBehaviour {
 	/// Holds the entry that carries the leader card. It is serialized as the battle detail when
 	/// there is no deck to choose.
 	/// </summary>
-	private System.Collections.IDictionary data2;
+	private System.Collections.IDictionary leaderEntry;
 	private System.Collections.IDictionary tUserLeaderCard;
 	private System.Collections.IDictionary mLeaderCard;
 
@@ -87,7 +87,7 @@ public class UserBattleStandby : MonoBehaviour {
 		        		if (datum.Contains("MUser")) {
 		        			continue;
 		        		} else if (datum.Contains("TUserCard")) {
-		                    data2 = datum;
+		                    leaderEntry = datum;
 		                    tUserLeaderCard = datum["TUserCard"] as System.Collections.IDictionary;         //ユーザーリーダーカード
 		        			mLeaderCard = datum["MCard"] as System.Collections.IDictionary;
 
@@ -140,8 +140,8 @@ public class UserBattleStandby : MonoBehaviour {
 	        	} else {
 	        		// Single-dictionary response: there are no decks to choose from, so the deck
 	        		// change button is hidden and only the leader card is used.
-	        		data2 = result["data"] as System.Collections.IDictionary;
-	        		tUserLeaderCard = data2["TUserCard"] as System.Collections.IDictionary;         //ユーザーリーダーカード
+	        		leaderEntry = result["data"] as System.Collections.IDictionary;
+	        		tUserLeaderCard = leaderEntry["TUserCard"] as System.Collections.IDictionary;         //ユーザーリーダーカード
 	        		mLeaderCard = tUserLeaderCard["MCard"] as System.Collections.IDictionary;
 
 					UI2DSprite thumb = cardNode.transform.FindChild("thumb").GetComponent<UI2DSprite>();
@@ -492,7 +492,7 @@ public class UserBattleStandby : MonoBehaviour {
 			int.TryParse((string)tUserLeaderCard["defence"], out a);
 			sumDefence += a;
 
-			playerBattleNode.mDetail = MiniJSON.Json.Serialize (data2);
+			playerBattleNode.mDetail = MiniJSON.Json.Serialize (leaderEntry);
 			playerBattleNode.sumCost = sumCost; 
 			playerBattleNode.sumAttack = sumAttack; 
 			playerBattleNode.sumDefence = sumDefence;
