@@ -8,7 +8,7 @@ public class BattleParam : MonoBehaviour {
     public int hp;          // HPパラメータ
 
     /// <summary>
-    /// The float pair is kept beside the int hp, apparently for fractional display such as a gauge.
+    /// The float pair is kept beside the int hp for the HP gauge, whose value is hp_float / max_hp_float.
     /// </summary>
     public float max_hp_float;
     public float hp_float;

@@ -110,7 +110,7 @@ public class StageList : MonoBehaviour {
 		if (json != null) {
 			var data = json["data"] as IList;
 			
-			List<string> stages = new List<string>();
+			List<string> userItemIds = new List<string>();
 			string QuestGetExp = string.Empty;
 			string QuestConsumeHp = string.Empty;
 			string QuestNum = string.Empty;
@@ -164,7 +164,7 @@ public class StageList : MonoBehaviour {
 				var TUserStageItem = (IDictionary)item["TUserStageItem"];
 
 				if(TUserStageItem != null){
-					stages.Add(TUserStageItem["t_stage_item_id"].ToString());
+					userItemIds.Add(TUserStageItem["t_stage_item_id"].ToString());
 				}
 				
 				if(MStage != null){
@@ -261,7 +261,7 @@ public class StageList : MonoBehaviour {
 									cd.downloadCardForMaterial(item1item["m_card_id"].ToString(),mcard["image"].ToString());
 								}
 							}
-							if(stages.Contains(tmpItemId)){
+							if(userItemIds.Contains(tmpItemId)){
 								if(item1item["treasure_series_id"] != null){
 									tItem.sprite2D = TreasureData.getThumbSprite(item1item["treasure_series_id"].ToString(),int.Parse(PlayerPrefs.GetString("muser_zokusei")),int.Parse(item1item["treasure_num"].ToString()));
 									tItemBg.sprite2D = TreasureData.getBgSprite(int.Parse(PlayerPrefs.GetString("muser_zokusei")),int.Parse(item1item["treasure_num"].ToString()));
@@ -293,10 +293,10 @@ public class StageList : MonoBehaviour {
 	}
 
 	public void tryButtonClick(UnityEngine.Object id){
-		GameObject ronde = (GameObject) id;
-		int stage_num = ronde.GetComponent<StageNode>().stage_num;
-		int background_id = ronde.GetComponent<StageNode>().background_id;
-		int stageConsumehp = ronde.GetComponent<StageNode>().consumehp;
+		GameObject stage = (GameObject) id;
+		int stage_num = stage.GetComponent<StageNode>().stage_num;
+		int background_id = stage.GetComponent<StageNode>().background_id;
+		int stageConsumehp = stage.GetComponent<StageNode>().consumehp;
 		int now_hp = int.Parse(PlayerPrefs.GetString("NOW_HP"));
 		int max_hp = int.Parse(PlayerPrefs.GetString("muser_hp"));
 

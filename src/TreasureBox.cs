@@ -59,9 +59,9 @@ public class TreasureBox : MonoBehaviour
 
 			UIGrid grid = obj.GetComponent<UIGrid>();
 
-			IList resultCnt = deserializedData["data"] as IList;
+			IList resultList = deserializedData["data"] as IList;
 
-			foreach (IDictionary deserializedDictionary2 in resultCnt ){
+			foreach (IDictionary deserializedDictionary2 in resultList ){
 				if( deserializedDictionary2.Contains("MUser")){
 					continue;
 				}
@@ -171,11 +171,11 @@ public class TreasureBox : MonoBehaviour
 		
 		Dictionary<string ,object> deserializedData = Json.Deserialize(text) as Dictionary<string, object>;
 		if( deserializedData != null ){
-			IList resultCnt = deserializedData["data"] as IList;
+			IList resultList = deserializedData["data"] as IList;
 
 			// Only a non-empty series list opens the next screen; an empty list shows a retry
 			// dialog and stays here.
-			if( resultCnt.Count > 0 ){
+			if( resultList.Count > 0 ){
 				keepTreasureNode.mDetailText = text;
 				Application.LoadLevel("TreasureBoxNext");
 			}else{

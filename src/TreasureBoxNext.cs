@@ -12,7 +12,7 @@ public class TreasureBoxNext : MonoBehaviour
 	public static TreasureNode keepSelectTreasureNode;
 
 	string treasureId;
-	string treasureNum;
+	string trapNum;
 	
 	void Awake() {
 		// On returning from TreasureDetail, the edited piece's id and trap_num are kept so
@@ -27,7 +27,7 @@ public class TreasureBoxNext : MonoBehaviour
 
 				if( userTreasure["id"] != null ){
 					treasureId = userTreasure["id"].ToString();
-					treasureNum = userTreasure["trap_num"].ToString();
+					trapNum = userTreasure["trap_num"].ToString();
 				}
 			}
 		}
@@ -127,9 +127,9 @@ public class TreasureBoxNext : MonoBehaviour
 
 			// Only the matching piece whose trap_num differs is updated, and the result is
 			// serialised back so later visits see the new count.
-			if( userTreasure["id"] != null && userTreasure["id"].ToString().Equals( treasureId ) && !userTreasure["trap_num"].ToString().Equals( treasureNum ) ){
+			if( userTreasure["id"] != null && userTreasure["id"].ToString().Equals( treasureId ) && !userTreasure["trap_num"].ToString().Equals( trapNum ) ){
 
-				userTreasure["trap_num"] = treasureNum;
+				userTreasure["trap_num"] = trapNum;
 
 				tn.mDetailText = Json.Serialize(deserializedData);
 				break;
