@@ -53,9 +53,9 @@ public class EventBossEnd : MonoBehaviour {
 		if (obj != null) {
 			// Each entry of data is one player's damage record; the first entry with a TEventQuest
 			// supplies the boss name and the prize table for every row.
-			var cardTable = obj["data"] as System.Collections.IList;
-			if ( cardTable != null) {
-				foreach(System.Collections.IDictionary node in cardTable) {
+			var damageTable = obj["data"] as System.Collections.IList;
+			if ( damageTable != null) {
+				foreach(System.Collections.IDictionary node in damageTable) {
 					var TEventQuest = (System.Collections.IDictionary) node["TEventQuest"];
 					if ( TEventQuest != null ) {
 						var MEventQuest = (System.Collections.IDictionary) TEventQuest["MEventQuest"];
@@ -116,7 +116,7 @@ public class EventBossEnd : MonoBehaviour {
 				int sort = 0;
 				int rank = 1;
 				int totalDamage = 0;
-				foreach(System.Collections.IDictionary node in cardTable) {
+				foreach(System.Collections.IDictionary node in damageTable) {
 					// sort counts rows from 1, so it is the position of the current row.
 					sort ++;
 					System.Collections.IDictionary TEventQuestDamage = (System.Collections.IDictionary) node["TEventQuestDamage"];

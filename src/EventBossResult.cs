@@ -107,11 +107,11 @@ public class EventBossResult : MonoBehaviour {
 		
 		var obj = Json.Deserialize(callback) as Dictionary<string, object>;
 		if (obj != null) {
-			var cardTable = obj["data"] as System.Collections.IList;
+			var bossItemTable = obj["data"] as System.Collections.IList;
 			int i = 0;
 			// One icon slot per reward. When one entry has several reward fields, the one checked
 			// last decides the sprite.
-			foreach(System.Collections.IDictionary node in cardTable) {
+			foreach(System.Collections.IDictionary node in bossItemTable) {
 				var TEventBossItem = (System.Collections.IDictionary) node["TEventBossItem"];
 				if (TEventBossItem["treasure_series_id"] != null){
 					//宝物画像表示
