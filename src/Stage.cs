@@ -793,7 +793,7 @@ public class Stage : MonoBehaviour
         if (resultDic != null && resultDic["error"] == null)
         {
             IDictionary dataDic = resultDic["data"] as IDictionary;
-            bool shouldConcatDisappearTime = false;
+            bool isCardDownloading = false;
             if (dataDic != null)
             {
                 var stageItemDic = (IDictionary)dataDic["TStageItem"];
@@ -827,7 +827,7 @@ public class Stage : MonoBehaviour
                     CardDownload cardDownload = GameObject.Find("CardDownload").GetComponent<CardDownload>();
 
                     if(PlayerPrefs.GetInt("MCard" + mCardDic["id"].ToString()) != 1){
-                        shouldConcatDisappearTime = true;
+                        isCardDownloading = true;
                     }
                     if (mCardDic["reserv"].ToString() == "1")
                     {
@@ -875,7 +875,7 @@ public class Stage : MonoBehaviour
                     anim.to = new Vector3(1.5f, 1.5f, 1.0f);
                     anim.style = UITweener.Style.Once;
                     anim.duration = 1.0f;
-                    if(shouldConcatDisappearTime){
+                    if(isCardDownloading){
                         anim.delay = 2.0f;
                     }else{
                         anim.delay = 0.50f;
